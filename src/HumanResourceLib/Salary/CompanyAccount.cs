@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using COSystemLib.Ado;
 using COSystemLib.Base;
-using COSystemLib.Code;
 using COSystemLib;
 using System.Collections;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using System.Web;
 using COSystemLib;
 using COSystemLib.Base;
 using COSystemLib.Ado;
-using COSystemLib.BPMLib;
 
 namespace HumanResourceLib.Salary
 {

@@ -5,7 +5,6 @@ using System.Web;
 using COSystemLib;
 using COSystemLib.Base;
 using COSystemLib.Ado;
-using COSystemLib.BPMLib;
 using COSystemLib.BPMWorkFlow;
 
 namespace HumanResourceLib.Salary

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using COSystemLib.Base;
 using System.Data;
 using COSystemLib;
+using Ado = COSystemLib.Ado;
 
 namespace HumanResourceLib.WorkClass
 {

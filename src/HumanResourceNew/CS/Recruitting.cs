@@ -283,10 +283,10 @@ Where A.ID=@EntrantID
             if (string.IsNullOrEmpty(UserID) || UserID == "0")
             {
                 //为老员工再入职
-                DataTable dt1 = new COSystemLib.Ado.SystemUsers().Query(" AND A.PostTitle='" + IDCord.Replace("'", "''") + "'");
-                if (dt1.Rows.Count > 0)
+                DataTable dtUser = new COSystemLib.Ado.SystemUsers().Query(" AND A.PostTitle='" + IDCord.Replace("'", "''") + "'");
+                if (dtUser.Rows.Count > 0)
                 {
-                    UserID = dt1.Rows[0]["UserID"].ToString();
+                    UserID = dtUser.Rows[0]["UserID"].ToString();
                 }
                 else
                 {

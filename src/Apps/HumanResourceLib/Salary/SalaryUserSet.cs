@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Text;
 using COSystemLib.Ado;
-using COSystemLib.ArithmeticLib;
 using COSystemLib.Base;
 
 namespace HumanResourceLib.Salary

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Collections;
 using COSystemLib.Ado;
-using COSystemLib.ArithmeticLib;
 using COSystemLib.Base;
 
 namespace HumanResourceLib.Salary

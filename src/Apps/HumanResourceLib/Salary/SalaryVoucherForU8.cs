@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Collections;
 using COSystemLib.Ado;
-using COSystemLib.ArithmeticLib;
 using COSystemLib.Base;
 
 namespace HumanResourceLib.Salary

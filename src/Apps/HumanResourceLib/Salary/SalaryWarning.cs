@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using System.Collections;
 using COSystemLib.Ado;
-using COSystemLib.ArithmeticLib;
 using COSystemLib.Base;
 using COSystemLib;
 

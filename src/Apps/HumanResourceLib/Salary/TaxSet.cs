@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using COSystemLib.Ado;
-using COSystemLib.ArithmeticLib;
 using COSystemLib.Base;
 
 namespace HumanResourceLib.Salary

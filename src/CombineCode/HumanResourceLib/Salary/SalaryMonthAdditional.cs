@@ -4,6 +4,7 @@ using System.Web;
 using System.Data;
 using COSystemLib.Base;
 using COSystemLib;
+using Ado = COSystemLib.Ado;
 using System.Text;
 using COSystemLib.Ado;
 

@@ -117,7 +117,7 @@ namespace HumanResourceLib.Assess.WorkCheck
         {
             string Columns = " hbw.ID,su.UserName,hbw.BeginDate,hbw.EndDate,hw.WorkCheckName,hbw.TaskID,hbw.DepartmentID,hbw.WorkCheckID,hbw.Number,hbw.Remark,hbw.UserID,b.State \n";
             string TableName = $@" HR_BPM_WorkCheckQingjia hbw with(nolock) 
- LEFT JOIN {BPMWorkFlow.BPMDBSetting.DBName}..BPMInstTasks b with(nolock) ON hbw.TaskID = b.TaskID 
+ LEFT JOIN {COSystemLib.BPMWorkFlow.BPMDBSetting.DBName}..BPMInstTasks b with(nolock) ON hbw.TaskID = b.TaskID 
  LEFT JOIN System_Users su with(nolock) on hbw.UserID=su.UserID 
  LEFT JOIN HR_WorkCheckType hw with(nolock) on hbw.WorkCheckID=hw.ID 
  ";

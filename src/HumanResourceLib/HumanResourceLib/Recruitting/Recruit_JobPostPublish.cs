@@ -9,7 +9,6 @@ using System.Data.Common;
 using COSystemLib;
 using COSystemLib.Base;
 using COSystemLib.Ado;
-using COSystemLib.DataSource;
 using HumanResourceLib;
 #endregion
 

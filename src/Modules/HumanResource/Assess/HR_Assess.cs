@@ -4,7 +4,6 @@ using System.Web;
 
 using COSystemLib;
 using COSystemLib.Base;
-using COSystemLib.Utility;
 using COSystemLib.Ado;
 
 namespace Hr.Assess

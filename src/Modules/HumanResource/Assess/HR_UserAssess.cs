@@ -6,7 +6,6 @@ using System.Web;
 
 using COSystemLib;
 using COSystemLib.Base;
-using COSystemLib.Utility;
 using COSystemLib.Ado;
 
 namespace HumanResourceLib.Assess

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using COSystemLib;
 using COSystemLib.Base;
+using COSystemLib.Ado;
 using System.Data;
 using System.Text.RegularExpressions;
 using System.Collections;

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text;
 using COSystemLib;
 using COSystemLib.Base;
+using COSystemLib.Ado;
 using System.Data;
 using System.Collections;
 namespace HumanResourceLib.HumanInfo

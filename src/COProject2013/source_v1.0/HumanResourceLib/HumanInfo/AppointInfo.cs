@@ -1,6 +1,5 @@
 using System.Data;
 using COSystemLib;
-using COSystemLib.DBHelper;
 using COSystemLib.Base;
 using COSystemLib.Ado;
 

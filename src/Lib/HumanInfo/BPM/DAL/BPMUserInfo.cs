@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Collections;
 using System.Reflection;
-using HumanResourceLib.EmployeeCV.DAL;
-using HumanResourceLib.HumanInfo.BPM.Entity.SystemMana;
 using HumanResourceLib.HumanInfo.BPM.Entity.HR.HumanInfo;
 using HumanResourceLib.HumanInfo.BPM.Entity;
 

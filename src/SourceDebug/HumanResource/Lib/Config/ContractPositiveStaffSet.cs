@@ -4,16 +4,9 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using COSystemLib.Ado;
-using COSystemLib.Ado.SystemManage;
-using COSystemLib.Configuration;
 using COSystemLib.Base;
 using COSystemLib;
 using System.Collections;
-using DbLib;
-using HumanResourceLib.Contacts;
-using HumanResourceLib.SalaryBasic;
-using HumanResourceLib.Attendance;
-using COSystemLib.Logger;
 
 namespace HumanResourceLib.Config
 {

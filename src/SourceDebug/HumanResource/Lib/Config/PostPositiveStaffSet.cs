@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using COSystemLib.Ado;
-using COSystemLib.Ado.SystemManage;
-using COSystemLib.Configuration;
 using COSystemLib.Base;
 using COSystemLib;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using COSystemLib.Ado;
-using COSystemLib.Ado.SystemManage;
-using COSystemLib.Configuration;
 using COSystemLib.Base;
 using COSystemLib;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using COSystemLib;
 using COSystemLib.Ado;
-using COSystemLib.DbObj;
 
 namespace HumanResourceLib.Recruitting
 { 

@@ -3,6 +3,7 @@ using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using COSystemLib;
+using Ado = COSystemLib.Ado;
 using System.Collections;
 using COSystemLib.Base;
 

@@ -4,6 +4,7 @@ using System.Data.SqlClient;//用于sql server，操作ole db数据库时，加�
 using System.Web;
 using System.Collections;
 using COSystemLib;
+using Ado = COSystemLib.Ado;
 using COSystemLib.Base;
 
 namespace HumanResourceLib.WorkClass

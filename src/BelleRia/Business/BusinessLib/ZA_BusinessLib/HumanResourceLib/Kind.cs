@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Data;
-using BelleRia;
-using BelleRia.Business;
-using BelleRia.Base;
-using BelleRia.Ado;
+using COSystemLib;
+using COSystemLib.Business;
+using COSystemLib.Base;
+using COSystemLib.Ado;
 using System.Web.UI.WebControls;
 
 namespace HumanResourceLib

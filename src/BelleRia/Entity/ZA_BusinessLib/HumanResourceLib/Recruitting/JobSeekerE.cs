@@ -1,5 +1,5 @@
 using System;
-using BelleRia.Base;
+using COSystemLib.Base;
 
 namespace HumanResourceLib.Recruitting
 {

@@ -2,7 +2,6 @@ using System.Data;
 using System.Web;
 using COSystemLib;
 using COSystemLib.Base;
-using COSystemLib.Base.Utils;
 using COSystemLib.Ado;
 
 namespace HumanResourceLib.Assess.WorkCheck

@@ -1,8 +1,8 @@
 using System.Data;
 
-using BelleRia;
-using BelleRia.Base;
-using BelleRia.Ado;
+using COSystemLib;
+using COSystemLib.Base;
+using COSystemLib.Ado;
 
 namespace HumanResourceLib.Recruitting
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections;
-using COSystemLib.DBHelper;
 using COSystemLib.Base;
 using COSystemLib.Ado;
 using COSystemLib.Tools.ESBEntity;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using COSystemLib.Base;
+using COSystemLib;
 using System.Reflection;
 using HumanResourceLib.HumanInfo.BPM.Entity;
 

@@ -3,9 +3,7 @@ using COSystemLib;
 using System.Data;
 using HumanResourceLib.HumanInfo.BPM.Entity;
 using COSystemLib.Base;
-using COSystemLib.DataFrom;
 using System.Reflection;
-using HumanResourceLib.HumanInfo.Entity;
 
 namespace HumanResourceLib.HumanInfo.BPM.DAL
 {

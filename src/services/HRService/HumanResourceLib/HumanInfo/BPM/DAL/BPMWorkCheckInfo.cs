@@ -7,7 +7,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
-using HumanResourceLib.HumanInfo.Employee.BLL;
 
 namespace HumanResourceLib.HumanInfo.BPM.DAL
 {

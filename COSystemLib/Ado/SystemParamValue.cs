@@ -1,0 +1,91 @@
+using System.Data;
+using COSystemLib.Base;
+
+namespace COSystemLib.Ado
+{
+    /// <summary>
+    /// 系统参数（表 System_ParamValue：ParamTypeID 参数类型、ParamValue 参数值、ParamValueName 参数名称/设置值）
+    /// </summary>
+    public class SystemParamValue
+    {
+        private DataTable find(string ParamTypeID, string ParamValue)
+        {
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID);
+            pl.addParameter("@ParamValue", SqlDbType.VarChar, 50, ParamValue);
+            DataTable dt = new DataTable();
+            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A.ParamValue=@ParamValue", pl, dt);
+            return dt;
+        }
+
+        /// <summary>
+        /// 参数的设置值（ParamValueName），不存在时为空串
+        /// </summary>
+        public string getParamValue(string ParamTypeID, string ParamValue)
+        {
+            return getParamValueName(ParamTypeID, ParamValue) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// 参数的设置值，不存在时为 defaultValue
+        /// </summary>
+        public string getParamValue(string ParamTypeID, string ParamValue, int defaultValue)
+        {
+            return getParamValueName(ParamTypeID, ParamValue) ?? defaultValue.ToString();
+        }
+
+        public string GetParamValue(int ParamTypeID, int ParamValue)
+        {
+            return getParamValue(ParamTypeID.ToString(), ParamValue.ToString());
+        }
+
+        /// <summary>
+        /// 参数名称，不存在时为 null
+        /// </summary>
+        public string getParamValueName(string ParamTypeID, string ParamValue)
+        {
+            DataTable dt = find(ParamTypeID, ParamValue);
+            return dt.Rows.Count > 0 ? PublicFuction.CNullToStr(dt.Rows[0]["ParamValueName"]) : null;
+        }
+
+        /// <summary>
+        /// 参数是否存在（用于校验岗位、职位等编号）
+        /// </summary>
+        public DataTable findIsAdd(string ParamTypeID, string ParamValue)
+        {
+            return find(ParamTypeID, ParamValue);
+        }
+
+        /// <summary>
+        /// 查询参数，Condition 以 AND 开头（别名 A）
+        /// </summary>
+        public DataTable query(string Condition)
+        {
+            DataTable dt = new DataTable();
+            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE 1=1 " + Condition + " ORDER BY A.OrderID", null, dt);
+            return dt;
+        }
+
+        /// <summary>
+        /// 某类型中启用状态（IsUse）为 IsUse 的参数
+        /// </summary>
+        public DataTable queryParam(int ParamTypeID, string IsUse)
+        {
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID.ToString());
+            pl.addParameter("@IsUse", SqlDbType.VarChar, 50, IsUse);
+            DataTable dt = new DataTable();
+            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A.IsUse=@IsUse ORDER BY A.OrderID", pl, dt);
+            return dt;
+        }
+
+        public ReturnCode SetParamValue(int ParamTypeID, int ParamValue, string ParamValueName)
+        {
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID.ToString());
+            pl.addParameter("@ParamValue", SqlDbType.VarChar, 50, ParamValue.ToString());
+            pl.addParameter("@ParamValueName", SqlDbType.NVarChar, 500, ParamValueName);
+            return DataSource.Execute("UPDATE System_ParamValue SET ParamValueName=@ParamValueName WHERE ParamTypeID=@ParamTypeID AND ParamValue=@ParamValue", pl);
+        }
+    }
+}

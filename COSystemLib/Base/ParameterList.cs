@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text;
+
+namespace COSystemLib.Base
+{
+    /// <summary>
+    /// SQL 参数集合，带表名时生成该表的 Insert/Update/Delete 语句
+    /// </summary>
+    public class ParameterList
+    {
+        private readonly string tableName;
+        private readonly StringBuilder conditions = new StringBuilder();
+
+        public ParameterList()
+        {
+        }
+
+        public ParameterList(string tableName)
+        {
+            this.tableName = tableName;
+        }
+
+        public ParameterCollection Parameters { get; } = new ParameterCollection();
+
+        public void addParameter(string name, object value)
+        {
+            Parameters.Add(new SqlParameter(name, value ?? System.DBNull.Value));
+        }
+
+        public void addParameter(string name, SqlDbType type, int size, object value)
+        {
+            Parameters.Add(new SqlParameter(name, type, size) { Value = value ?? System.DBNull.Value });
+        }
+
+        public void addParameter(SqlParameter parameter)
+        {
+            Parameters.Add(parameter);
+        }
+
+        /// <summary>
+        /// 添加条件，如 addConditions("AND", "ID=1")
+        /// </summary>
+        public void addConditions(string relation, string condition)
+        {
+            conditions.Append(" ").Append(relation).Append(" ").Append(condition);
+        }
+
+        public void clareParameters()
+        {
+            Parameters.Clear();
+        }
+
+        public void clare()
+        {
+            clareParameters();
+            conditions.Clear();
+        }
+
+        internal string Where
+        {
+            get { return " WHERE 1=1" + conditions; }
+        }
+
+        private IEnumerable<string> Columns
+        {
+            get { return Parameters.Select(p => p.ParameterName.TrimStart('@')); }
+        }
+
+        public string InsertText
+        {
+            get
+            {
+                return "INSERT INTO " + tableName + "(" + string.Join(",", Columns) + ") VALUES("
+                    + string.Join(",", Parameters.Select(p => p.ParameterName)) + ")";
+            }
+        }
+
+        public string UpdateText
+        {
+            get { return "UPDATE " + tableName + " SET " + string.Join(",", Columns.Select(c => c + "=@" + c)) + Where; }
+        }
+
+        public string DeleteText
+        {
+            get { return "DELETE FROM " + tableName + Where; }
+        }
+
+        public string SelectText
+        {
+            get { return "SELECT * FROM " + tableName + Where; }
+        }
+
+        /// <summary>
+        /// 参数的集合，可整体并入另一个集合
+        /// </summary>
+        public class ParameterCollection : List<SqlParameter>
+        {
+            public void Add(IEnumerable<SqlParameter> parameters)
+            {
+                AddRange(parameters);
+            }
+        }
+    }
+}

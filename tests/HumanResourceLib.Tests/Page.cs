@@ -1,0 +1,34 @@
+using System.Linq;
+using StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HumanResourceLib.Tests
+{
+    /// <summary>
+    /// Each test runs as a page would: a signed-in user on this thread and an empty database stand-in.
+    /// </summary>
+    public abstract class Page
+    {
+        protected const long UserID = 1001;
+
+        protected Page()
+        {
+            WebHost.SignIn(UserID, "张三", "zhangsan", 10);
+            StandInDb.Reset();
+        }
+
+        /// <summary>Loads system parameters: each row is ParamTypeID, ParamValue, ParamValueName.</summary>
+        protected static void Params(params string[][] rows)
+        {
+            StandInDb.Load("System_ParamValue", "ParamTypeID,ParamValue,ParamValueName", rows.Select(r => r.Cast<object>().ToArray()).ToArray());
+        }
+
+        /// <summary>The one recorded command whose text contains the fragment.</summary>
+        protected static RecordedCommand Sent(string fragment)
+        {
+            return Assert.Single(StandInDb.Commands, c => c.Text.Contains(fragment));
+        }
+    }
+}
