@@ -50,23 +50,13 @@ namespace COSystemLib
 
         internal static ReturnCode Run(string connectionName, Func<DbConnection, object> action)
         {
-            ReturnCode rc = new ReturnCode();
-            try
+            return ReturnCode.Of(() =>
             {
                 using (DbConnection connection = Open(connectionName))
                 {
-                    rc.ReturnData = action(connection);
+                    return action(connection);
                 }
-                rc.Code = 100;
-                rc.Summary = "执行成功";
-            }
-            catch (Exception ex)
-            {
-                rc.Code = -100;
-                rc.Summary = ex.Message;
-                rc.Message = ex.Message;
-            }
-            return rc;
+            });
         }
 
         internal static int Fill(DbCommand command, DataSet ds)

@@ -15,25 +15,15 @@ namespace COSystemLib.Base
 
         public ReturnCode RunProc(DbConnection connection, string procName, ParameterList pl, DataTable dt)
         {
-            ReturnCode rc = new ReturnCode();
-            try
+            return ReturnCode.Of(() =>
             {
                 if (connection.State != ConnectionState.Open)
                     connection.Open();
                 using (connection)
                 {
-                    rc.ReturnData = DataSource.Fill(DataSource.CreateCommand(connection, procName, CommandType.StoredProcedure, pl), dt);
+                    return DataSource.Fill(DataSource.CreateCommand(connection, procName, CommandType.StoredProcedure, pl), dt);
                 }
-                rc.Code = 100;
-                rc.Summary = "执行成功";
-            }
-            catch (System.Exception ex)
-            {
-                rc.Code = -100;
-                rc.Summary = ex.Message;
-                rc.Message = ex.Message;
-            }
-            return rc;
+            });
         }
     }
 }

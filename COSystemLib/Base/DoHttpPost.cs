@@ -62,20 +62,7 @@ namespace COSystemLib.Base
         /// </summary>
         public ReturnCode PostHttpReturnCode(string url, string body, string contentType, int timeout)
         {
-            ReturnCode rc = new ReturnCode();
-            try
-            {
-                rc.ReturnData = Post(url, body, contentType, timeout);
-                rc.Code = 100;
-                rc.Summary = "执行成功";
-            }
-            catch (Exception ex)
-            {
-                rc.Code = -100;
-                rc.Summary = ex.Message;
-                rc.Message = ex.Message;
-            }
-            return rc;
+            return ReturnCode.Of(() => Post(url, body, contentType, timeout));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace COSystemLib.Base
 {
     /// <summary>
@@ -15,5 +17,26 @@ namespace COSystemLib.Base
         /// 附带的数据：执行语句影响的行数、HTTP 应答内容
         /// </summary>
         public object ReturnData { get; set; }
+
+        /// <summary>
+        /// 执行 work：成功 Code 为 100，ReturnData 为其结果；异常时 Code 为 -100，Summary 为异常信息
+        /// </summary>
+        internal static ReturnCode Of(Func<object> work)
+        {
+            ReturnCode rc = new ReturnCode();
+            try
+            {
+                rc.ReturnData = work();
+                rc.Code = 100;
+                rc.Summary = "执行成功";
+            }
+            catch (Exception ex)
+            {
+                rc.Code = -100;
+                rc.Summary = ex.Message;
+                rc.Message = ex.Message;
+            }
+            return rc;
+        }
     }
 }
