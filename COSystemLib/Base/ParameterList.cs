@@ -78,9 +78,17 @@ namespace COSystemLib.Base
             }
         }
 
+        /// <summary>
+        /// 未加条件时以参数 @ID 为键（页面提交的 Hashtable 带 ID）
+        /// </summary>
         public string UpdateText
         {
-            get { return "UPDATE " + tableName + " SET " + string.Join(",", Columns.Select(c => c + "=@" + c)) + Where; }
+            get
+            {
+                bool byID = conditions.Length == 0 && Columns.Contains("ID", System.StringComparer.OrdinalIgnoreCase);
+                return "UPDATE " + tableName + " SET " + string.Join(",", Columns.Where(c => !byID || !c.Equals("ID", System.StringComparison.OrdinalIgnoreCase))
+                    .Select(c => c + "=@" + c)) + Where + (byID ? " AND ID=@ID" : string.Empty);
+            }
         }
 
         public string DeleteText
