@@ -124,7 +124,7 @@ namespace COSystemLib.Base
         }
 
         /// <summary>
-        /// 把存储过程返回的 Code、Summary 放入 rc
+        /// 把结果表首行的 Code、Summary（或 NS_Code、NS_Summary）放入 rc
         /// </summary>
         public static ReturnCode Data2Code(DataTable dt, ref ReturnCode rc)
         {
@@ -132,10 +132,12 @@ namespace COSystemLib.Base
                 rc = new ReturnCode();
             if (dt != null && dt.Rows.Count > 0)
             {
-                if (dt.Columns.Contains("Code"))
-                    rc.Code = PublicFuction.CNullToInt(dt.Rows[0]["Code"]);
-                if (dt.Columns.Contains("Summary"))
-                    rc.Summary = PublicFuction.CNullToStr(dt.Rows[0]["Summary"]);
+                foreach (string name in new[] { "Code", "NS_Code" })
+                    if (dt.Columns.Contains(name))
+                        rc.Code = PublicFuction.CNullToInt(dt.Rows[0][name]);
+                foreach (string name in new[] { "Summary", "NS_Summary" })
+                    if (dt.Columns.Contains(name))
+                        rc.Summary = PublicFuction.CNullToStr(dt.Rows[0][name]);
             }
             return rc;
         }

@@ -145,13 +145,13 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, set.Add(new Hashtable { { "AssessListName", "出勤" }, { "Config", "Table=HR_WorkCheck" } }).Code);
             Assert.Equal(100, set.Del("12").Code);
-            StandInDb.Load("Hr_AssessSetList", "Code,Summary", new object[] { -99, "考核种类已经调用本项目！" });
+            StandInDb.Load("Hr_AssessSetList", "NS_Code,NS_Summary", new object[] { -99, "考核种类已经调用本项目！" });
             ReturnCode refused = set.Del("12");
 
             Assert.Equal("Declare @ID bigint \nInsert Into Hr_AssessOfSet(AssessListName,Config) Values(N'出勤',N'Table=HR_WorkCheck') \nSelect @ID=SCOPE_IDENTITY() \n",
                 StandInDb.Commands[0].Text);
             Assert.Contains("Delete Hr_AssessOfSet Where AssessListID IN(12)", StandInDb.Commands[1].Text);
-            Assert.Contains("Select -99 Code,'考核种类已经调用本项目！' Summary", StandInDb.Commands[2].Text);
+            Assert.Contains("Select -99 NS_Code,'考核种类已经调用本项目！' NS_Summary", StandInDb.Commands[2].Text);
             Assert.Equal(-99, refused.Code);
             Assert.Equal("考核种类已经调用本项目！", refused.Summary);
         }
@@ -163,7 +163,7 @@ namespace HumanResourceLib.Tests
             AssessSet set = new AssessSet();
 
             Assert.Equal(1, set.add("月度考核", "3", "1", "30", "销售经理", ""));
-            StandInDb.Load("Hr_AssessOf", "Code,Summary", new object[] { -99, "考核种类已经被使用！" });
+            StandInDb.Load("Hr_AssessOf", "NS_Code,NS_Summary", new object[] { -99, "考核种类已经被使用！" });
             ReturnCode refused = set.Del("4");
 
             Assert.Equal(4L, set.MaxID);
@@ -171,7 +171,7 @@ namespace HumanResourceLib.Tests
                 Sent("INSERT INTO Hr_AssessSet").Text);
             Assert.Equal(-99, refused.Code);
             Assert.Equal("考核种类已经被使用！", refused.Summary);
-            Assert.Contains("Select -99 Code,'考核种类已经被使用！' Summary", StandInDb.Commands.Last().Text);
+            Assert.Contains("Select -99 NS_Code,'考核种类已经被使用！' NS_Summary", StandInDb.Commands.Last().Text);
         }
 
         [Fact]

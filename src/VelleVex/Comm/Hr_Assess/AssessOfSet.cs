@@ -63,7 +63,7 @@ Delete Hr_AssessOfSet Where AssessListID IN(" + ID + @")
 End
 Else 
 Begin
-Select -99 Code,'考核种类已经调用本项目！' Summary 
+Select -99 NS_Code,'考核种类已经调用本项目！' NS_Summary 
 End
 ";
             DataTable dt = new DataTable();

@@ -64,7 +64,7 @@ Delete Hr_AssessSet Where AssessID IN(" + ID + @")
 End
 Else 
 Begin
-Select -99 Code,'考核种类已经被使用！' Summary 
+Select -99 NS_Code,'考核种类已经被使用！' NS_Summary 
 End
 ";
             DataTable dt = new DataTable();
