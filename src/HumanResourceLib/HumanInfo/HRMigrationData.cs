@@ -56,10 +56,10 @@ namespace HumanResourceLib.HumanInfo
             try
             {
 
-                SqlText.Append(PublicFunction.GetInsertSql(ht, "HR_MigrationDataDetail"));
                 ht.Add("CreateUserID", SystemUsers.UserID.ToString());
                 ht.Add("UpdateUserID", SystemUsers.UserID.ToString());
                 ht.Add("UpdateTime", DateTime.Now.ToString());
+                SqlText.Append(PublicFunction.GetInsertSql(ht, "HR_MigrationDataDetail"));
                 //返回新增数据的ID
                 SqlText.Append(" Select @ID AS ID ");
 

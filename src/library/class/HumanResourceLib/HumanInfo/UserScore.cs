@@ -84,6 +84,7 @@ namespace HumanResourceLib.HumanInfo
             ht.Add("CreateDate", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             StringBuilder sql = new StringBuilder();
             sql.Append(PublicFunction.GetInsertSql(ht, "HR_UserScore"));
+            sql.Append("Select @ID \n");
 
             DataTable Result = new DataTable();
             var rc = DataSource.Query(sql.ToString(), null, Result);
