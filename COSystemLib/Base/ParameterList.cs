@@ -27,17 +27,24 @@ namespace COSystemLib.Base
 
         public void addParameter(string name, object value)
         {
-            Parameters.Add(new SqlParameter(name, value ?? System.DBNull.Value));
+            addParameter(new SqlParameter(name, value ?? System.DBNull.Value));
         }
 
         public void addParameter(string name, SqlDbType type, int size, object value)
         {
-            Parameters.Add(new SqlParameter(name, type, size) { Value = value ?? System.DBNull.Value });
+            addParameter(new SqlParameter(name, type, size) { Value = value ?? System.DBNull.Value });
         }
 
+        /// <summary>
+        /// 添加参数，同名参数已存在时取代之
+        /// </summary>
         public void addParameter(SqlParameter parameter)
         {
-            Parameters.Add(parameter);
+            int index = Parameters.FindIndex(p => p.ParameterName.Equals(parameter.ParameterName, System.StringComparison.OrdinalIgnoreCase));
+            if (index >= 0)
+                Parameters[index] = parameter;
+            else
+                Parameters.Add(parameter);
         }
 
         /// <summary>

@@ -798,6 +798,7 @@ namespace HumanResourceLib.HumanInfo
         {
             Parameters.addParameter("@userID", userID);
             if (transferDate != null) Parameters.addParameter("@transferDate", transferDate);
+            if (transferDate != null) Parameters.addParameter("@transferDate", transferDate);
             if(validDate!=null&&validDate!="") Parameters.addParameter("@validDate", validDate);
             if (certificateName != null) Parameters.addParameter("@certificateName", certificateName);
             if (certificateNo != null) Parameters.addParameter("@certificateNo", certificateNo);
