@@ -1031,7 +1031,7 @@ namespace HumanResourceLib.HumanInfo
             }
             if (salaryEndDate != null && salaryEndDate != "") Parameters.addParameter("@salaryEndDate", salaryEndDate);
             if (contractDate != null && contractDate != "") Parameters.addParameter("@ContractEndDate", contractDate);
-            Parameters.addParameter("@ChangeFlag", Department + Post + Business + Level + Grade);
+            Parameters.addParameter("@ChangeFlag", Department + Post + Business + Level + Grade + Blevel);
             if (OtherInfo != null) Parameters.addParameter("@OtherInfo", OtherInfo);
             Parameters.addParameter("@operatorUser", operatorUser);
             Parameters.addParameter("@operatorDate", PublicFuction.CNullToStr(DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString()));
@@ -1168,7 +1168,7 @@ namespace HumanResourceLib.HumanInfo
             }
             if (salaryEndDate != null && salaryEndDate != "") Parameters.addParameter("@salaryEndDate", salaryEndDate);
             if (contractDate != null && contractDate != "") Parameters.addParameter("@ContractEndDate", contractDate);
-            Parameters.addParameter("@ChangeFlag", Department + Post + Business + Level + Grade);
+            Parameters.addParameter("@ChangeFlag", Department + Post + Business + Level + Grade + Blevel);
             if (FileID != null && !FileID.Equals("0")&&!FileID.Equals(""))
             {
                 Parameters.addParameter("@FileID", System.Data.SqlDbType.Int , 1, Convert.ToInt32(FileID));
