@@ -2,6 +2,7 @@
 // procedures are T-SQL). It holds the tables its caller loads, records every command, and answers a
 // query or procedure with the rows of the loaded name that appears first in the command text, keeping
 // the rows whose columns equal the command's parameters of the same name (@UserID -> column UserID).
+// A procedure that answers with several tables gets the further ones from LoadNext.
 // It parses no SQL beyond finding names. A non-query answers 1 (one statement run).
 using System;
 using System.Collections.Generic;
@@ -33,6 +34,31 @@ namespace StandIn
         /// <summary>Loads rows under a table or procedure name; columns are comma-separated, typed by their first non-null value.</summary>
         public static DataTable Load(string name, string columns, params object[][] rows)
         {
+            DataTable table = Build(name, columns, rows);
+            lock (Sync)
+            {
+                Tables.RemoveAll(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
+                Tables.Add(table);
+            }
+            return table;
+        }
+
+        /// <summary>Adds a further result set after the rows loaded under a procedure name, for procedures that answer with several tables.</summary>
+        public static DataTable LoadNext(string name, string columns, params object[][] rows)
+        {
+            DataTable next = Build(string.Empty, columns, rows);
+            lock (Sync)
+            {
+                DataTable table = Tables.Single(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
+                List<DataTable> sets = table.ExtendedProperties["Next"] as List<DataTable> ?? new List<DataTable>();
+                sets.Add(next);
+                table.ExtendedProperties["Next"] = sets;
+            }
+            return next;
+        }
+
+        private static DataTable Build(string name, string columns, object[][] rows)
+        {
             DataTable table = new DataTable(name);
             string[] names = columns.Split(',').Select(c => c.Trim()).ToArray();
             for (int i = 0; i < names.Length; i++)
@@ -42,11 +68,6 @@ namespace StandIn
             }
             foreach (object[] row in rows)
                 table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
-            lock (Sync)
-            {
-                Tables.RemoveAll(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
-                Tables.Add(table);
-            }
             return table;
         }
 

@@ -65,7 +65,9 @@ namespace StandIn
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            return StandInDb.Answer(this).CreateDataReader();
+            DataTable answer = StandInDb.Answer(this);
+            List<DataTable> next = answer.ExtendedProperties["Next"] as List<DataTable>;
+            return next == null ? answer.CreateDataReader() : new DataTableReader(new[] { answer }.Concat(next).ToArray());
         }
     }
 
