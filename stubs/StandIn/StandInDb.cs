@@ -30,7 +30,7 @@ namespace StandIn
             }
         }
 
-        /// <summary>Loads rows under a table or procedure name; columns are comma-separated, typed by their first non-null value.</summary>
+        /// <summary>Loads rows under a table or procedure name ("Name;2" for its second result set); columns are comma-separated, typed by their first non-null value.</summary>
         public static DataTable Load(string name, string columns, params object[][] rows)
         {
             DataTable table = new DataTable(name);
@@ -75,6 +75,15 @@ namespace StandIn
 
         internal static DataTable Answer(DbCommand command)
         {
+            return Answers(command)[0];
+        }
+
+        /// <summary>
+        /// The answer, followed by the further result sets loaded as "Name;2", "Name;3", ... (a procedure
+        /// that returns several tables); each keeps the rows whose columns equal the parameters.
+        /// </summary>
+        internal static DataTable[] Answers(DbCommand command)
+        {
             RecordedCommand recorded = new RecordedCommand(command);
             lock (Sync)
             {
@@ -85,12 +94,17 @@ namespace StandIn
                 DataTable table = Tables.Select(t => new { t, at = Position(command.CommandText, t.TableName) })
                     .Where(x => x.at >= 0).OrderBy(x => x.at).Select(x => x.t).FirstOrDefault();
                 if (table == null)
-                    return new DataTable();
-                DataTable answer = table.Clone();
-                foreach (DataRow row in table.Rows)
-                    if (recorded.Parameters.All(p => !table.Columns.Contains(p.Key) || Same(row[p.Key], p.Value)))
-                        answer.ImportRow(row);
-                return answer;
+                    return new[] { new DataTable() };
+                List<DataTable> answers = new List<DataTable>();
+                for (string name = table.TableName; table != null; table = Tables.FirstOrDefault(t => t.TableName.Equals(name + ";" + (answers.Count + 1), StringComparison.OrdinalIgnoreCase)))
+                {
+                    DataTable answer = table.Clone();
+                    foreach (DataRow row in table.Rows)
+                        if (recorded.Parameters.All(p => !answer.Columns.Contains(p.Key) || Same(row[p.Key], p.Value)))
+                            answer.ImportRow(row);
+                    answers.Add(answer);
+                }
+                return answers.ToArray();
             }
         }
 
