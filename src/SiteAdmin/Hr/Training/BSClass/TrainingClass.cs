@@ -90,8 +90,8 @@ namespace Hr.Training
         {
             for (int i = 0; i < item.Childs.Length; i++)
             {
-                addTree(item.Childs[i]);
                 depList.Add(item.Childs[i]);
+                addTree(item.Childs[i]);
             }
         }
         #endregion

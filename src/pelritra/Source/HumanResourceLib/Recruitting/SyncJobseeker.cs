@@ -168,7 +168,7 @@ namespace HumanResourceLib.Recruitting
             catch (Exception objEx)
             {
                 new JobSeeker().InsertEHRLog(JobSeekerID, objEx.Message, "EHRID");
-                new JobSeeker().InsertJobLog(JobSeekerID, objEx.Message);
+                new JobSeeker().InsertJobLog(objEx.Message, JobSeekerID);
                 var objResult = new COSystemLib.Base.ReturnCode();
                 objResult.Code = -100;
                 objResult.Summary = "同步失败！";
