@@ -1941,6 +1941,7 @@ namespace HumanResourceLib.HumanInfo.BPM.BLL
                                 rdata = Addlog("1000", strlog, "同步员工离职信息开始", UserFire.UserID.ToString(), "UserID", UserFire.TaskCode);
                             }
                         }
+                        new BPMUserInfo().UpdateBPMUserFireActionCode(UserFire.TaskCode, UserFire.ActionCode);
                     }
                     else
                     {

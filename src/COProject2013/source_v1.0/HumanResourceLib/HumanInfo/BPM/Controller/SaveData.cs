@@ -193,7 +193,7 @@ namespace HumanResourceLib.HumanInfo.BPM.Controller
                     }
                     if (dtUser.Columns.Contains("SalaryLevel") && dtUser.Rows[0]["SalaryLevel"] !=null && dtUser.Rows[0]["SalaryLevel"].ToString()!="")
                     {
-                        join.SalaryLevelName = dr["SalaryLevel"].ToString();
+                        join.SalaryLevelID = dr["SalaryLevel"].ToString();
                         join.SalaryLevelName = dr["SalaryLevelName"].ToString();
                     }
                     if (dtUser.Columns.Contains("JoinType") && dtUser.Rows[0]["JoinType"] != null && dtUser.Rows[0]["JoinType"].ToString() != "0") 
