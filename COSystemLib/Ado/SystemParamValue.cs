@@ -79,13 +79,16 @@ namespace COSystemLib.Ado
             return dt;
         }
 
-        public ReturnCode SetParamValue(int ParamTypeID, int ParamValue, string ParamValueName)
+        /// <summary>
+        /// 设置某类型中第 ParamValueID 项的参数值（ParamValue），如考勤机同步运行标记 10401551/3
+        /// </summary>
+        public ReturnCode SetParamValue(int ParamTypeID, int ParamValueID, string ParamValue)
         {
             ParameterList pl = new ParameterList();
             pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID.ToString());
-            pl.addParameter("@ParamValue", SqlDbType.VarChar, 50, ParamValue.ToString());
-            pl.addParameter("@ParamValueName", SqlDbType.NVarChar, 500, ParamValueName);
-            return DataSource.Execute("UPDATE System_ParamValue SET ParamValueName=@ParamValueName WHERE ParamTypeID=@ParamTypeID AND ParamValue=@ParamValue", pl);
+            pl.addParameter("@ParamValueID", SqlDbType.Int, 0, ParamValueID);
+            pl.addParameter("@ParamValue", SqlDbType.VarChar, 50, ParamValue);
+            return DataSource.Execute("UPDATE System_ParamValue SET ParamValue=@ParamValue WHERE ParamTypeID=@ParamTypeID AND ParamValueID=@ParamValueID", pl);
         }
     }
 }

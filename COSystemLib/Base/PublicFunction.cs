@@ -186,9 +186,13 @@ namespace COSystemLib.Base
             return HttpUtility.HtmlEncode(value ?? string.Empty).Replace("\r\n", "<br/>").Replace("\n", "<br/>");
         }
 
+        /// <summary>
+        /// 拼入 SQL 的值：空为 NULL，否则加单引号（调用方已转义单引号）
+        /// </summary>
         public static string IsNull(object value)
         {
-            return PublicFuction.CNullToStr(value);
+            string text = PublicFuction.CNullToStr(value);
+            return text.Length == 0 ? "NULL" : "'" + text + "'";
         }
 
         /// <summary>

@@ -508,7 +508,7 @@ And A.WorkDate>='" + BeginDate.ToString("yyyy-MM-dd") + "' And A.WorkDate<='" + 
             }
             else
             {
-                if (ht["@ TrialMonth"] != null)
+                if (ht["@TrialMonth"] != null)
                 {
                     rc.Code = -100;
                     rc.Summary = "当前部门范围内没有排班数据可以提交审批！";

@@ -2,7 +2,8 @@
 // procedures are T-SQL). It holds the tables its caller loads, records every command, and answers a
 // query or procedure with the rows of the loaded name that appears first in the command text, keeping
 // the rows whose columns equal the command's parameters of the same name (@UserID -> column UserID).
-// It parses no SQL beyond finding names. A non-query answers 1 (one statement run).
+// It parses no SQL beyond finding names. A non-query answers 1 (one statement run). Tables loaded under
+// the same name with LoadNext are answered as further result sets (a procedure returning several tables).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -33,6 +34,26 @@ namespace StandIn
         /// <summary>Loads rows under a table or procedure name; columns are comma-separated, typed by their first non-null value.</summary>
         public static DataTable Load(string name, string columns, params object[][] rows)
         {
+            DataTable table = Table(name, columns, rows);
+            lock (Sync)
+            {
+                Tables.RemoveAll(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
+                Tables.Add(table);
+            }
+            return table;
+        }
+
+        /// <summary>Loads a further result set under a name already loaded: a procedure answering several tables.</summary>
+        public static DataTable LoadNext(string name, string columns, params object[][] rows)
+        {
+            DataTable table = Table(name, columns, rows);
+            lock (Sync)
+                Tables.Add(table);
+            return table;
+        }
+
+        private static DataTable Table(string name, string columns, object[][] rows)
+        {
             DataTable table = new DataTable(name);
             string[] names = columns.Split(',').Select(c => c.Trim()).ToArray();
             for (int i = 0; i < names.Length; i++)
@@ -42,11 +63,6 @@ namespace StandIn
             }
             foreach (object[] row in rows)
                 table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
-            lock (Sync)
-            {
-                Tables.RemoveAll(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
-                Tables.Add(table);
-            }
             return table;
         }
 
@@ -73,7 +89,7 @@ namespace StandIn
             return match.Success ? match.Index : -1;
         }
 
-        internal static DataTable Answer(DbCommand command)
+        internal static DataTable[] Answer(DbCommand command)
         {
             RecordedCommand recorded = new RecordedCommand(command);
             lock (Sync)
@@ -82,15 +98,20 @@ namespace StandIn
                 string failing = Failing.FirstOrDefault(n => Position(command.CommandText, n) >= 0);
                 if (failing != null)
                     throw new StandInException("stand-in told to fail " + failing);
-                DataTable table = Tables.Select(t => new { t, at = Position(command.CommandText, t.TableName) })
+                DataTable first = Tables.Select(t => new { t, at = Position(command.CommandText, t.TableName) })
                     .Where(x => x.at >= 0).OrderBy(x => x.at).Select(x => x.t).FirstOrDefault();
-                if (table == null)
-                    return new DataTable();
-                DataTable answer = table.Clone();
-                foreach (DataRow row in table.Rows)
-                    if (recorded.Parameters.All(p => !table.Columns.Contains(p.Key) || Same(row[p.Key], p.Value)))
-                        answer.ImportRow(row);
-                return answer;
+                if (first == null)
+                    return new[] { new DataTable() };
+                return Tables.Where(t => t.TableName.Equals(first.TableName, StringComparison.OrdinalIgnoreCase)).Select((table, i) =>
+                {
+                    DataTable answer = table.Clone();
+                    if (i > 0)
+                        answer.TableName += i;
+                    foreach (DataRow row in table.Rows)
+                        if (recorded.Parameters.All(p => !table.Columns.Contains(p.Key) || Same(row[p.Key], p.Value)))
+                            answer.ImportRow(row);
+                    return answer;
+                }).ToArray();
             }
         }
 

@@ -59,13 +59,13 @@ namespace StandIn
 
         public override object ExecuteScalar()
         {
-            DataTable answer = StandInDb.Answer(this);
+            DataTable answer = StandInDb.Answer(this)[0];
             return answer.Rows.Count > 0 && answer.Columns.Count > 0 ? answer.Rows[0][0] : null;
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            return StandInDb.Answer(this).CreateDataReader();
+            return new DataTableReader(StandInDb.Answer(this));
         }
     }
 
