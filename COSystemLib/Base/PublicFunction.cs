@@ -68,7 +68,7 @@ namespace COSystemLib.Base
         }
 
         /// <summary>
-        /// 值转成 SQL 字面量：空为 NULL，GETDATE() 原样，数字不加引号
+        /// 值转成 SQL 字面量：空为 NULL，GETDATE() 与 @变量 原样，数字不加引号
         /// </summary>
         private static string SqlValue(object value)
         {
@@ -79,7 +79,7 @@ namespace COSystemLib.Base
             if (value is int || value is long || value is decimal || value is double || value is short || value is byte)
                 return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             string text = value.ToString();
-            if (text.Trim().Equals("GETDATE()", StringComparison.OrdinalIgnoreCase))
+            if (text.Trim().Equals("GETDATE()", StringComparison.OrdinalIgnoreCase) || text.StartsWith("@"))
                 return text.Trim();
             return "N'" + text.Replace("'", "''") + "'";
         }
