@@ -68,7 +68,7 @@ namespace COSystemLib.Base
         }
 
         /// <summary>
-        /// 值转成 SQL 字面量：空为 NULL，GETDATE() 原样，数字不加引号
+        /// 值转成 SQL 字面量：空为 NULL，GETDATE() 与 @变量 原样，数字不加引号
         /// </summary>
         private static string SqlValue(object value)
         {
@@ -79,7 +79,7 @@ namespace COSystemLib.Base
             if (value is int || value is long || value is decimal || value is double || value is short || value is byte)
                 return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             string text = value.ToString();
-            if (text.Trim().Equals("GETDATE()", StringComparison.OrdinalIgnoreCase))
+            if (text.Trim().Equals("GETDATE()", StringComparison.OrdinalIgnoreCase) || text.StartsWith("@"))
                 return text.Trim();
             return "N'" + text.Replace("'", "''") + "'";
         }
@@ -188,9 +188,13 @@ namespace COSystemLib.Base
             return HttpUtility.HtmlEncode(value ?? string.Empty).Replace("\r\n", "<br/>").Replace("\n", "<br/>");
         }
 
+        /// <summary>
+        /// 拼入 SQL 的值：空为 NULL，否则加单引号（调用方已转义单引号）
+        /// </summary>
         public static string IsNull(object value)
         {
-            return PublicFuction.CNullToStr(value);
+            string text = PublicFuction.CNullToStr(value);
+            return text.Length == 0 ? "NULL" : "'" + text + "'";
         }
 
         /// <summary>
