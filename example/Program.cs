@@ -14,7 +14,7 @@ namespace Example
         public static void Main()
         {
             WebHost.SignIn(1001, "张三", "zhangsan", 10);
-            StandInDb.Load("System_ParamValue", "ParamTypeID,ParamValue,ParamValueName",
+            StandInDb.Load("System_ParamValue", "ParamTypeID,ParamValueID,ParamValue",
                 new object[] { "10402004", "1", "1" },
                 new object[] { "10400520", "1", "0" });
             StandInDb.Load("HR_SalaryPayRelation", "DepartmentName,UserID,UserName,BankName,BankCode,PersonMoney",

@@ -4,56 +4,63 @@ using COSystemLib.Base;
 namespace COSystemLib.Ado
 {
     /// <summary>
-    /// 系统参数（表 System_ParamValue：ParamTypeID 参数类型、ParamValue 参数值、ParamValueName 参数名称/设置值）
+    /// 系统参数（表 System_ParamValue：ParamTypeID 参数类型、ParamValueID 类型内的序号、
+    /// ParamValue 参数值（设置项的取值，或代码项的代码）、ParamValueName 名称）
     /// </summary>
     public class SystemParamValue
     {
-        private DataTable find(string ParamTypeID, string ParamValue)
+        private DataTable find(string ParamTypeID, string column, string value)
         {
             ParameterList pl = new ParameterList();
             pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID);
-            pl.addParameter("@ParamValue", SqlDbType.VarChar, 50, ParamValue);
+            pl.addParameter("@" + column, SqlDbType.VarChar, 50, value);
             DataTable dt = new DataTable();
-            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A.ParamValue=@ParamValue", pl, dt);
+            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A." + column + "=@" + column, pl, dt);
             return dt;
         }
 
+        private string value(string ParamTypeID, string ParamValueID)
+        {
+            DataTable dt = find(ParamTypeID, "ParamValueID", ParamValueID);
+            return dt.Rows.Count > 0 ? PublicFuction.CNullToStr(dt.Rows[0]["ParamValue"]) : null;
+        }
+
         /// <summary>
-        /// 参数的设置值（ParamValueName），不存在时为空串
+        /// 某类型第 ParamValueID 项的参数值，不存在时为空串
         /// </summary>
-        public string getParamValue(string ParamTypeID, string ParamValue)
+        public string getParamValue(string ParamTypeID, string ParamValueID)
         {
-            return getParamValueName(ParamTypeID, ParamValue) ?? string.Empty;
+            return value(ParamTypeID, ParamValueID) ?? string.Empty;
         }
 
         /// <summary>
-        /// 参数的设置值，不存在时为 defaultValue
+        /// 某类型第 ParamValueID 项的参数值，不存在时为 defaultValue
         /// </summary>
-        public string getParamValue(string ParamTypeID, string ParamValue, int defaultValue)
+        public string getParamValue(string ParamTypeID, string ParamValueID, int defaultValue)
         {
-            return getParamValueName(ParamTypeID, ParamValue) ?? defaultValue.ToString();
+            return value(ParamTypeID, ParamValueID) ?? defaultValue.ToString();
         }
 
-        public string GetParamValue(int ParamTypeID, int ParamValue)
+        public string GetParamValue(int ParamTypeID, int ParamValueID)
         {
-            return getParamValue(ParamTypeID.ToString(), ParamValue.ToString());
+            return getParamValue(ParamTypeID.ToString(), ParamValueID.ToString());
         }
 
         /// <summary>
-        /// 参数名称，不存在时为 null
+        /// 代码项（如岗位 30）的名称，不存在时为 null
         /// </summary>
         public string getParamValueName(string ParamTypeID, string ParamValue)
         {
-            DataTable dt = find(ParamTypeID, ParamValue);
+            DataTable dt = findIsAdd(ParamTypeID, ParamValue);
             return dt.Rows.Count > 0 ? PublicFuction.CNullToStr(dt.Rows[0]["ParamValueName"]) : null;
         }
 
         /// <summary>
-        /// 参数是否存在（用于校验岗位、职位等编号）
+        /// 代码项（岗位、职位等）的行，用于校验代码是否存在
         /// </summary>
         public DataTable findIsAdd(string ParamTypeID, string ParamValue)
         {
-            return find(ParamTypeID, ParamValue);
+            return find(ParamTypeID, "ParamValue", ParamValue);
         }
 
         /// <summary>

@@ -105,12 +105,13 @@ namespace COSystemLib.Base
         }
 
         /// <summary>
-        /// 逗号分隔的值转成 IN 列表：'1','2'
+        /// 逗号分隔的编号整理成 IN 列表或 f_splitstr 的参数：只留整数，如 "1, 2,x" 为 "1,2"
         /// </summary>
         public static string FormatIN(string value)
         {
+            long number;
             return string.Join(",", (value ?? string.Empty).Split(',').Select(s => s.Trim())
-                .Where(s => s.Length > 0).Select(s => "'" + CStrToSqlStr(s) + "'"));
+                .Where(s => long.TryParse(s, out number)));
         }
 
         public static string GetCodeFormat(int number, int length)

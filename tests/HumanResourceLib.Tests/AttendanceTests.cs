@@ -204,11 +204,11 @@ namespace HumanResourceLib.Tests
             ReturnCode removed = clerks.Del("5,6");
 
             Assert.Equal("成功设置2个考勤员", added.Summary);
-            Assert.Contains("Where D.UserID IN('2001','2002') \nAnd Not Exists", StandInDb.Commands[0].Text);
+            Assert.Contains("Where D.UserID IN(2001,2002) \nAnd Not Exists", StandInDb.Commands[0].Text);
             Assert.Contains("Select UserID,1001,GetDate(),1001,GetDate() From @Table", StandInDb.Commands[0].Text);
             Assert.Equal(100, removed.Code);
             RecordedCommand delete = StandInDb.Commands.Last();
-            Assert.EndsWith("'10401512'Delete HR_WorkCheckUsers Where ID IN('5','6') ", delete.Text);
+            Assert.EndsWith("'10401512'Delete HR_WorkCheckUsers Where ID IN(5,6) ", delete.Text);
             Assert.Equal("删除考勤员,姓名:李四,王五", delete["Summary"]);
         }
 
@@ -235,7 +235,7 @@ namespace HumanResourceLib.Tests
             Assert.True(unset);
             string noAudit = StandInDb.Commands.Last().Text;
             Assert.Equal(2, Count(noAudit, "L.AuditMonth = '2026-03-15'"));
-            Assert.Equal(2, Count(noAudit, "and A.DepartmentID in ('10','11')"));
+            Assert.Equal(2, Count(noAudit, "and A.DepartmentID in (10,11)"));
             Assert.EndsWith("RowIndex between ((2-1)*20+1) and (2*20)) ", noAudit);
         }
 

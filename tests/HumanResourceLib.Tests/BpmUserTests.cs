@@ -41,8 +41,8 @@ namespace HumanResourceLib.Tests
         /// <summary>Posts 301/302, business 11, grade 5, salary level 3, the BPM server's parameters and any switches.</summary>
         private static void Codes(params string[][] switches)
         {
-            BpmTests.BpmParams("http://127.0.0.1:8081", new[] { new[] { "30", "301", "工程师" }, new[] { "30", "302", "销售" }, new[] { "10400501", "11", "主管" },
-                new[] { "1040051170", "5", "P5" }, new[] { "27", "3", "三档" } }.Concat(switches).ToArray());
+            BpmTests.BpmParams("http://127.0.0.1:8081", new[] { new[] { "30", "1", "301", "工程师" }, new[] { "30", "2", "302", "销售" }, new[] { "10400501", "1", "11", "主管" },
+                new[] { "1040051170", "1", "5", "P5" }, new[] { "27", "1", "3", "三档" } }.Concat(switches).ToArray());
         }
 
         private static void Headcount(int fixedPersons, int persons, int waitingLimit, int waiting, int postFixed, int postPersons)

@@ -117,7 +117,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal("2026-03-01", PublicFuction.CNullToDateString("2026-03-01 08:00"));
             Assert.Equal("", PublicFuction.CDateToEmpty(DateTime.MinValue.ToString()));
             Assert.Equal("O''K", PublicFuction.CStrToSqlStr("O'K"));
-            Assert.Equal("'1','O''K'", PublicFuction.FormatIN("1, O'K,"));
+            Assert.Equal("1,2", PublicFuction.FormatIN("1, 2,O'K,"));
         }
 
         [Fact]

@@ -334,7 +334,7 @@ namespace HumanResourceLib.Tests
             RecordedCommand close = Sent("HR_MonthClosing_Close");
             Assert.Equal("7", close["CloseID"]);
             Assert.Equal("1001", close["UserID"]);
-            Assert.Equal(" Delete From HR_MonthClosing Where IsClose=0 And ID IN('4','5')", Sent("Delete From").Text);
+            Assert.Equal(" Delete From HR_MonthClosing Where IsClose=0 And ID IN(4,5)", Sent("Delete From").Text);
         }
 
         [Fact]

@@ -98,9 +98,9 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal("成功设置2个部门", rc.Summary);
             string add = StandInDb.Commands[0].Text;
-            Assert.Contains("Where D.DepartmentID IN('10','11') \n", add);
+            Assert.Contains("Where D.DepartmentID IN(10,11) \n", add);
             Assert.Contains("Select DepartmentID,1001 From @Table \n", add);
-            Assert.Equal("Delete HR_BusinessDepartmentList Where DepartmentID IN(Select DepartmentID From HR_BusinessDepartment Where ID IN('3')) Delete HR_BusinessDepartment Where ID IN('3') ",
+            Assert.Equal("Delete HR_BusinessDepartmentList Where DepartmentID IN(Select DepartmentID From HR_BusinessDepartment Where ID IN(3)) Delete HR_BusinessDepartment Where ID IN(3) ",
                 StandInDb.Commands[1].Text);
         }
 

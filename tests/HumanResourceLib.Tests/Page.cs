@@ -19,10 +19,11 @@ namespace HumanResourceLib.Tests
             StandInDb.Reset();
         }
 
-        /// <summary>Loads system parameters: each row is ParamTypeID, ParamValue, ParamValueName.</summary>
+        /// <summary>Loads system parameters: each row is ParamTypeID, ParamValueID, ParamValue[, ParamValueName].</summary>
         protected static void Params(params string[][] rows)
         {
-            StandInDb.Load("System_ParamValue", "ParamTypeID,ParamValue,ParamValueName", rows.Select(r => r.Cast<object>().ToArray()).ToArray());
+            StandInDb.Load("System_ParamValue", "ParamTypeID,ParamValueID,ParamValue,ParamValueName",
+                rows.Select(r => r.Concat(new string[4 - r.Length]).Cast<object>().ToArray()).ToArray());
         }
 
         /// <summary>The one recorded command whose text contains the fragment.</summary>

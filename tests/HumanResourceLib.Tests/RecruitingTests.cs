@@ -256,7 +256,7 @@ namespace HumanResourceLib.Tests
         [Fact]
         public void JobListAddsSeekersWithTheirPostNameAndPagesThemWithinTheMenuRight()
         {
-            Params(new[] { "30", "3", "销售经理" });
+            Params(new[] { "30", "3", "3", "销售经理" });
 
             Assert.Equal(100, new JobList().AddUser("赵六", "13800000000", "销售部", "3", "10", 0).Code);
             new JobList().query(" AND A.Name='赵六'", 10, 2, "104010");
