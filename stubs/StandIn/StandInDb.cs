@@ -33,6 +33,17 @@ namespace StandIn
         /// <summary>Loads rows under a table or procedure name; columns are comma-separated, typed by their first non-null value.</summary>
         public static DataTable Load(string name, string columns, params object[][] rows)
         {
+            return Add(name, columns, rows, true);
+        }
+
+        /// <summary>Loads a further result set under a name already loaded: a batch or procedure that selects more than once is answered with each load in turn.</summary>
+        public static DataTable LoadNext(string name, string columns, params object[][] rows)
+        {
+            return Add(name, columns, rows, false);
+        }
+
+        private static DataTable Add(string name, string columns, object[][] rows, bool replace)
+        {
             DataTable table = new DataTable(name);
             string[] names = columns.Split(',').Select(c => c.Trim()).ToArray();
             for (int i = 0; i < names.Length; i++)
@@ -44,7 +55,8 @@ namespace StandIn
                 table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
             lock (Sync)
             {
-                Tables.RemoveAll(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
+                if (replace)
+                    Tables.RemoveAll(t => t.TableName.Equals(name, StringComparison.OrdinalIgnoreCase));
                 Tables.Add(table);
             }
             return table;
@@ -75,6 +87,12 @@ namespace StandIn
 
         internal static DataTable Answer(DbCommand command)
         {
+            return Answers(command)[0];
+        }
+
+        /// <summary>Every result set loaded under the name that the command names first.</summary>
+        internal static DataTable[] Answers(DbCommand command)
+        {
             RecordedCommand recorded = new RecordedCommand(command);
             lock (Sync)
             {
@@ -85,13 +103,20 @@ namespace StandIn
                 DataTable table = Tables.Select(t => new { t, at = Position(command.CommandText, t.TableName) })
                     .Where(x => x.at >= 0).OrderBy(x => x.at).Select(x => x.t).FirstOrDefault();
                 if (table == null)
-                    return new DataTable();
-                DataTable answer = table.Clone();
-                foreach (DataRow row in table.Rows)
-                    if (recorded.Parameters.All(p => !table.Columns.Contains(p.Key) || Same(row[p.Key], p.Value)))
-                        answer.ImportRow(row);
-                return answer;
+                    return new[] { new DataTable() };
+                return Tables.Where(t => t.TableName.Equals(table.TableName, StringComparison.OrdinalIgnoreCase)).Select((t, i) => Filter(t, recorded, i)).ToArray();
             }
+        }
+
+        private static DataTable Filter(DataTable table, RecordedCommand recorded, int resultSet)
+        {
+            DataTable answer = table.Clone();
+            if (resultSet > 0)
+                answer.TableName += resultSet;
+            foreach (DataRow row in table.Rows)
+                if (recorded.Parameters.All(p => !table.Columns.Contains(p.Key) || Same(row[p.Key], p.Value)))
+                    answer.ImportRow(row);
+            return answer;
         }
 
         private static bool Same(object cell, object value)

@@ -65,7 +65,7 @@ namespace StandIn
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            return StandInDb.Answer(this).CreateDataReader();
+            return new DataTableReader(StandInDb.Answers(this));
         }
     }
 
