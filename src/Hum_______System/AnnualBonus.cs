@@ -417,6 +417,7 @@ namespace HumanResourceLib.Salary
 " + sbValue.ToString().Substring(0, sbValue.ToString().Length - 1) + @")
 ");
             }
+            sbSql.Append("Select SCOPE_IDENTITY() AS ID \n");
             DataTable dt = new DataTable();
             rc = DataSource.Query(sbSql.ToString(), null, dt);
             if (dt.Rows.Count > 0)

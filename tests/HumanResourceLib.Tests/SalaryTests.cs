@@ -287,5 +287,198 @@ namespace HumanResourceLib.Tests
             RecordedCommand save = StandInDb.Commands[0];
             Assert.Equal(new object[] { "1001", "n3w" }, new[] { "UserID", "NewPass" }.Select(n => save[n]).ToArray());
         }
+
+        [Fact]
+        public void AnnualBonusSavesEachResultRowAndStopsAtAWrongOne()
+        {
+            StandInDb.Load("HR_Salary_AnnualBonus_Update", "Code,Summary", new object[] { 100, "保存成功" });
+            AnnualBonus bonus = new AnnualBonus();
+
+            ReturnCode saved = bonus.Save("[{\"ID\":5,\"AnnualSalary\":\"120000\",\"RaiseAward\":\"3000\"},{\"ID\":6,\"Remark\":\"调岗\"}]");
+            ReturnCode wrong = bonus.Save("[{\"ID\":0}]");
+            StandInDb.Load("HR_Salary_AnnualBonus_Update", "Code,Summary", new object[] { -1, "已关账" });
+            ReturnCode closed = bonus.Save("[{\"ID\":7},{\"ID\":8}]");
+
+            Assert.Equal(100, saved.Code);
+            RecordedCommand[] updates = StandInDb.Commands.Where(c => c.Text == "HR_Salary_AnnualBonus_Update").ToArray();
+            Assert.Equal(new object[] { 5L, 6L, 7L }, updates.Select(c => c["ID"]).ToArray());
+            Assert.Equal(new object[] { "120000", "3000", DBNull.Value, UserID }, new[] { "AnnualSalary", "RaiseAward", "Remark", "UserID" }.Select(n => updates[0][n]).ToArray());
+            Assert.Equal("调岗", updates[1]["Remark"]);
+            Assert.Equal(-99, wrong.Code);
+            Assert.Equal("主表ID0不正确!", wrong.Summary);
+            Assert.Equal(-99, closed.Code);
+            Assert.StartsWith("年终奖设置结果保存失败!\n错误信息：已关账", closed.Summary);
+            Assert.Equal(4, StandInDb.Commands.Count(c => c.Text.Contains("System_OperationLog")));
+        }
+
+        [Fact]
+        public void AnnualBonusRelationDepartmentIsAddedWithItsNewIDAndUpdatedByField()
+        {
+            StandInDb.Load("HR_Salary_AnnualBonus_RelationDepartment", "ID", new object[] { 31L });
+            AnnualBonus bonus = new AnnualBonus();
+            long id;
+
+            bonus.RelatuonDepAdd(new Hashtable { { "ABID", "5" } }, out id);
+            bonus.RelatuonDepUpdate(new Hashtable { { "Money", "" } }, 31);
+
+            Assert.Equal(31L, id);
+            Assert.Equal("Insert Into HR_Salary_AnnualBonus_RelationDepartment\n([ABID]\n)Values(\n'5')\nSelect SCOPE_IDENTITY() AS ID \n", StandInDb.Commands[0].Text);
+            Assert.EndsWith("set \n\n [Money]=Null \n Where ID=31", StandInDb.Commands[1].Text);
+        }
+
+        [Fact]
+        public void SalaryMonthAdditionalUpdatesTheDaysAndEachItemOfAUsersMonth()
+        {
+            ReturnCode rc = new SalaryMonthAdditional().Update("1002", "2026-03-01",
+                new Hashtable { { "WorkDay", "21.75" }, { "RealDay", "20" }, { "Remark", "调休" }, { "3", "250.5" } });
+
+            Assert.Equal(100, rc.Code);
+            RecordedCommand days = StandInDb.Commands[0], money = StandInDb.Commands[1];
+            Assert.Contains("Set WorkDay=21.75,RealDay=20 ,Remark=@Remark  Where UserID=1002 And SalaryMonth=@SalaryMonth", days.Text);
+            Assert.Equal(new object[] { "2026-03-01", "调休" }, new[] { "SalaryMonth", "Remark" }.Select(n => days[n]).ToArray());
+            Assert.Contains("Select 1002,3,IsNull(A.NewMoney,0),250.5,1001,1001,GETDATE()", money.Text);
+            Assert.Contains("Set [Money]=250.5             ,WorkDay=21.75,RealDay=20  Where UserID=1002 And SalaryMonth=@SalaryMonth and AdditionalSetID=3", money.Text);
+            Assert.Contains("Select 1002,@SalaryMonth,DATEADD(MONTH, -1,@SalaryMonth),21.75,20,3,250.5,", money.Text);
+            Assert.Equal(2, StandInDb.Commands.Count);
+        }
+
+        [Fact]
+        public void SalaryMonthAdditionalPagesTheMonthOrFallsBackToTheUsers()
+        {
+            StandInDb.Load("HR_SalaryMonthAdditional", "UserID");
+            StandInDb.LoadNext("HR_SalaryMonthAdditional", "Total", new object[] { 0 });
+            StandInDb.Load("System_Users", "UserID,UserName", new object[] { 1001L, "张三" }, new object[] { 1002L, "李四" });
+            StandInDb.LoadNext("System_Users", "Total", new object[] { 42 });
+            int total;
+
+            DataTable page = new SalaryMonthAdditional().Query(" AND A.SalaryMonth='2026-03'", " AND C.IsDifficulty IN(1,2)", "2026-03-01", 20, 1, null, out total);
+
+            Assert.Equal(42, total);
+            Assert.Equal(new object[] { "张三", "李四" }, page.Rows.Cast<DataRow>().Select(r => r["UserName"]).ToArray());
+            string users = StandInDb.Commands[1].Text;
+            Assert.Contains("'2026-03' as SalaryMonth", users);
+            Assert.Contains("where mail.rowIndex between 21 and  40", users);
+            Assert.Contains("where 1=1  AND C.IsDifficulty IN(1,2)", users);
+        }
+
+        [Fact]
+        public void SalaryOverallCostPagesTheDepartmentCostsAndKeepsOneLatestPerKind()
+        {
+            StandInDb.Load("HR_SalaryTotalOverallCost", "ID,DepartmentID", new object[] { 3L, 10L });
+            StandInDb.LoadNext("HR_SalaryTotalOverallCost", "totalCount", new object[] { 7 });
+            SalaryOverallCost cost = new SalaryOverallCost();
+            int total;
+
+            DataTable page = cost.Query(" AND A.DepartmentID=10", 5, 1, null, out total);
+            ReturnCode saved = cost.SaveDep(new Hashtable { { "ID", "0" }, { "DepartmentID", "10,11" }, { "IsAnnualBonus", "1" }, { "Money", "5000" } });
+
+            Assert.Equal(7, total);
+            Assert.Equal(3L, Assert.Single(page.Rows.Cast<DataRow>())["ID"]);
+            Assert.Contains("where mail.rowIndex between 6 and  10", StandInDb.Commands[0].Text);
+            Assert.Equal(100, saved.Code);
+            string sql = StandInDb.Commands[1].Text;
+            Assert.Contains("Insert Into HR_SalaryTotalOverallCost(CreateTime,CreateUserID,DepartmentID,IsAnnualBonus,IsMax,Money,UpdateTime,UpdateUserId)", sql);
+            Assert.EndsWith(" update HR_SalaryTotalOverallCost set ismax=0 where id<>@ID AND departmentid IN (10,11) AND IsAnnualBonus='1'", sql);
+        }
+
+        [Fact]
+        public void BankSetDiscoversTheBankListOfAMonthAndItsPayCount()
+        {
+            Params(new[] { "10402010", "1", "1" });
+            PayCountsFromParams();
+            StandInDb.Load("HR_Salary", "UserID,BankCode,UserName,PersonMoney,PartSymbol,RightLen,SnapType,BankType",
+                new object[] { 1001L, "6222001", "张三", 6870m, "-", 4, "1", "2" }, new object[] { 1002L, "6228002", "李四", 8670m, "-", 4, "1", "3" });
+            BankSet bank = new BankSet();
+
+            DataRow row = Assert.Single(bank.discover("2", "2026", "3", "2").Rows.Cast<DataRow>());
+            Params(new[] { "10402010", "1", "0" });
+            PayCountsFromParams();
+            bank.discover(null, null, null, "2");
+
+            Assert.Equal("张三", row["UserName"]);
+            RecordedCommand month = StandInDb.Commands.First(c => c.Text.Contains("HR_bankSet")), any = StandInDb.Commands.Last();
+            Assert.Contains("DR.UserID=1001 And c.DepartmentID=DR.DepartmentID", month.Text);
+            Assert.Contains(" AND B.BankType = @BankType\n AND C.SYear = 2026 And C.Smonth=3 \n And C.PayCounts=@PayCounts \n", month.Text);
+            Assert.Equal(new object[] { "2", "2" }, new[] { "BankType", "PayCounts" }.Select(n => month[n]).ToArray());
+            Assert.DoesNotContain("BankType = @BankType", any.Text);
+            Assert.DoesNotContain("C.SYear", any.Text);
+            Assert.DoesNotContain("PayCounts=@PayCounts", any.Text);
+        }
+
+        [Fact]
+        public void CompanyAccountNamesTheDepartmentsWithUnauditedAttendanceAndTheMonthsAsked()
+        {
+            StandInDb.Load("HR_WorkCheck_CheckDepartmentAudit", "AncestorName", new object[] { "总部/人事部" }, new object[] { "总部/财务部" });
+            StandInDb.Load("HR_CompanyAccount", "MaxPayCounts,SYear,SMonth", new object[] { 3, "2026", "3" });
+            CompanyAccount account = new CompanyAccount();
+
+            ReturnCode audit = account.CheckWorkCheckDepartmentAudit(new Hashtable { { "@SYear", "2026" } });
+            StandInDb.Load("HR_WorkCheck_CheckDepartmentAudit", "Code,AncestorName", new object[] { 88, "总部/人事部" });
+            ReturnCode notRequired = account.CheckWorkCheckDepartmentAudit(new Hashtable());
+
+            Assert.Equal(-100, audit.Code);
+            Assert.Equal("\"总部/人事部\"等部门存在未经审核的考勤数据！\n请先审核后再进行本操作！", audit.Summary);
+            Assert.Equal(UserID, StandInDb.Commands[0]["UserID"]);
+            Assert.Equal(88, notRequired.Code);
+            Assert.Equal(3, account.MaxPayCounts("2026", "3"));
+            Assert.Equal(0, account.MaxPayCounts("2026", "4"));
+            account.findByYearAndMonth(2025, 11, 2026, 2);
+            Assert.Contains("where 1=1  and syear*100+smonth>=202511 and syear*100+smonth<=202602", StandInDb.Commands.Last().Text);
+        }
+
+        [Fact]
+        public void SalaryWarningSavesRangesListsAndClearsPerDepartment()
+        {
+            ReturnCode rc = new SalaryWarning().Save("S1", "SID=0&DepartmentID=10&BusinessID=2&WarningType=0&Val=3000-8000"
+                + "ζSID=7&DepartmentID=11&BusinessID=2&WarningType=1&Val=100,abc,200.5ζSID=8&DepartmentID=12&BusinessID=0&WarningType=0&Val= ");
+            StandInDb.Load("System_Department", "C", new object[] { 2 });
+            ReturnCode added = new SalaryWarning().Add("10,12");
+
+            Assert.Equal(100, rc.Code);
+            RecordedCommand save = Sent("HR_SalaryWarningSettingList(SID,[Money])");
+            Assert.Equal(new object[] { UserID, "S1" }, new[] { "UserID", "SalaryID" }.Select(n => save[n]).ToArray());
+            foreach (string part in new[] { "Insert @Set(SID,DepartmentID,BusinessID,WarningType,MinMoney,MaxMoney)\nSelect 0,10,2,0,3000,8000",
+                "Insert Into @Set(SID,DepartmentID,BusinessID,WarningType)\nSelect 7,11,2,1", "Select A.ID,100 From @Set A Where A.DepartmentID=11 And A.BusinessID=2",
+                "Select A.ID,200.5 From @Set A Where A.DepartmentID=11 And A.BusinessID=2", "Insert Into @Del(SID) Select 8" })
+                Assert.Contains(part, save.Text);
+            Assert.DoesNotContain("abc", save.Text);
+            Assert.Equal("成功设置2个部门", added.Summary);
+            Assert.Contains("Where D.DepartmentID IN('10','12')", Sent("Insert Into @Table(DepartmentID)").Text);
+        }
+
+        [Fact]
+        public void SalaryVoucherLogsEachVoucherItDeletesAndAddsByAccount()
+        {
+            StandInDb.Load("BCRM_Salary_Voucher_JD", "ID,CAID,DepartmentID,DepartmentName", new object[] { 5L, 9L, 10L, "人事部" }, new object[] { 6L, 9L, 11L, "财务部" });
+            SalaryVoucher voucher = new SalaryVoucher();
+
+            Assert.Equal(100, voucher.Detele("5,6").Code);
+            Assert.Equal(100, voucher.Add("9,10").Code);
+
+            Assert.Equal(new object[] { "删除金蝶工资凭证,ID:5,CAID:9,部门ID:10,部门名称:人事部", "删除金蝶工资凭证,ID:6,CAID:9,部门ID:11,部门名称:财务部" },
+                StandInDb.Commands.Where(c => c.Text.Contains("System_OperationLog")).Select(c => c["Summary"]).ToArray());
+            Assert.Equal(" Delete FROM BCRM_Salary_VoucherDetail_JD WHERE SalaryVoucherID IN(5,6) Delete FROM BCRM_Salary_Voucher_JD WHERE ID IN(5,6)", StandInDb.Commands[3].Text);
+            Assert.Equal(new object[] { "9,10", UserID }, new[] { "CAIDS", "UserID" }.Select(n => Sent("HR_SalaryVoucher_Add")[n]).ToArray());
+        }
+
+        [Fact]
+        public void SalaryVoucherForU8RecordsEachSendingAndDeletingWithItsResult()
+        {
+            StandInDb.Load("BCRM_Salary_Voucher_U8", "ID,CAID", new object[] { 3L, 9L });
+            SalaryVoucherForU8 voucher = new SalaryVoucherForU8();
+
+            Assert.Equal(100, voucher.AddForU8("9").Code);
+            Assert.Equal(100, voucher.DeteleForU8("9").Code);
+            StandInDb.Fail("HR_SalaryVoucherForU8_Add");
+            Assert.Equal(-100, voucher.AddForU8("10").Code);
+
+            RecordedCommand[] history = StandInDb.Commands.Where(c => c.Text.Contains("Sales_Charge_VoucherForU8History")).ToArray();
+            Assert.Equal(new[] { "9|100|执行成功", "9|100|执行成功", "10|-100|stand-in told to fail HR_SalaryVoucherForU8_Add" },
+                history.Select(c => c["VoucherID"] + "|" + c["ResultCode"] + "|" + c["ResultSum"]));
+            Assert.Contains("values(@VoucherID,1,@ResultCode,@ResultSum,1001)", history[0].Text);
+            Assert.Contains("values(@VoucherID,0,@ResultCode,@ResultSum,1001)", history[1].Text);
+            Assert.Equal("删除工资凭证,ID:3,CAID:9", Sent("System_OperationLog")["Summary"]);
+            Assert.Contains("Delete FROM BCRM_Salary_Voucher_U8 WHERE CAID IN(9)", Sent("Delete FROM BCRM_Salary_Voucher_U8").Text);
+        }
     }
 }
