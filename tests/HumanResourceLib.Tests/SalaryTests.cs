@@ -480,5 +480,408 @@ namespace HumanResourceLib.Tests
             Assert.Equal("删除工资凭证,ID:3,CAID:9", Sent("System_OperationLog")["Summary"]);
             Assert.Contains("Delete FROM BCRM_Salary_Voucher_U8 WHERE CAID IN(9)", Sent("Delete FROM BCRM_Salary_Voucher_U8").Text);
         }
+
+        private static void LoadSalaryItems()
+        {
+            StandInDb.Load("HR_SalarySet", "SalaryID,SalaryName", new object[] { "S1", "基本工资" }, new object[] { "S2", "养老保险" }, new object[] { "S3", "奖金" });
+        }
+
+        private static string[] Names(DataTable items)
+        {
+            return items.Rows.Cast<DataRow>().Select(r => (string)r["SalaryName"]).ToArray();
+        }
+
+        [Fact]
+        public void SalaryAccountSetKeepsOneDefaultAndListsItsItemsInAccountOrder()
+        {
+            SalaryAccountSet set = new SalaryAccountSet();
+
+            Assert.Equal(1, set.add("默认账套", "S1|S2", "0", "3", "1"));
+            Assert.Equal(1, set.update("月薪", "|S3", "1", "3", "1", "7"));
+            LoadSalaryItems();
+            StandInDb.Load("HR_SalaryAccountSet", "ID,SalaryItems,ContractType", new object[] { 7L, "|S3|S9|S1|", "1" }, new object[] { 8L, "|S2|", "2" });
+
+            RecordedCommand insert = Sent("INSERT INTO HR_SalaryAccountSet"), update = Sent("UPDATE HR_SalaryAccountSet");
+            Assert.Equal(new object[] { "|S1|S2|", "1" }, new[] { "salaryItems", "accountFlag" }.Select(n => insert[n]).ToArray());
+            Assert.Equal("|S3|", update["salaryItems"]);
+            Assert.EndsWith("WHERE 1=1 AND ID=7", update.Text);
+            Assert.Single(StandInDb.Commands, c => c.Text == "update hr_salaryAccountSet set accountFlag=0 ");
+            Assert.Equal(2, StandInDb.Commands.Count(c => c.Text.Contains("System_OperationLog")));
+            Assert.Equal(new[] { "奖金", "基本工资" }, Names(set.GetSalaryItemsTable(7)));
+            Assert.Equal("1,2", set.GetContractType());
+        }
+
+        [Fact]
+        public void SalaryCalculateSetStoresItsItemsBetweenBarsAndListsThemInOrder()
+        {
+            SalaryCalculateSet set = new SalaryCalculateSet();
+
+            Assert.Equal(1, set.add("提成", "S2"));
+            LoadSalaryItems();
+            StandInDb.Load("HR_SalaryCalculateSet", "ID,SalaryItems", new object[] { 4L, "|S2|S1|" });
+            string[] items = Names(set.GetSalaryItemsTable(4));
+            ReturnCode deleted = set.Del("4");
+
+            RecordedCommand insert = Sent("INSERT INTO HR_SalaryCalculateSet");
+            Assert.Equal(new object[] { "|S2|", "1001", "1001" }, new[] { "salaryItems", "CreateUserID", "UpdateUserID" }.Select(n => insert[n]).ToArray());
+            Assert.Equal(new[] { "养老保险", "基本工资" }, items);
+            Assert.Contains("WHERE 1=1  And A.ID=4", Sent("from HR_SalaryCalculateSet A").Text);
+            Assert.Equal(100, deleted.Code);
+            Assert.Equal("4", StandInDb.Commands.Last()["ID"]);
+        }
+
+        [Fact]
+        public void SalarySetSavesAnItemWithItsLevelsAndAnswersTheNewID()
+        {
+            StandInDb.Load("HR_SalarySet", "ID", new object[] { 15L });
+            SalarySet set = new SalarySet();
+
+            ReturnCode rc = set.Save("SalaryID=S7&SalaryName=绩效&SalaryType=4ζExpress=[基本工资]*0.1&Post=5ζ");
+
+            Assert.Equal(15, rc.Code);
+            Assert.Equal("操作成功!", rc.Summary);
+            string sql = Sent("HR_Salary_CreateSalaryTemp").Text;
+            Assert.Contains("Insert Into HR_SalarySet(CreateUserID,SalaryID,SalaryName,SalaryType,UpdateUserID) Values(1001,N'S7',N'绩效',N'4',1001)", sql);
+            Assert.Contains("'[基本工资]*0.1'", sql);
+            Assert.Contains("@SalaryID", sql.Substring(sql.IndexOf("Insert Into HR_SalaryLevel\n")));
+            Assert.Contains("Select @SalaryLevelID=SCOPE_IDENTITY() \nInsert Into HR_SalaryLevelList(SalaryLevelID,TypeID,[SID])\nSelect @SalaryLevelID,'Post',F1 From dbo.f_splitstr(", sql);
+            Assert.Contains("exec HR_Salary_CreateSalaryTemp @SalaryID=@SalaryID,@UserID=1001", sql);
+            Assert.Equal("工资项绩效,保存结果为：SalaryID=S7&SalaryName=绩效&SalaryType=4ζExpress=[基本工资]*0.1&Post=5ζ", Sent("System_OperationLog")["Summary"]);
+
+            StandInDb.Load("System_Users", "UserName", new object[] { "李四" }, new object[] { "王五" });
+            ReturnCode editing = set.IsSalaryEdit();
+            Assert.Equal(-100, editing.Code);
+            Assert.Equal("李四,王五正在修改工资数据", editing.Summary);
+            StandInDb.Reset();
+            StandInDb.Fail("HR_SalarySet");
+            Assert.Equal(-100, set.Save("SalaryName=绩效").Code);
+            Assert.StartsWith("工资项保存失败", (string)Sent("System_OperationLog")["Summary"]);
+            Assert.Equal(100, new SalarySet().IsSalaryEdit().Code);
+        }
+
+        [Fact]
+        public void SalaryLevelSavesUpdatesAndInsertsUntilTheFirstEmptyRow()
+        {
+            SalaryLevel level = new SalaryLevel();
+
+            Assert.Equal(100, level.Save("ID=3&LevelMoney=5000ζPost=5&LevelMoney=4000ζζID=9&LevelMoney=1").Code);
+            level.QueryLinkSalary("基本'工资");
+
+            Assert.Equal("Update HR_SalaryLevel Set LevelMoney=N'5000' Where 1=1 AND ID=3 \nInsert Into HR_SalaryLevel(LevelMoney,Post) Values(N'4000',N'5') \n", StandInDb.Commands[0].Text);
+            Assert.Contains("And A.Express Like '%[[]基本''工资]%'", StandInDb.Commands[1].Text);
+        }
+
+        [Fact]
+        public void TaxSetWritesItsBracketsAndLogsTheChanges()
+        {
+            TaxSet tax = new TaxSet();
+
+            Assert.Equal(1, tax.add("", "0", "1500", "3", "0", "首档"));
+            Assert.Equal(1, tax.update("2", "1500", "4500", "10", "105", "二档", "4"));
+            Assert.Equal(1, tax.delete("4"));
+
+            Assert.Equal("0", Sent("INSERT INTO HR_TaxSet")["cityId"]);
+            Assert.EndsWith("kMoney=@kMoney,summary=@summary WHERE 1=1 AND ID=4", Sent("UPDATE HR_TaxSet").Text);
+            Assert.Equal("DELETE FROM HR_TaxSet WHERE 1=1 AND ID=4", StandInDb.Commands.Last().Text);
+            Assert.Equal(2, StandInDb.Commands.Count(c => c.Text.Contains("System_OperationLog")));
+        }
+
+        [Fact]
+        public void WorkLengthWritesItsRangesWithoutALog()
+        {
+            WorkLength length = new WorkLength();
+            StandInDb.Load("HR_WorkLength", "ID,BeginWorkLength,EndWorkLength,WorkMoney", new object[] { 7L, 2, 5, 1200m });
+
+            Assert.Equal(1, length.add("0", "2", "600", "两年内"));
+            Assert.Equal(1, length.update("2", "5", "1200", "五年内", "7"));
+            Assert.Equal(1, length.delete("7"));
+            Assert.Equal(1200m, Assert.Single(length.findAll().Rows.Cast<DataRow>())["WorkMoney"]);
+
+            Assert.Equal("600", Sent("INSERT INTO HR_WorkLength")["workMoney"]);
+            Assert.EndsWith("summary=@summary WHERE 1=1 AND ID=7", Sent("UPDATE HR_WorkLength").Text);
+            Assert.Equal("DELETE FROM HR_WorkLength WHERE 1=1 AND ID=7", Sent("DELETE FROM").Text);
+            Assert.DoesNotContain(StandInDb.Commands, c => c.Text.Contains("System_OperationLog"));
+        }
+
+        [Fact]
+        public void EscapeMoneyDefaultsItsAmountsAndKeepsItsConditionsSafe()
+        {
+            Escape escape = new Escape();
+            StandInDb.Load("HR_EscapeMoney", "ID,salaryId", new object[] { 2L, "S6" });
+
+            Assert.Equal(1, escape.add("S6", "", "李四", ""));
+            Assert.Equal(1, escape.update("150", "李四", null, "S'6"));
+            Assert.Equal(1, escape.delete("abc"));
+            Assert.Equal(1, escape.findBySid("S6"));
+
+            Assert.Equal(new object[] { "0", "0" }, new[] { "usuMoney", "mainMoney" }.Select(n => StandInDb.Commands[0][n]).ToArray());
+            Assert.Equal("UPDATE HR_EscapeMoney SET usuMoney=@usuMoney,postId=@postId WHERE 1=1 AND salaryId='S''6'", StandInDb.Commands[1].Text);
+            Assert.Equal("DELETE FROM HR_EscapeMoney WHERE 1=1 AND ID=NULL", StandInDb.Commands[2].Text);
+            Assert.Equal(" SELECT * FROM HR_EscapeMoney WHERE salaryId = 'S6'", StandInDb.Commands[3].Text);
+        }
+
+        [Fact]
+        public void SalaryBatchAdjustAnswersTheProcedureResultAndQuotesItsDynamicSql()
+        {
+            StandInDb.Load("HR_SalaryBatchAdjust_Set", "Code,Summary", new object[] { -3, "张三调整后低于最低工资" });
+            SalaryBatchAdjust adjust = new SalaryBatchAdjust();
+
+            ReturnCode set = adjust.Set(new Hashtable { { "@TaskID", "T1" } });
+            adjust.Query("T'1", "");
+            adjust.Delete("", "G1");
+
+            Assert.Equal(-3, set.Code);
+            Assert.Equal("张三调整后低于最低工资", set.Summary);
+            Assert.Equal(new object[] { "T1", "1001" }, new[] { "TaskID", "UserID" }.Select(n => StandInDb.Commands[0][n]).ToArray());
+            Assert.EndsWith("BPM_薪酬批量调整_明细表 A WHERE 1=1  AND TaskID=''T''''1'' ' exec(@Sql)", StandInDb.Commands[1].Text);
+            Assert.EndsWith("BPM_薪酬批量调整_明细表 Where 1=1  AND GUID=''G1''' exec(@sql)", StandInDb.Commands[2].Text);
+        }
+
+        [Fact]
+        public void SalaryImportLogShowsEachDepartmentsLastImportAndItsDetails()
+        {
+            StandInDb.Load("HR_SalaryImportLogForSy", "ID,DepartmentID,Counts", new object[] { 9L, 10L, 3 });
+            SalaryImportLogForSy log = new SalaryImportLogForSy();
+
+            Assert.Equal(3, Assert.Single(log.QueryLastLog(" AND A.DepartmentID=10").Rows.Cast<DataRow>())["Counts"]);
+            Assert.Single(log.QueryLogDetail(" AND A.IsDel=0").Rows);
+
+            Assert.Contains("GROUP BY DepartmentID) B ON A.ID = B.ID", StandInDb.Commands[0].Text);
+            Assert.EndsWith("WHERE 1=1  AND A.DepartmentID=10", StandInDb.Commands[0].Text);
+            Assert.EndsWith("WHERE 1=1  AND A.IsDel=0", StandInDb.Commands[1].Text);
+        }
+
+        [Fact]
+        public void OperateLogRecordsAnOperationOnceAndTellsWhetherTheUserIsEditing()
+        {
+            OperateLog log = new OperateLog();
+            StandInDb.Load("HR_SalaryTotalTemp", "CreateUserID", new object[] { 1001L });
+            StandInDb.Load("HR_SalaryOperateLog", "ID,GUID", new object[] { 4L, "g1" });
+
+            Assert.Equal(100, log.Save(new Hashtable { { "GUID", "g'1" } }).Code);
+            Assert.True(log.IsEditTempData());
+            Assert.True(log.IsEditExists("g1"));
+            Assert.Equal(100, log.SetLastOperateLog().Code);
+
+            Assert.Equal("\nIF Not Exists(Select 1 From HR_SalaryOperateLog Where GUID='g''1')\nBegin \nDeclare @ID bigint \n"
+                + "Insert Into HR_SalaryOperateLog(GUID,Status,UserID) Values(N'g''1',1,1001) \nSelect @ID=SCOPE_IDENTITY() \n\nEnd\n", StandInDb.Commands[0].Text);
+            Assert.EndsWith("Where CreateUserID=1001", StandInDb.Commands[1].Text);
+            Assert.Contains("And A.Status IN(1,2) And A.GUID='g1' Order By ID Desc", StandInDb.Commands[2].Text);
+            Assert.Equal(UserID, StandInDb.Commands[3]["UserID"]);
+        }
+
+        [Fact]
+        public void SalarySubsidyDetailsAreSavedWithTheirAuthorAndDeletedByList()
+        {
+            SalarySubsidy subsidy = new SalarySubsidy();
+
+            Assert.Equal(100, subsidy.Save("UserID=1002&SubsidyID=3&Money=200").Code);
+            Assert.Equal(100, subsidy.Save("ID=8&Money=260").Code);
+            Assert.Equal(100, subsidy.Del("5,6").Code);
+
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_SalarySubsidyDetail(CreateDate,CreateUserID,Money,SubsidyID,UpdateDate,UpdateUserID,UserID) Values(N'", StandInDb.Commands[0].Text);
+            Assert.Contains("',N'1001',N'200',N'3',N'", StandInDb.Commands[0].Text);
+            Assert.EndsWith("',N'1001',N'1002') \nSelect @ID=SCOPE_IDENTITY() \n", StandInDb.Commands[0].Text);
+            Assert.StartsWith("Update HR_SalarySubsidyDetail Set Money=N'260',UpdateDate=N'", StandInDb.Commands[1].Text);
+            Assert.EndsWith("',UpdateUserID=N'1001' Where 1=1 AND ID=8 \n", StandInDb.Commands[1].Text);
+            Assert.Equal("5,6", StandInDb.Commands[2]["ID"]);
+            Assert.Contains("WHERE ID in(SELECT F1 FROM dbo.f_splitstr(@ID,','))", StandInDb.Commands[2].Text);
+        }
+
+        [Fact]
+        public void SalarySubsidySetRefusesToDeleteAUsedSubsidyAndRebuildsTheViewAfterSaving()
+        {
+            StandInDb.Load("HR_SalarySubsidyDetail", "ID", new object[] { 3L });
+            SalarySubsidySet set = new SalarySubsidySet();
+
+            ReturnCode used = set.Del(3);
+            StandInDb.Reset();
+            ReturnCode deleted = set.Del(3);
+            ReturnCode saved = set.Save("SubsidyName=餐补&OrderID=2");
+            StandInDb.Fail("HR_SalarySubsidySet");
+            ReturnCode failed = set.Save("ID=3&IsDel=1");
+
+            Assert.Equal(-100, used.Code);
+            Assert.Equal("该补贴项已经被使用，不能删除！", used.Summary);
+            Assert.Equal(100, deleted.Code);
+            Assert.Equal(3L, StandInDb.Commands[1]["ID"]);
+            Assert.Equal(100, saved.Code);
+            Assert.Equal(-100, failed.Code);
+            Assert.Single(StandInDb.Commands, c => c.Text == "HR_SalarySubsidy_CreateView");
+        }
+
+        [Fact]
+        public void SalaryMonthFillSetRefusesToDeleteAUsedItemAndRebuildsTheViewAfterSaving()
+        {
+            StandInDb.Load("HR_SalaryMonthFill", "ID", new object[] { 4L });
+            SalaryMonthFillSet set = new SalaryMonthFillSet();
+
+            ReturnCode used = set.Del(4);
+            ReturnCode stopped = set.Stop(4, 1);
+            ReturnCode saved = set.Save("FillSetName=夜班补贴");
+
+            Assert.Equal("该填报项已经被使用，不能删除！", used.Summary);
+            Assert.Equal(new object[] { 4L, 1L }, new[] { "ID", "IsDel" }.Select(n => StandInDb.Commands[1][n]).ToArray());
+            Assert.Equal(100, saved.Code);
+            Assert.Contains("Insert Into HR_SalaryMonthFillSet(CreateDate,CreateUserID,FillSetName) Values(N'", StandInDb.Commands[2].Text);
+            Assert.Contains("',N'1001',N'夜班补贴')", StandInDb.Commands[2].Text);
+            Assert.Equal("HR_SalaryMonthFill_CreateView", StandInDb.Commands[3].Text);
+        }
+
+        [Fact]
+        public void SalaryMonthFillListsTheFormsOfTheWorkflowDatabase()
+        {
+            Params(new[] { "100801", "2", "BPMDB" });
+            StandInDb.Load("BPM_薪酬月度填报表", "TaskID", new object[] { 88L });
+            SalaryMonthFill fill = new SalaryMonthFill();
+
+            Assert.Single(fill.Query(" AND A.发放年月='2026-03'").Rows);
+            fill.Query(" AND A.发放年月='2026-03'", 10, 2);
+
+            RecordedCommand[] queries = StandInDb.Commands.Where(c => c.Text.Contains("BPMInstTasks")).ToArray();
+            Assert.Contains("INNER JOIN BPMDB..BPMInstTasks B WITH(NOLOCK) ON A.TaskID=B.TaskID", queries[0].Text);
+            Assert.EndsWith("WHERE 1=1  AND A.发放年月='2026-03' Order By A.发放年月 desc,B.CreateAt desc ", queries[0].Text);
+            Assert.Contains("INNER JOIN BPMDB..BPMInstTasks", queries[1].Text);
+            Assert.EndsWith("AND A.发放年月='2026-03') T WHERE T.RowNumber BETWEEN 11 AND 20 ORDER BY T.RowNumber", queries[1].Text);
+        }
+
+        [Fact]
+        public void SalaryMonthAssessFillQueriesTheWorkflowDatabaseThroughDynamicSql()
+        {
+            StandInDb.Load("BPM_绩效月度填报表", "TaskID", new object[] { 88L });
+
+            Assert.Single(new SalaryMonthAssessFill().Query(" AND A.发放年月=''2026-03''").Rows);
+
+            string sql = StandInDb.Commands[0].Text;
+            Assert.StartsWith("Declare @BPMDB	varchar(200) Declare @Sql	varchar(max) Select @BPMDB=ParamValue From System_ParamValue", sql);
+            Assert.Contains(" INNER JOIN '+@BPMDB+'..BPMInstTasks B WITH(NOLOCK) ON A.TaskID=B.TaskID AND B.State IN(''Running'',''Approved'')", sql);
+            Assert.EndsWith("WHERE 1=1  AND A.发放年月=''2026-03'' Order By A.发放年月 desc,B.CreateAt desc' exec(@Sql)", sql);
+        }
+
+        private static Hashtable Filled(string name, string idCard, params object[] more)
+        {
+            Hashtable ht = new Hashtable { { "UserName", name }, { "PostTitle", idCard }, { "GUID", "G1" } };
+            for (int i = 0; i < more.Length; i += 2)
+                ht.Add(more[i], more[i + 1]);
+            return ht;
+        }
+
+        [Fact]
+        public void SalaryMonthAssessFillResultChecksTheNameAndIDCardBeforeSaving()
+        {
+            SalaryMonthAssessFillResult result = new SalaryMonthAssessFillResult();
+
+            Assert.Equal("姓名未填写", result.Save(Filled("", "440101", "Score", "95")).Summary);
+            Assert.Equal("证件号码未填写", result.Save(Filled("张三", "", "Score", "95")).Summary);
+            Assert.Equal("证件号码不存在", result.Save(Filled("李四", "440102", "Score", "95")).Summary);
+            StandInDb.Load("System_Users", "UserID,UserName,PostTitle", new object[] { 1002L, "李四", "440102" });
+            ReturnCode saved = result.Save(Filled("李四", "440102", "Score", "95"));
+
+            Assert.Equal(100, saved.Code);
+            Assert.Equal("保存成功！", saved.Summary);
+            Assert.EndsWith(" AND A.PostTitle='440102' AND A.UserName='李四'", StandInDb.Commands[StandInDb.Commands.Count - 2].Text);
+            string insert = StandInDb.Commands.Last().Text;
+            Assert.Contains("Insert Into HR_SalaryMonthAssessFill(CreateDate,CreateUserID,GUID,PostTitle,Score,UserID,UserName) Values(N'", insert);
+            Assert.Contains("',1001,N'G1',N'440102',N'95',N'1002',N'李四')", insert);
+        }
+
+        [Fact]
+        public void SalaryMonthFillResultQueriesByRightSavesTemporaryRowsAndMergesThem()
+        {
+            StandInDb.Load("HR_SalaryMonthFillResult_Save", "Code,Summary", new object[] { 100, "合并2人" });
+            SalaryMonthFillResult result = new SalaryMonthFillResult();
+
+            result.Query("T1", "G1", "1");
+            Assert.Equal(100, result.Save(new Hashtable { { "GUID", "G1" }, { "Money", "300" } }).Code);
+            Assert.Equal("合并2人", Assert.Single(result.SaveAll("T1", "G1").Rows.Cast<DataRow>())["Summary"]);
+            result.Delete("", "G1");
+
+            RecordedCommand query = StandInDb.Commands[0];
+            Assert.Contains("AND DR.UserID='1001' Where 1=1 \n AND A.TaskID=@TaskID  AND A.GUID=@GUID  Order by A.ID,B.OrderID ", query.Text);
+            Assert.Equal(new object[] { "T1", "G1" }, new[] { "TaskID", "GUID" }.Select(n => query[n]).ToArray());
+            Assert.Contains("Insert Into HR_SalaryMonthFillTemp(CreateDate,CreateUserID,GUID,Money) Values(N'", StandInDb.Commands[1].Text);
+            Assert.Contains("',1001,N'G1',N'300')", StandInDb.Commands[1].Text);
+            Assert.Equal(new object[] { UserID, "T1", "G1" }, new[] { "UserID", "TaskID", "GUID" }.Select(n => StandInDb.Commands[2][n]).ToArray());
+            Assert.Equal("Delete from HR_SalaryMonthFIll Where 1=1 AND GUID=@GUID ", StandInDb.Commands[3].Text);
+        }
+
+        [Fact]
+        public void SalaryPartnershipIncomeListsTheFormsOfTheWorkflowDatabase()
+        {
+            Params(new[] { "100801", "2", "BPMDB" });
+            StandInDb.Load("BPM_SalaryPartnershipIncome", "TaskID", new object[] { 91L });
+            SalaryPartnershipIncome income = new SalaryPartnershipIncome();
+
+            Assert.Single(income.Query(" AND A.发放年月='2026-03'").Rows);
+            income.Query(" AND A.发放年月='2026-03'", 10, 1);
+
+            RecordedCommand[] queries = StandInDb.Commands.Where(c => c.Text.Contains("BPMInstTasks")).ToArray();
+            Assert.Contains("INNER JOIN BPMDB..BPMInstTasks B WITH(NOLOCK)", queries[0].Text);
+            Assert.EndsWith("WHERE 1=1  AND A.发放年月='2026-03' Order By A.发放年月 Desc,A.TaskID Desc", queries[0].Text);
+            Assert.Contains("ROW_NUMBER() OVER(ORDER BY  A.发放年月 Desc,A.TaskID)", queries[1].Text);
+            Assert.Contains("BETWEEN 1 AND 10", queries[1].Text);
+        }
+
+        [Fact]
+        public void SalaryPartnershipIncomeSetPlacesAnItemUnderItsParentWithAFileGroup()
+        {
+            StandInDb.Load("System_File_NewID", "FileID", new object[] { 501L });
+            StandInDb.Load("HR_SalaryPartnershipIncomeSet", "ID,AncestorID", new object[] { 5L, "|0|" });
+            SalaryPartnershipIncomeSet set = new SalaryPartnershipIncomeSet();
+
+            ReturnCode child = set.Save("IncomeSetName=项目分红&ParentID=5");
+
+            Assert.Equal(100, child.Code);
+            string insert = Sent("Insert Into HR_SalaryPartnershipIncomeSet").Text;
+            Assert.Contains("Insert Into HR_SalaryPartnershipIncomeSet(AncestorID,CreateDate,CreateUserID,FileID,IncomeSetName,ParentID) Values(N'|0||5|',N'", insert);
+            Assert.Contains("',N'1001',501,N'项目分红',N'5')", insert);
+            Assert.Equal(new object[] { "501", UserID }, new[] { "FileID", "CreateUserID" }.Select(n => Sent("Update System_File")[n]).ToArray());
+            Assert.Equal("HR_SalaryPartnershipIncome_CreateView", StandInDb.Commands.Last().Text);
+            StandInDb.Reset();
+            Assert.Equal("上级项目不存在！", set.Save("IncomeSetName=分红&ParentID=9").Summary);
+            Assert.Equal(100, set.Save("IncomeSetName=分红&FileID=7").Code);
+            Assert.Contains("(AncestorID,CreateDate,CreateUserID,FileID,IncomeSetName,ParentID) Values(N'|0|',", Sent("Insert Into").Text);
+        }
+
+        [Fact]
+        public void SalaryPartnershipIncomeResultNeedsAKnownPersonAndAnActiveProject()
+        {
+            SalaryPartnershipIncomeResult result = new SalaryPartnershipIncomeResult();
+            Func<string, Hashtable> row = project => Filled("李四", "440102", "IncomeSetName", project, "Money", "800");
+
+            Assert.Equal("未填写收益项目", result.Save(row("")).Summary);
+            Assert.Equal("证件号码不存在", result.Save(row("分红")).Summary);
+            StandInDb.Load("System_Users", "UserID,UserName,PostTitle", new object[] { 1002L, "李四", "440102" });
+            Assert.Equal("收益项目不存在", result.Save(row("分红")).Summary);
+            StandInDb.Load("HR_SalaryPartnershipIncomeSet", "ID,IsDel", new object[] { 5L, 1 });
+            Assert.Equal("收益项目已停用", result.Save(row("分红")).Summary);
+            StandInDb.Load("HR_SalaryPartnershipIncomeSet", "ID,IsDel", new object[] { 6L, 0 });
+            ReturnCode saved = result.Save(row("分红"));
+
+            Assert.Equal("保存成功！", saved.Summary);
+            Assert.EndsWith(" AND A.IncomeSetName='分红' Order By A.OrderID,A.ID \n", StandInDb.Commands[StandInDb.Commands.Count - 2].Text);
+            string insert = StandInDb.Commands.Last().Text;
+            Assert.Contains("Insert Into HR_SalaryPartnershipIncome(CreateDate,CreateUserID,GUID,IncomeSetID,Money,PostTitle,UserID,UserName) Values(N'", insert);
+            Assert.Contains("',1001,N'G1',N'6',N'800',N'440102',N'1002',N'李四')", insert);
+        }
+
+        [Fact]
+        public void SalaryUserSetSavesWhoSeesWhoseSalary()
+        {
+            SalaryUserSet set = new SalaryUserSet();
+
+            Assert.Equal(100, set.Save("Name=财务查看&PayUserID=1002,1003").Code);
+            Assert.Equal(100, set.Save("ID=4&PayUserID=").Code);
+            set.Query(new Hashtable { { "Name", "财务" } });
+
+            RecordedCommand added = StandInDb.Commands[0], changed = StandInDb.Commands[1];
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_SalaryUserSet(CreateUserID,Name,PayUserID,UpdateUserID) Values(1001,N'财务查看',N'1002,1003',1001)", added.Text);
+            Assert.Contains("\nDelete From HR_SalaryUserSetDetail Where SUID=@ID \n", added.Text);
+            Assert.Contains("SELECT @ID,F1,'1001',GETDATE() \nFROM dbo.f_splitstr(@PayUserID,',') A", added.Text);
+            Assert.Equal("1002,1003", added["PayUserID"]);
+            Assert.Contains("Update HR_SalaryUserSet Set PayUserID=NULL,UpdateDate=GetDate(),UpdateUserID=1001 Where 1=1 AND ID=4", changed.Text);
+            Assert.DoesNotContain("INSERT INTO HR_SalaryUserSetDetail", changed.Text);
+            Assert.Equal(new object[] { "财务", UserID }, new[] { "Name", "opUserID" }.Select(n => StandInDb.Commands[2][n]).ToArray());
+        }
     }
 }
