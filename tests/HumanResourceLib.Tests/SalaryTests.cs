@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 using COSystemLib.Base;
 using HumanResourceLib.Salary;
 using StandIn;
@@ -159,7 +161,10 @@ namespace HumanResourceLib.Tests
         [Fact]
         public void SalaryExportLaysOutTheParameterColumnsAndTheAccountItemsWithATotal()
         {
-            Params(new[] { "10402016", "1", "姓名" }, new[] { "10402016", "2", "发放月份" }, new[] { "10402016", "3", "工资月份" });
+            Params(new[] { "10402016", "1", "姓名" }, new[] { "10402016", "2", "部门全称" }, new[] { "10402016", "3", "发放月份" }, new[] { "10402016", "4", "工资月份" },
+                new[] { "1040051520", "1", "1" });
+            StandInDb.Load("System_Department_ShowLayer", "DepartmentID,DepartemntNameL1,DepartemntNameL2," + string.Join(",", Enumerable.Range(3, 10).Select(i => "DepartemntNameL" + i)),
+                new object[] { 10L, "总部", "人事部" }.Concat(new object[10]).ToArray(), new object[] { 11L, "总部", "财务部" }.Concat(new object[10]).ToArray());
             StandInDb.Load("System_Grid", "GridID,ColumnCN,ColumnEN", new object[] { 104020, "姓名", "UserName" });
             StandInDb.Load("HR_SalarySet", "SalaryID,SalaryName,IsRemark",
                 new object[] { "S1", "基本工资", "0" }, new object[] { "S2", "养老保险", "1" }, new object[] { "S3", "奖金", "0" });
@@ -172,12 +177,27 @@ namespace HumanResourceLib.Tests
 
             DataTable sheet = new Salary.Salary().QueryPayUser(new Hashtable { { "@ShowDate", "1" }, { "@AccountID", "2" }, { "@CAID", "9" } });
 
-            Assert.Equal(new[] { "姓名", "发放月份", "工资月份", "养老保险", "养老保险备注", "基本工资", "发放形式", "发放标志", "备注" },
+            string[] layers = { "一级部门", "二级部门", "三级部门", "四级部门", "五级部门", "六级部门", "七级部门", "八级部门", "九级部门", "十级部门", "十一级部门", "十二级部门" };
+            Assert.Equal(new[] { "姓名" }.Concat(layers).Concat(new[] { "发放月份", "工资月份", "养老保险", "养老保险备注", "基本工资", "发放形式", "发放标志", "备注" }),
                 sheet.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal(new object[] { "张三", "2026年3月", "2026年02月", -330.5m, "补缴", 6000m, "按银行卡发", "正常", "" }, sheet.Rows[0].ItemArray);
-            Assert.Equal(new object[] { "张三", "2026年3月", "2026年02月", DBNull.Value, "", 4000m, "按现金发", "不发", "病假" }, sheet.Rows[1].ItemArray);
+            string[] shown = { "姓名", "一级部门", "二级部门", "三级部门", "发放月份", "工资月份", "养老保险", "养老保险备注", "基本工资", "发放形式", "发放标志", "备注" };
+            Assert.Equal(new object[] { "张三", "总部", "人事部", DBNull.Value, "2026年3月", "2026年02月", -330.5m, "补缴", 6000m, "按银行卡发", "正常", "" }, shown.Select(c => sheet.Rows[0][c]).ToArray());
+            Assert.Equal(new object[] { "张三", "总部", "财务部", DBNull.Value, "2026年3月", "2026年02月", DBNull.Value, "", 4000m, "按现金发", "不发", "病假" }, shown.Select(c => sheet.Rows[1][c]).ToArray());
             Assert.Equal(new object[] { "合计", -330.5m, 10000m }, new[] { "姓名", "养老保险", "基本工资" }.Select(c => sheet.Rows[2][c]).ToArray());
             Assert.StartsWith("工资导出3人", (string)Sent("System_OperationLog")["Summary"]);
+        }
+
+        [Fact]
+        public void SalaryPayListJoinsThePayRecordsOfEachUserDepartmentAndKind()
+        {
+            StandInDb.Load("HR_Salary_QuerySalaryUser", "UserID,DepartmentID,IsAnnualBonus,SalaryTypeID,PayID",
+                new object[] { 1001L, 10L, 0, 1, "" }, new object[] { 1001L, 11L, 1, 1, "" });
+            StandInDb.LoadNext("HR_Salary_QuerySalaryUser", "UserID,DepartmentID,IsAnnualBonus,SalaryTypeID,PayID",
+                new object[] { 1001L, 10L, 0, 1, 7L }, new object[] { 1001L, 10L, 0, 1, 9L }, new object[] { 1001L, 10L, 1, 1, 12L }, new object[] { 1001L, 11L, 1, 1, 13L });
+
+            DataTable list = new Salary.Salary().QueryPayUser(new Hashtable { { "@CAID", "9" } });
+
+            Assert.Equal(new object[] { "7,9", "13" }, list.Rows.Cast<DataRow>().Select(r => r["PayID"]).ToArray());
         }
 
         [Fact]
@@ -309,6 +329,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(-99, closed.Code);
             Assert.StartsWith("年终奖设置结果保存失败!\n错误信息：已关账", closed.Summary);
             Assert.Equal(4, StandInDb.Commands.Count(c => c.Text.Contains("System_OperationLog")));
+            Params(new[] { "10400520", "1", "1" });
+            bonus.QuerySettingUsers(" AND A.ABID=5");
+            Assert.EndsWith(" AND A.ABID=5 ORDER BY U.OrderID,D.OrderStr,P.OrderId,G.OrderId,U.workDate", Sent("HR_Salary_AnnualBonus_User").Text);
         }
 
         [Fact]
@@ -359,6 +382,20 @@ namespace HumanResourceLib.Tests
             Assert.Contains("'2026-03' as SalaryMonth", users);
             Assert.Contains("where mail.rowIndex between 21 and  40", users);
             Assert.Contains("where 1=1  AND C.IsDifficulty IN(1,2)", users);
+        }
+
+        [Fact]
+        public void SalaryMonthAdditionalOffersOnlyTheItemsTheUserMayFillWhenSwitchedOn()
+        {
+            SalaryMonthAdditional additional = new SalaryMonthAdditional();
+
+            additional.QueryOrderBy(" AND A.AdditionalSetType=2");
+            Params(new[] { "10402029", "1", "1" });
+            additional.QueryOrderBy(" AND A.AdditionalSetType=2");
+
+            RecordedCommand[] lists = StandInDb.Commands.Where(c => c.Text.Contains("HR_SalaryMonthAdditionalSet")).ToArray();
+            Assert.DoesNotContain("HR_SalaryMonthAdditional_UserRight", lists[0].Text);
+            Assert.Contains("INNER JOIN HR_SalaryMonthAdditional_UserRight B ON A.ID=B.AdditionalSetID AND B.UserID='1001' Where A.IsDel=0 \n AND A.AdditionalSetType=2", lists[1].Text);
         }
 
         [Fact]
@@ -424,6 +461,12 @@ namespace HumanResourceLib.Tests
             Assert.Equal(0, account.MaxPayCounts("2026", "4"));
             account.findByYearAndMonth(2025, 11, 2026, 2);
             Assert.Contains("where 1=1  and syear*100+smonth>=202511 and syear*100+smonth<=202602", StandInDb.Commands.Last().Text);
+            account.find(" AND A.SYear=2026");
+            Params(new[] { "10402003", "1", "1" });
+            account.find(" AND A.SYear=2026");
+            RecordedCommand[] finds = StandInDb.Commands.Where(c => c.Text.Contains("HR_Department_View")).ToArray();
+            Assert.DoesNotContain("System_UserDepartmentRight", finds[0].Text);
+            Assert.Contains("Inner Join System_UserDepartmentRight DR ON DR.UserID=1001 And A.ActionDepartmentID=DR.DepartmentID \n WHERE 1=1  AND A.SYear=2026\n", finds[1].Text);
         }
 
         [Fact]
@@ -499,7 +542,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(1, set.add("默认账套", "S1|S2", "0", "3", "1"));
             Assert.Equal(1, set.update("月薪", "|S3", "1", "3", "1", "7"));
             LoadSalaryItems();
-            StandInDb.Load("HR_SalaryAccountSet", "ID,SalaryItems,ContractType", new object[] { 7L, "|S3|S9|S1|", "1" }, new object[] { 8L, "|S2|", "2" });
+            StandInDb.Load("HR_SalaryAccountSet", "ID,AccountName,SalaryItems,ContractType", new object[] { 7L, "月薪", "|S3|S9|S1|", "1" }, new object[] { 8L, "年薪", "|S2|", "2" });
+            HtmlSelect select = new HtmlSelect();
+            set.BindItem(select, "8");
 
             RecordedCommand insert = Sent("INSERT INTO HR_SalaryAccountSet"), update = Sent("UPDATE HR_SalaryAccountSet");
             Assert.Equal(new object[] { "|S1|S2|", "1" }, new[] { "salaryItems", "accountFlag" }.Select(n => insert[n]).ToArray());
@@ -509,6 +554,8 @@ namespace HumanResourceLib.Tests
             Assert.Equal(2, StandInDb.Commands.Count(c => c.Text.Contains("System_OperationLog")));
             Assert.Equal(new[] { "奖金", "基本工资" }, Names(set.GetSalaryItemsTable(7)));
             Assert.Equal("1,2", set.GetContractType());
+            Assert.Equal(new[] { "7月薪", "8年薪", "0---请选择---" }, select.Items.Cast<ListItem>().Select(i => i.Value + i.Text));
+            Assert.Equal("8", select.Value);
         }
 
         [Fact]
