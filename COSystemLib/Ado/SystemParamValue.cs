@@ -15,7 +15,7 @@ namespace COSystemLib.Ado
             pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID);
             pl.addParameter("@" + column, SqlDbType.VarChar, 50, value);
             DataTable dt = new DataTable();
-            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A." + column + "=@" + column, pl, dt);
+            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A." + column + "=@" + column + " ORDER BY A.ParamValueID", pl, dt);
             return dt;
         }
 
@@ -74,16 +74,11 @@ namespace COSystemLib.Ado
         }
 
         /// <summary>
-        /// 某类型中启用状态（IsUse）为 IsUse 的参数
+        /// 某类型中参数值为 ParamValue 的各项（如启用的导出列 10402016/1），按序号排列
         /// </summary>
-        public DataTable queryParam(int ParamTypeID, string IsUse)
+        public DataTable queryParam(int ParamTypeID, string ParamValue)
         {
-            ParameterList pl = new ParameterList();
-            pl.addParameter("@ParamTypeID", SqlDbType.VarChar, 50, ParamTypeID.ToString());
-            pl.addParameter("@IsUse", SqlDbType.VarChar, 50, IsUse);
-            DataTable dt = new DataTable();
-            DataSource.Query("SELECT A.* FROM System_ParamValue A WITH(NOLOCK) WHERE A.ParamTypeID=@ParamTypeID AND A.IsUse=@IsUse ORDER BY A.OrderID", pl, dt);
-            return dt;
+            return find(ParamTypeID.ToString(), "ParamValue", ParamValue);
         }
 
         /// <summary>
