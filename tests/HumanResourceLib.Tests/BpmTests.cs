@@ -31,19 +31,6 @@ namespace HumanResourceLib.Tests
                 .Concat(more).ToArray());
         }
 
-        /// <summary>The first command, sent now or by a background task, that matches.</summary>
-        internal static RecordedCommand Awaited(string what, Func<RecordedCommand, bool> match)
-        {
-            for (int i = 0; i < 200; i++)
-            {
-                RecordedCommand command = StandInDb.Commands.FirstOrDefault(match);
-                if (command != null)
-                    return command;
-                Thread.Sleep(25);
-            }
-            throw new Xunit.Sdk.XunitException("no command " + what);
-        }
-
         /// <summary>Lets the asynchronous BPM logs of a test land before the next test resets the stand-in.</summary>
         internal static void Settle()
         {

@@ -659,9 +659,7 @@ namespace HumanResourceLib.Tests
 
             RecordedCommand insert = Sent("Insert Into System_EHR_OperationLog");
             Assert.Equal(new object[] { UserID, "入职审批", "10087002", "2001" }, new[] { insert["UserID"], insert["Summary"], insert["TypeID"], insert["BusinessID"] });
-            for (int i = 0; i < 100 && !StandInDb.Commands.Any(c => c.Text == "Proc_Insert_System_EHR_OperationLog"); i++)
-                Thread.Sleep(20);
-            RecordedCommand proc = Sent("Proc_Insert_System_EHR_OperationLog");
+            RecordedCommand proc = Awaited("Proc_Insert_System_EHR_OperationLog", c => c.Text == "Proc_Insert_System_EHR_OperationLog");
             Assert.Equal(CommandType.StoredProcedure, proc.Type);
             Assert.Equal(new object[] { UserID, "考勤同步", "T-5" }, new[] { proc["UserID"], proc["Summary"], proc["TaskCode"] });
         }

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using StandIn;
 using Xunit;
 
@@ -24,6 +26,19 @@ namespace HumanResourceLib.Tests
         {
             StandInDb.Load("System_ParamValue", "ParamTypeID,ParamValueID,ParamValue,ParamValueName",
                 rows.Select(r => r.Concat(new string[4 - r.Length]).Cast<object>().ToArray()).ToArray());
+        }
+
+        /// <summary>The first command, sent now or by a background task, that matches.</summary>
+        protected static RecordedCommand Awaited(string what, Func<RecordedCommand, bool> match)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                RecordedCommand command = StandInDb.Commands.FirstOrDefault(match);
+                if (command != null)
+                    return command;
+                Thread.Sleep(25);
+            }
+            throw new Xunit.Sdk.XunitException("no command " + what);
         }
 
         /// <summary>The one recorded command whose text contains the fragment.</summary>

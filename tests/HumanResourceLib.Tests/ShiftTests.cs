@@ -19,14 +19,6 @@ namespace HumanResourceLib.Tests
         private const string PutData = "/KayangWebApi/Data/PutData";
         private const string StartSession = "/KayangWebApi/Data/StartSession";
 
-        /// <summary>Work started in the background (Task.Factory) reaches the stand-in a little later.</summary>
-        internal static void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 200 && !done(); i++)
-                Thread.Sleep(50);
-            Assert.True(done());
-        }
-
         [Fact]
         public void AddingAShiftWritesItsPostsDepartmentsLateRulesAndLog()
         {
@@ -55,7 +47,7 @@ namespace HumanResourceLib.Tests
             RecordedCommand update = Sent("Update HR_WorkClass Set");
             Assert.StartsWith("Update HR_WorkClass Set OffTime1=N'17:30',UpdateDate=N'", update.Text);
             Assert.Contains("UpdateUserID=1001 Where 1=1 AND ID=7 \n DELETE FROM HR_WorkClass_OverRule WHERE ClassID='7' ", update.Text);
-            WaitFor(() => StandInDb.Commands.Any(c => c.Text == "HR_WorkClassDetail_Reset"));
+            Awaited("HR_WorkClassDetail_Reset", c => c.Text == "HR_WorkClassDetail_Reset");
             RecordedCommand reset = Sent("HR_WorkClassDetail_Reset");
             Assert.Equal(CommandType.StoredProcedure, reset.Type);
             Assert.Equal(new object[] { 1001L, 7L, "2" }, reset.Parameters.Select(p => p.Value));
@@ -343,7 +335,7 @@ namespace HumanResourceLib.Tests
 
                 Assert.Equal(2, pushed.Code);
                 Assert.Equal("考勤数据同步中...", pushed.Summary);
-                WaitFor(() => StandInDb.Commands.Any(c => c.Text.Contains("IsSync=-100")));
+                Awaited("IsSync=-100", c => c.Text.Contains("IsSync=-100"));
                 Assert.Single(server.Requests, r => r.Path == PutData);
                 deadUrl = server.BaseUrl;
             }
