@@ -553,10 +553,11 @@ And  DateDiff(Day,WorkDate,'" + EndDate.ToString("yyyy-MM-dd") + @"')>=0
                     Sb.Append(@"Insert Into HR_UserWorkClass(UserID,DepartmentID,PostID,BusinessID,ClassID,CycWorkClassID,WorkDate,UpdateUserID)
 Select A.UserID,A.DepartmentID,A.Post,A.Business, 
 " + ClassID + "," + CycID + @",'" + BeginDate.ToString("yyyy-MM-dd") + "'," + (HttpContext.Current.Session["UserID"] != null ? HttpContext.Current.Session["UserID"].ToString() : "0") + @" 
- From System_Users A WITH(NOLOCK) Where A.UserID=" + UserID + @" 
+ From System_Users A WITH(NOLOCK) Where A.UserID IN(" + UserID + @") 
 ");
-                    BeginDate = BeginDate.AddDays(1);
                 }
+                if (!CycWork[i].Equals(string.Empty))
+                    BeginDate = BeginDate.AddDays(1);
             }
             string[] CycClass = CycClassID.Split(new char[] { ',' });
             int Idx = 0;
@@ -568,7 +569,7 @@ Select A.UserID,A.DepartmentID,A.Post,A.Business,
                     Sb.Append(@"Insert Into HR_UserWorkClass(UserID,DepartmentID,PostID,BusinessID,ClassID,CycWorkClassID,WorkDate,UpdateUserID)
 Select A.UserID,A.DepartmentID,A.Post,A.Business, 
 " + ClassID + "," + CycID + @",'" + BeginDate.ToString("yyyy-MM-dd") + "'," + (HttpContext.Current.Session["UserID"] != null ? HttpContext.Current.Session["UserID"].ToString() : "0") + @" 
- From System_Users A WITH(NOLOCK) Where A.UserID=" + UserID + @" 
+ From System_Users A WITH(NOLOCK) Where A.UserID IN(" + UserID + @") 
 ");
                 }
                 BeginDate = BeginDate.AddDays(1);

@@ -380,6 +380,8 @@ namespace HumanResourceLib.Assess.WorkCheck
                 case "13"://考核年度
                 case "14"://上年剩余年休
                 case "15"://上年剩余调休
+                case "16"://病假
+                case "17"://事假
                     switch (Mark)
                     {
                         case "1":

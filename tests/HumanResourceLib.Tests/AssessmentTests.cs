@@ -421,6 +421,8 @@ namespace HumanResourceLib.Tests
                 + "SUM(CASE WHEN IndicatorID = @IndicatorID1 THEN Amount ELSE 0 end) AS 'O''K奖' FROM HR_Per_Grant_Sales  with(nolock) WHERE PID = @PID GROUP BY UserID,UserName,MedalType", pivot.Text);
             Assert.Equal(new object[] { "7", "8", "5" }, pivot.Parameters.Select(p => p.Value));
             Assert.Equal(3, StandInDb.Commands.Count);
+            Assert.Equal(1, sales.Delete(61));
+            Assert.Equal("UPDATE HR_Per_Grant_Sales SET IsDelete=@IsDelete WHERE 1=1 AND ID =61", StandInDb.Commands[3].Text);
         }
 
         [Fact]
@@ -432,7 +434,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(3000m, Assert.Single(service.Query(new Hashtable { { "PID", "5" } }).Rows.Cast<DataRow>())["ServicePoint"]);
             Assert.Equal(1, service.Update(new Hashtable { { "ID", "51" }, { "SettleMonth", "2026-03" } }));
 
-            Assert.Equal("UPDATE HR_Per_Indicator_Grant SET SettleMonth=@SettleMonth WHERE 1=1 AND ID=@ID", StandInDb.Commands[1].Text);
+            Assert.Equal("UPDATE HR_Per_Grant_Service SET SettleMonth=@SettleMonth WHERE 1=1 AND ID=@ID", StandInDb.Commands[1].Text);
             Assert.Equal("51", StandInDb.Commands[1]["ID"]);
         }
     }

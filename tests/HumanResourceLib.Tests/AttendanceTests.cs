@@ -102,6 +102,21 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void ALeaversLaterChecksAreLoggedDeletedAndHisClosingPeriodRecounted()
+        {
+            Params(new[] { "1040051412", "1", "1" });
+
+            Assert.Equal(100, new WorkCheck().DelWorkCheck("2026-03-28", "2001").Code);
+
+            RecordedCommand cleared = StandInDb.Commands.Last();
+            Assert.StartsWith("INSERT INTO HR_WorkCheckLog(", cleared.Text);
+            // the closing period holding the leave date (03-26..04-25 holds 03-28) gives the month, not the calendar month
+            Assert.Contains("FROM dbo.HR_MonthClosing WITH(NOLOCK) \n WHERE BeginDate<=@ForceDate AND EndDate>=@ForceDate \n IF (@CloseMonth Is NULL)", cleared.Text);
+            Assert.Contains("exec HR_WorkCheck_Express @LoadEnd=@ForceDate,@UserID=@UUserID", cleared.Text);
+            Assert.Equal(new object[] { "2001", 1001L, "2026-03-28" }, Values(cleared));
+        }
+
+        [Fact]
         public void ApplicationsAreCountedDayByDayOverThePeriod()
         {
             WorkCheck check = new WorkCheck();
@@ -413,14 +428,15 @@ namespace HumanResourceLib.Tests
         {
             string rules = "[{\"RowID\":1,\"Result\":\"5\",\"TypeID\":\"12\",\"Mark\":\"2\",\"OrderID\":1,\"ContentName\":\"1\"},"
                 + "{\"RowID\":1,\"Result\":\"5\",\"TypeID\":\"12\",\"Mark\":\"4\",\"OrderID\":2,\"ContentName\":\"10\"},"
-                + "{\"RowID\":2,\"Result\":\"10\",\"TypeID\":\"3\",\"Mark\":\"6\",\"OrderID\":1,\"ContentID\":\"31,32\"}]";
+                + "{\"RowID\":2,\"Result\":\"10\",\"TypeID\":\"3\",\"Mark\":\"6\",\"OrderID\":1,\"ContentID\":\"31,32\"},"
+                + "{\"RowID\":3,\"Result\":\"5\",\"TypeID\":\"16\",\"Mark\":\"4\",\"OrderID\":1,\"ContentName\":\"30\"}]";
 
             new WorkYearSepExpress().SaveNewExpress(rules);
             new WorkYearSepExpress().SaveNewExpress("[]");
 
-            Assert.EndsWith(" UPDATE System_ParamValue SET ParamText='CASE  WHEN A.[工龄] >=1 AND A.[工龄] <10 THEN ''5'' WHEN U.Post  NOT IN (31,32) THEN ''10'' ELSE 0 END' Where ParamTypeID='10401505' And ParamValueID=1",
+            Assert.EndsWith(" UPDATE System_ParamValue SET ParamText='CASE  WHEN A.[工龄] >=1 AND A.[工龄] <10 THEN ''5'' WHEN U.Post  NOT IN (31,32) THEN ''10'' WHEN tc.[病假] <30 THEN ''5'' ELSE 0 END' Where ParamTypeID='10401505' And ParamValueID=1",
                 StandInDb.Commands[0].Text);
-            Assert.Equal(3, Count(StandInDb.Commands[0].Text, "INSERT INTO HR_WorkCheckYearExpress_Condition"));
+            Assert.Equal(4, Count(StandInDb.Commands[0].Text, "INSERT INTO HR_WorkCheckYearExpress_Condition"));
             Assert.DoesNotContain("System_ParamValue", StandInDb.Commands[1].Text);
         }
 

@@ -274,6 +274,8 @@ namespace HumanResourceLib.Tests
             Assert.Equal("Select Max(A.EndDate) EndDate From HR_Insurance A Where A.UserID=2001 And InsuranceInfo=1 ", StandInDb.Commands[1].Text);
             Assert.Equal("Update HR_Insurance Set OutDate=null , OutInfo=null , LinkID=null Where LinkID=7", StandInDb.Commands[2].Text);
             Assert.Equal("DELETE FROM HR_Insurance WHERE 1=1 AND ID=7", StandInDb.Commands[3].Text);
+            insurance.Query(" AND A.UserID=2001");
+            Assert.EndsWith(" Where 1=1  AND A.UserID=2001 Order By A.EndDate,A.ID \n", StandInDb.Commands[4].Text);
         }
 
         [Fact]

@@ -89,6 +89,8 @@ namespace HumanResourceLib.Tests
         public void PerUserLiquidatesOneUserOfTheMonthAndReportsTheItems()
         {
             LoadPayroll("S1", "S1+S3-S2");
+            StandInDb.Load("HR_SalaryLevel", "SalaryId,Post,WorkType,FromLevel,ToLevel,LevelMoney,UserGroup",
+                new object[] { "S1", "5", "1", 1, 3, 6000m, "" }, new object[] { "S1", "7", "1", 1, 3, 5000m, "" });
             StandInDb.Load("HR_WorkCheck", "UserID,WorkCheckName,SumNum", new object[] { "1001", "事假", 1.5m });
             Users(new object[] { "1001", "张三", "10", "人事部", "专员", "2", "5", "1", "36", "1" });
 
@@ -106,6 +108,10 @@ namespace HumanResourceLib.Tests
             Assert.Contains("ForceDate<'2026-4-1'", users);
             Assert.Contains("AND q.Syear = 2026", users);
             Assert.Contains("AND A.userId = 1001", users);
+
+            // moved to post 7: basic 5000 recalculated, the gross 5870 is worked out before its tax (5870-2000)*10%-105 = 282
+            perUser.StartLiquidate(Users(new object[] { "1001", "张三", "10", "人事部", "专员", "2", "7", "1", "36", "1" }), new[] { "S1" });
+            Assert.Equal("S1=5000|S2=330|S3=1200|S4=5870|S5=282|S6=100", perUser.GetModifiedResult());
         }
 
         /// <summary>CompanyAccount reads parameter 10402010 once per application; start it afresh.</summary>

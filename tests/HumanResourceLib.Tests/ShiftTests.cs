@@ -182,15 +182,17 @@ namespace HumanResourceLib.Tests
         [Fact]
         public void ARotationFillsTheDaysFromTheLeftOverShiftsThenRepeatsTheCycle()
         {
-            ReturnCode rc = new UserWorkClass().AddWorkClass("7", "5,6,0", "3", new DateTime(2026, 3, 1), new DateTime(2026, 3, 6), "2001");
+            ReturnCode rc = new UserWorkClass().AddWorkClass("7,0", "5,6,0", "3", new DateTime(2026, 3, 1), new DateTime(2026, 3, 7), "2001,2002");
 
             Assert.Equal(100, rc.Code);
             string sql = StandInDb.Commands.Single().Text;
-            Assert.StartsWith("Delete HR_UserWorkClass Where UserID IN(2001) \nAnd DateDiff(Day,WorkDate,'2026-03-01')<=0 \nAnd  DateDiff(Day,WorkDate,'2026-03-06')>=0", sql);
-            // 03-01 takes the shift left over from the last round (7); then 5,6,rest,5,6 from 03-02.
+            Assert.StartsWith("Delete HR_UserWorkClass Where UserID IN(2001,2002) \nAnd DateDiff(Day,WorkDate,'2026-03-01')<=0 \nAnd  DateDiff(Day,WorkDate,'2026-03-07')>=0", sql);
+            Assert.Contains(" Where A.UserID IN(2001,2002) ", sql);
+            Assert.DoesNotContain("A.UserID=", sql);
+            // 03-01 and 03-02 take what is left over from the last round (7, rest); then 5,6,rest,5,6 from 03-03.
             string[] days = sql.Split(new[] { "Select A.UserID,A.DepartmentID,A.Post,A.Business, \n" }, StringSplitOptions.None).Skip(1)
                 .Select(s => s.Substring(0, s.IndexOf(",1001", StringComparison.Ordinal))).ToArray();
-            Assert.Equal(new[] { "7,3,'2026-03-01'", "5,3,'2026-03-02'", "6,3,'2026-03-03'", "5,3,'2026-03-05'", "6,3,'2026-03-06'" }, days);
+            Assert.Equal(new[] { "7,3,'2026-03-01'", "5,3,'2026-03-03'", "6,3,'2026-03-04'", "5,3,'2026-03-06'", "6,3,'2026-03-07'" }, days);
         }
 
         [Fact]

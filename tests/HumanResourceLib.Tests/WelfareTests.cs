@@ -143,6 +143,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, history.InsertHistory("1002", force).Code);
             Assert.Equal(100, history.updateUserWell(new Hashtable { { "3", "800" } }, "1002", "", "2026-04-01").Code);
             Assert.Equal(100, history.updateUserWell(new Hashtable { { "3", "850.5" } }, "1002", "77", "2026-05-01").Code);
+            Assert.Equal(100, history.updateUserWell(new Hashtable { { "3", "900" } }, "1002", force).Code);
 
             string archive = StandInDb.Commands[0].Text, added = StandInDb.Commands[1].Text, adjusted = StandInDb.Commands[2].Text;
             Assert.Contains("Select UserID,WellID,Money,ForceDate,GetDate(),1001 from HR_SalaryUserWell Where UserID=1002 Delete from HR_SalaryUserWell Where UserID=1002", archive);
@@ -151,6 +152,8 @@ namespace HumanResourceLib.Tests
             Assert.Contains("Where ID=3 \n    exec('Update dbo.HR_SalaryTotalWelfareHistory Set ['+@WellName+']=800  Where userid=1002 and ForceDate=''2026-04-01''' )", added);
             Assert.Contains("Set ['+@WellName+']=850.5,ForceDate=''2026-05-01''  Where ID=77 ')", adjusted);
             Assert.DoesNotContain("Insert into", adjusted);
+            // the HR import tests the totals table that it writes, one row per user
+            Assert.Contains("Where ID=3 \nIF Exists(Select 1 From dbo.HR_SalaryTotalWelfare WITH(NOLOCK) Where UserID=1002) \nBegin \n    exec('Update dbo.HR_SalaryTotalWelfare Set", StandInDb.Commands[3].Text);
         }
 
         [Fact]

@@ -222,6 +222,7 @@ namespace HumanResourceLib.Salary
             this.CurrRow = SalaryTable.Select("UserID = '" + UserInfo["UserID"].ToString() + "'")[0];
             ModifyBasic(SalaryItems);
             AddEscape();
+            ExpColumn();
             AddTax();
             ExpColumn();
         }

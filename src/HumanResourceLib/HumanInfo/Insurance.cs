@@ -57,7 +57,7 @@ select A.ID  from HR_Insurance A WITH(NOLOCK) Left Join
       Where B.ID Is Null ) z On A.ID=z.ID 
 left join system_paramValue X on A.InsuranceInfo= X.paramValue and X.paramTypeId='10405008' 
 left join system_paramValue c on a.InsuranceType = c.paramValue and c.paramTypeId=10400503 
- Where 1=1 \n";
+ Where 1=1 ";
             if (!String.IsNullOrEmpty(Condition))
             {
                 selectString += Condition;

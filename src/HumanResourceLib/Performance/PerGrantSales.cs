@@ -12,7 +12,7 @@ namespace HumanResourceLib.Performance
     public class PerGrantSales : BusinessBase
     {
         public PerGrantSales()
-            : base("HR_Per_Indicator_Grant")
+            : base("HR_Per_Grant_Sales")
         {
         }
 

@@ -10,7 +10,7 @@ namespace HumanResourceLib.Performance
     public class PerGrantService : BusinessBase
     {
         public PerGrantService()
-            : base("HR_Per_Indicator_Grant")
+            : base("HR_Per_Grant_Service")
         {
         }
 

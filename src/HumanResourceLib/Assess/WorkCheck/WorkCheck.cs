@@ -1024,7 +1024,7 @@ A.TotalDeduct,A.LeftHoliday,A.TotaloutWork,A.TotalParentalLeave,A.ParentalLeaveU
  DECLARE @LoadEnd VARCHAR(20) 
  SELECT @CloseMonth=CloseMonth,@LoadBegin=Convert(varchar(10),BeginDate,121),@LoadEnd=Convert(varchar(10),EndDate,121) 
  FROM dbo.HR_MonthClosing WITH(NOLOCK) 
- WHERE BeginDate>=@ForceDate AND EndDate<=@ForceDate 
+ WHERE BeginDate<=@ForceDate AND EndDate>=@ForceDate 
  IF (@CloseMonth Is NULL)
  BEGIN 
       SELECT @Month=CONVERT(VARCHAR(10),YEAR(@ForceDate)) + '-' + CONVERT(VARCHAR(10),MONTH(@ForceDate)), 

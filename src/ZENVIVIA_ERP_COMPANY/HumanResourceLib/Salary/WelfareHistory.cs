@@ -371,7 +371,7 @@ Begin
 End 
 ");
 			sbForSql.Append(@" Select @WellName=WellName From HR_SalaryWell Where ID=" + WellID + @" 
-IF Exists(Select 1 From dbo.HR_SalaryTotalWelfareHistory WITH(NOLOCK) Where UserID=" + UserID + " and ForceDate='" + ForceDate + @"' ) 
+IF Exists(Select 1 From dbo.HR_SalaryTotalWelfare WITH(NOLOCK) Where UserID=" + UserID + @") 
 Begin 
     exec('Update dbo.HR_SalaryTotalWelfare Set ['+@WellName+']=" + Money + ",ForceDate=''" +  ForceDate+ @"''  Where UserID=" + UserID + @"') 
 End 
