@@ -79,7 +79,7 @@ namespace COSystemLib.Base
             if (value is int || value is long || value is decimal || value is double || value is short || value is byte)
                 return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             string text = value.ToString();
-            if (text.Trim().Equals("GETDATE()", StringComparison.OrdinalIgnoreCase) || text.StartsWith("@"))
+            if (text.Trim().Equals("GETDATE()", StringComparison.OrdinalIgnoreCase) || Regex.IsMatch(text.Trim(), @"^@\w+$"))
                 return text.Trim();
             return "N'" + text.Replace("'", "''") + "'";
         }
@@ -98,7 +98,7 @@ namespace COSystemLib.Base
         public static string GetInsertSql1(Hashtable ht, string tableName)
         {
             string[] keys = SortedKeys(ht);
-            return "Insert Into " + tableName + "(" + string.Join(",", keys) + ") Values("
+            return "Insert Into " + tableName + "(" + string.Join(",", keys.Select(QuoteName)) + ") Values("
                 + string.Join(",", keys.Select(k => SqlValue(ht[k]))) + ") \n";
         }
 
@@ -107,7 +107,12 @@ namespace COSystemLib.Base
         /// </summary>
         public static string HashTable2UpdateSql(Hashtable ht)
         {
-            return string.Join(",", SortedKeys(ht).Select(k => k + "=" + SqlValue(ht[k])));
+            return string.Join(",", SortedKeys(ht).Select(k => QuoteName(k) + "=" + SqlValue(ht[k])));
+        }
+
+        private static string QuoteName(string name)
+        {
+            return "[" + name.Replace("]", "]]") + "]";
         }
 
         public static string GetUpdateSql(Hashtable ht, string tableName, long id)
@@ -203,7 +208,15 @@ namespace COSystemLib.Base
         public static Hashtable XssHashTable(Hashtable ht, string key)
         {
             if (ht[key] != null)
-                ht[key] = Regex.Replace(ht[key].ToString(), @"<script[\s\S]*?</script>|\son\w+\s*=|javascript:", string.Empty, RegexOptions.IgnoreCase);
+            {
+                string text = ht[key].ToString(), previous;
+                do
+                {
+                    previous = text;
+                    text = Regex.Replace(text, @"<script[\s\S]*?</script>|[\s/]on\w+\s*=|javascript:", string.Empty, RegexOptions.IgnoreCase);
+                } while (text != previous);
+                ht[key] = text;
+            }
             return ht;
         }
     }

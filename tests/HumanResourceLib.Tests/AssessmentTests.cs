@@ -148,7 +148,7 @@ namespace HumanResourceLib.Tests
             StandInDb.Load("Hr_AssessSetList", "NS_Code,NS_Summary", new object[] { -99, "考核种类已经调用本项目！" });
             ReturnCode refused = set.Del("12");
 
-            Assert.Equal("Declare @ID bigint \nInsert Into Hr_AssessOfSet(AssessListName,Config) Values(N'出勤',N'Table=HR_WorkCheck') \nSelect @ID=SCOPE_IDENTITY() \n",
+            Assert.Equal("Declare @ID bigint \nInsert Into Hr_AssessOfSet([AssessListName],[Config]) Values(N'出勤',N'Table=HR_WorkCheck') \nSelect @ID=SCOPE_IDENTITY() \n",
                 StandInDb.Commands[0].Text);
             Assert.Contains("Delete Hr_AssessOfSet Where AssessListID IN(12)", StandInDb.Commands[1].Text);
             Assert.Contains("Select -99 NS_Code,'考核种类已经调用本项目！' NS_Summary", StandInDb.Commands[2].Text);
@@ -185,9 +185,9 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(-100, kind.CheckName(0, "职能部门模板").Code);
             Assert.Equal(100, kind.CheckName(0, "专业公司模板").Code);
-            Assert.Equal("Insert Into HR_AssessTarget_Kind(CreateUserID,KindName,OrderID,UpdateTime,UpdateUserID) Values(1001,N'职能部门模板',N'1',GetDate(),1001) \n",
+            Assert.Equal("Insert Into HR_AssessTarget_Kind([CreateUserID],[KindName],[OrderID],[UpdateTime],[UpdateUserID]) Values(1001,N'职能部门模板',N'1',GetDate(),1001) \n",
                 StandInDb.Commands[0].Text);
-            Assert.Equal("Update HR_AssessTarget_Kind Set KindName=N'分子公司模板',UpdateTime=GetDate(),UpdateUserID=1001 Where 1=1 AND ID=4 \n",
+            Assert.Equal("Update HR_AssessTarget_Kind Set [KindName]=N'分子公司模板',[UpdateTime]=GetDate(),[UpdateUserID]=1001 Where 1=1 AND ID=4 \n",
                 StandInDb.Commands[1].Text);
         }
 
@@ -200,8 +200,8 @@ namespace HumanResourceLib.Tests
             StandInDb.Load("HR_AssessTarget_Library", "TargetName", new object[] { "回款率" });
             ReturnCode taken = library.CheckTargetName(0, "回款率");
 
-            Assert.Equal("Update HR_AssessTarget_Library Set Express=N'(回款/应收)*100',ExpressChinese=N'（回款÷应收）×１００',TargetName=N'回款率',"
-                + "UpdateTime=GetDate(),UpdateUserID=1001 Where 1=1 AND ID=21 \n", StandInDb.Commands[0].Text);
+            Assert.Equal("Update HR_AssessTarget_Library Set [Express]=N'(回款/应收)*100',[ExpressChinese]=N'（回款÷应收）×１００',[TargetName]=N'回款率',"
+                + "[UpdateTime]=GetDate(),[UpdateUserID]=1001 Where 1=1 AND ID=21 \n", StandInDb.Commands[0].Text);
             Assert.Equal(-100, taken.Code);
             Assert.Equal("在考核指标中已存在名称为‘回款率’的考核指标，不能新增", taken.Summary);
         }
@@ -215,7 +215,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, target.Save("AssessID=9&TargetName=回款率&Power=30&QuarterExpress=回款×０.３").Code);
             ReturnCode refused = target.Del(9);
 
-            Assert.Equal("Insert Into HR_AssessTarget(AssessID,CreateUserID,ExpressChinese,Power,QuarterExpress,TargetName,UpdateTime) "
+            Assert.Equal("Insert Into HR_AssessTarget([AssessID],[CreateUserID],[ExpressChinese],[Power],[QuarterExpress],[TargetName],[UpdateTime]) "
                 + "Values(N'9',1001,NULL,N'30',N'回款*0.3',N'回款率',GetDate()) \n", StandInDb.Commands[0].Text);
             Assert.Equal(9L, Sent("HR_AssessSyearTarget_Del")["ID"]);
             Assert.Equal(-1, refused.Code);
@@ -231,7 +231,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, new TargetValue().SaveValue(ht).Code);
 
             string sql = Sent("HR_AssessTargetValue_Detail").Text;
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_AssessTargetValue(CreateTime,CreateUserID,Kind,Quarter,UpdateTime,UpdateUserId,Year) Values(", sql);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_AssessTargetValue([CreateTime],[CreateUserID],[Kind],[Quarter],[UpdateTime],[UpdateUserId],[Year]) Values(", sql);
             Assert.Contains(",N'1001',N'3',N'0',", sql);
             Assert.Contains(",N'1001',N'202603') \nSelect @ID=SCOPE_IDENTITY() \n", sql);
             Assert.Contains("UPDATE HR_AssessTargetValue_Detail SET FillInfo='95.5',UpdateTime=GETDATE(),UpdateUserID=1001 \nWHERE ValueID=@ID AND TargetID='21' \n", sql);
@@ -300,9 +300,9 @@ namespace HumanResourceLib.Tests
             limit.Save(new Hashtable { { "ID", "6" }, { "UpperLimit", 1.2m } });
             Assert.Equal(100, limit.Delete("6").Code);
 
-            Assert.Equal("Insert Into HR_UserAssess_UpperLimitSet(CreateDate,CreateUserID,Kind,UpdateDate,UpperLimit) Values(GetDate(),1001,N'2',GetDate(),1.5) \n",
+            Assert.Equal("Insert Into HR_UserAssess_UpperLimitSet([CreateDate],[CreateUserID],[Kind],[UpdateDate],[UpperLimit]) Values(GetDate(),1001,N'2',GetDate(),1.5) \n",
                 StandInDb.Commands[0].Text);
-            Assert.Equal("Update HR_UserAssess_UpperLimitSet Set UpdateDate=GetDate(),UpdateUserID=1001,UpperLimit=1.2 Where 1=1 AND ID=6 \n",
+            Assert.Equal("Update HR_UserAssess_UpperLimitSet Set [UpdateDate]=GetDate(),[UpdateUserID]=1001,[UpperLimit]=1.2 Where 1=1 AND ID=6 \n",
                 StandInDb.Commands[1].Text);
             Assert.Equal("6", StandInDb.Commands[2]["ID"]);
         }

@@ -185,7 +185,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal("13", insert["workCheckId"]);
             Assert.Equal(100, byTable.Code);
             string sql = Sent("Declare @WorkCheckID").Text;
-            Assert.Contains("Insert Into HR_WorkCheckType(Units,WorkCheckID,WorkCheckName) Values(N'1',@WorkCheckID,N'调休]假')", sql);
+            Assert.Contains("Insert Into HR_WorkCheckType([Units],[WorkCheckID],[WorkCheckName]) Values(N'1',@WorkCheckID,N'调休]假')", sql);
             Assert.Contains("b.name='调休]假') \nBegin alter table HR_SalaryTotalTemp add [调休]]假] Money default(0) END", sql);
             Assert.Equal(2, StandInDb.Commands.Count(c => c.Text.Contains("exec HR_Salary_CreateSalaryTemp")));
             Assert.Equal("4,9", missing);
@@ -261,7 +261,7 @@ namespace HumanResourceLib.Tests
             new WorkCheckDepartment().Del("5");
 
             RecordedCommand edit = Sent("Update HR_WorkCheckDepartment");
-            Assert.StartsWith("Update HR_WorkCheckDepartment Set UserID=N'2001' Where 1=1 AND ID=5 \n Insert Into HR_WorkCheckDepartment_Log", edit.Text);
+            Assert.StartsWith("Update HR_WorkCheckDepartment Set [UserID]=N'2001' Where 1=1 AND ID=5 \n Insert Into HR_WorkCheckDepartment_Log", edit.Text);
             Assert.Equal(new object[] { "10", "更换考勤员" }, Values(edit));
             Assert.Contains("Select DepartmentID,'删除考勤部门',1001,GETDATE()", Sent("Delete HR_WorkCheckDepartment").Text);
         }
@@ -298,7 +298,7 @@ namespace HumanResourceLib.Tests
             Assert.Contains("'1001'", sql);
             Assert.Equal(1, Count(sql, "Insert Into HR_WorkCheckExpress_LevelList(ExpressLevelID,TypeID,[SID])\nSelect @ID,'Users',F1"));
             Assert.Equal("特殊考勤公式保存成功,保存结果为：Express=[迟到次数]>3&Users=2001,2002&DepartmentID=ζ", StandInDb.Commands[1]["Summary"]);
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_WorkCheckExpress_LevelLog(CreateUserID,Summary) Values(N'1001',N'Express=[迟到次数]>3') \nSelect @ID=SCOPE_IDENTITY() \n", StandInDb.Commands[2].Text);
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_WorkCheckExpress_LevelLog([CreateUserID],[Summary]) Values(N'1001',N'Express=[迟到次数]>3') \nSelect @ID=SCOPE_IDENTITY() \n", StandInDb.Commands[2].Text);
         }
 
         [Fact]
@@ -333,8 +333,8 @@ namespace HumanResourceLib.Tests
 
             string save = Sent("HR_WorkDayCheckTime").Text;
             Assert.StartsWith("Declare @WorkID bigint \nSelect @WorkID=4\nIF Not Exists(Select 1 From HR_WorkDayCheckTime WITH(NOLOCK) Where WorkID=@WorkID) \nBegin \n"
-                + "Declare @ID bigint \nInsert Into HR_WorkDayCheckTime(OnTime,WorkID) Values(N'08:30',N'4') \n", save);
-            Assert.Contains("Update HR_WorkDayCheckTime Set \nOnTime=N'08:30',WorkID=N'4' Where WorkID=@WorkID \nEnd \nDELETE FROM HR_WorkClass_OverRule WHERE CalenderId='4' ", save);
+                + "Declare @ID bigint \nInsert Into HR_WorkDayCheckTime([OnTime],[WorkID]) Values(N'08:30',N'4') \n", save);
+            Assert.Contains("Update HR_WorkDayCheckTime Set \n[OnTime]=N'08:30',[WorkID]=N'4' Where WorkID=@WorkID \nEnd \nDELETE FROM HR_WorkClass_OverRule WHERE CalenderId='4' ", save);
             Assert.Contains("SELECT ISNULL(@ID,@WorkID),@OverMinutes0,@LaterMinutes0,@OrderID0,'1001',GETDATE()", save);
             Assert.Contains("Update HR_WorkCheckRecordResult set UpdateTime=GETDATE()", save);
             Assert.Equal(new object[] { "30", "10", "1" }, Values(Sent("HR_WorkDayCheckTime")));
@@ -417,7 +417,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(-100, refused.Code);
             Assert.Equal("李四年假不足", refused.Summary);
             Assert.Equal("保存成功！", held.Summary);
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_WorkCheckDeductTemp(CreateDate,CreateUserID,GUID,UserID) Values(N'", Sent("HR_WorkCheckDeductTemp").Text);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_WorkCheckDeductTemp([CreateDate],[CreateUserID],[GUID],[UserID]) Values(N'", Sent("HR_WorkCheckDeductTemp").Text);
             Assert.Contains(",1001,N'g-1',N'2001')", Sent("HR_WorkCheckDeductTemp").Text);
             Assert.Equal(new object[] { "1", "1001" }, Values(Sent("HR_WorkCheckDeduct_Save")));
             Assert.Equal(new object[] { "1", "2001", "2026" }, Values(Sent("HR_WorkCheckAutoDeduct")));
@@ -458,7 +458,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(1, Count(sql, "Insert Into HR_YearExpress_LevelList"));
             Assert.Contains("Select @ID,'PostID',F1", sql);
             Assert.Contains("特殊年休假公式保存成功", (string)StandInDb.Commands[1]["Summary"]);
-            Assert.Contains("HR_YearExpress_LevelLog(CreateUserID,IsYearClear,Summary) Values(N'1001',N'1',N'Express=5')", StandInDb.Commands[2].Text);
+            Assert.Contains("HR_YearExpress_LevelLog([CreateUserID],[IsYearClear],[Summary]) Values(N'1001',N'1',N'Express=5')", StandInDb.Commands[2].Text);
         }
 
         [Fact]
@@ -615,7 +615,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(12, id);
             Assert.Equal("KQ0001", code);
             Assert.Equal("10401501", Sent("System_RoleCode_Get")["RoleID"]);
-            Assert.Contains("Insert Into HR_WorkCheckInstallation(AppCode,AppName,CreateUserID) Values(N'KQ0001',N'前台',N'1001') \nSelect @ID=SCOPE_IDENTITY() \n\nSelect @ID ID", Sent("N'KQ0001'").Text);
+            Assert.Contains("Insert Into HR_WorkCheckInstallation([AppCode],[AppName],[CreateUserID]) Values(N'KQ0001',N'前台',N'1001') \nSelect @ID=SCOPE_IDENTITY() \n\nSelect @ID ID", Sent("N'KQ0001'").Text);
             Assert.Equal("已存在该序列号的考勤机，不能再新增！", twice.Summary);
             RecordedCommand edit = Sent("Begin Transaction");
             Assert.Contains("\n [AppName]=N'前台'", edit.Text);

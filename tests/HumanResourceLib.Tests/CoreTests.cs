@@ -73,9 +73,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, bank.Save("BankType=2&SalaryID=15&PartSymbol=O'K&RightLen=").Code);
             Assert.Equal(100, bank.Save("ID=7&SalaryID=16&UpdateTime=GetDate()").Code);
 
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_BankSet(BankType,PartSymbol,RightLen,SalaryID) Values(N'2',N'O''K',NULL,N'15') \nSelect @ID=SCOPE_IDENTITY() \n",
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_BankSet([BankType],[PartSymbol],[RightLen],[SalaryID]) Values(N'2',N'O''K',NULL,N'15') \nSelect @ID=SCOPE_IDENTITY() \n",
                 StandInDb.Commands[0].Text);
-            Assert.Equal("Declare @ID bigint \nSelect @ID=7 \nUpdate HR_BankSet Set SalaryID=N'16',UpdateTime=GetDate() Where 1=1 AND ID=7 \n",
+            Assert.Equal("Declare @ID bigint \nSelect @ID=7 \nUpdate HR_BankSet Set [SalaryID]=N'16',[UpdateTime]=GetDate() Where 1=1 AND ID=7 \n",
                 StandInDb.Commands[1].Text.Replace("\r", ""));
         }
 
@@ -93,8 +93,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal("", PublicFunction.Hashtable2PlNoTrans(ht).Parameters[1].Value);
 
             Hashtable row = new Hashtable { { "Money", 12.5m }, { "Day", new DateTime(2026, 12, 1) } };
-            Assert.Equal("Insert Into T(Day,Money) Values('2026-12-01 00:00:00',12.5) \n", PublicFunction.GetInsertSql1(row, "T"));
-            Assert.Equal("Update T Set Day='2026-12-01 00:00:00',Money=12.5 Where 1=1 AND ID=3 \n", PublicFunction.GetUpdateSql(row, "T", 3));
+            Assert.Equal("Insert Into T([Day],[Money]) Values('2026-12-01 00:00:00',12.5) \n", PublicFunction.GetInsertSql1(row, "T"));
+            Assert.Equal("Update T Set [Day]='2026-12-01 00:00:00',[Money]=12.5 Where 1=1 AND ID=3 \n", PublicFunction.GetUpdateSql(row, "T", 3));
+            Assert.Equal("Update T Set [Remark]=N'@张三 请审批' Where 1=1 AND ID=3 \n", PublicFunction.GetUpdateSql(new Hashtable { { "Remark", "@张三 请审批" } }, "T", 3));
         }
 
         [Fact]

@@ -220,7 +220,7 @@ namespace HumanResourceLib.Tests
             Assert.Null(insert["probationDate"]);
             Assert.Contains("Add HR_Contract: @contractId=42,@contractCode=HT-42,", (string)Sent("System_OperationLog")["Summary"]);
             RecordedCommand save = Sent("Update HR_Contract");
-            Assert.StartsWith("Update HR_Contract Set RegisterDatetime=GETDATE(),EndDate=N'2028-12-31' Where ID=@ID \n", save.Text);
+            Assert.StartsWith("Update HR_Contract Set RegisterDatetime=GETDATE(),[EndDate]=N'2028-12-31' Where ID=@ID \n", save.Text);
             Assert.EndsWith("Exec HR_Contract_CheckError @Users=@Users,@UserID=1001 \n", save.Text);
             Assert.Equal(9L, Convert.ToInt64(save["ID"]));
         }
@@ -275,7 +275,7 @@ namespace HumanResourceLib.Tests
             });
 
             Assert.Equal(100, rc.Code);
-            Assert.Contains("Insert Into Hr_PunishmentsList(CreateTime,CreateUserID,UpdateTime,UpdateUserId,UserID,YearMonth) ", StandInDb.Commands[0].Text);
+            Assert.Contains("Insert Into Hr_PunishmentsList([CreateTime],[CreateUserID],[UpdateTime],[UpdateUserId],[UserID],[YearMonth]) ", StandInDb.Commands[0].Text);
             Assert.EndsWith(",N'1001',N'2001',N'202601') \nSelect @ID=SCOPE_IDENTITY() \n\nSelect @ID ID", StandInDb.Commands[0].Text);
             const string columns = "INSERT INTO Hr_Punishments(CAID,PunishmentsTypeID,PunishmentsUserID,PunishmentsDate,PunishmentsMoney,ActionDate,ActionUserID,PunishmentsTitle) \n";
             Assert.Equal(columns + "Values( 31,'3','2001','2026-01-01',20.5,GETDATE(),1001,'一月''奖惩' ); \n"
@@ -309,7 +309,7 @@ namespace HumanResourceLib.Tests
             result.Query("9", "");
 
             Assert.Equal("保存成功！", staged.Summary);
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_PunishmentsResultTemp(GUID,Money,TaskID,UserID) Values(N'g-1',N'50',N'9',N'2001') \n"
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_PunishmentsResultTemp([GUID],[Money],[TaskID],[UserID]) Values(N'g-1',N'50',N'9',N'2001') \n"
                 + "Select @ID=SCOPE_IDENTITY() \n", StandInDb.Commands[0].Text);
             Assert.Equal("已导入2条", saved.Rows[0]["Summary"]);
             Assert.Equal(UserID, Sent("HR_PunishmentsResult_Save")["UserID"]);
@@ -508,10 +508,10 @@ namespace HumanResourceLib.Tests
             assist.Query(new Hashtable { { "BeginDate", "2026-01-01" } });
 
             string insert = StandInDb.Commands[0].Text;
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_Assist_Detail(BeginDate,CreateTime,CreateUserID,DepartmentID,UserID) Values(N'2026-01-01',N'", insert);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_Assist_Detail([BeginDate],[CreateTime],[CreateUserID],[DepartmentID],[UserID]) Values(N'2026-01-01',N'", insert);
             Assert.EndsWith("',N'1001',N'11',N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", insert);
-            Assert.StartsWith("Update HR_Assist_Detail Set EndDate=N'2026-06-30',UpdateTime=N'", StandInDb.Commands[1].Text);
-            Assert.EndsWith("',UpdateUserID=N'1001' Where 1=1 AND ID=5 \n", StandInDb.Commands[1].Text);
+            Assert.StartsWith("Update HR_Assist_Detail Set [EndDate]=N'2026-06-30',[UpdateTime]=N'", StandInDb.Commands[1].Text);
+            Assert.EndsWith("',[UpdateUserID]=N'1001' Where 1=1 AND ID=5 \n", StandInDb.Commands[1].Text);
             Assert.Equal(UserID, Sent("HR_AssistQuery")["opUserID"]);
         }
 
@@ -579,7 +579,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, rotation.Delete("5").Code);
             ReturnCode bad = rotation.Delete("5) OR (1=1");
 
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_JobRotation(CreateDate,CreateUserID,DepartmentID,UpdateDate,UpdateUserID,UserID) Values(N'", StandInDb.Commands[0].Text);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_JobRotation([CreateDate],[CreateUserID],[DepartmentID],[UpdateDate],[UpdateUserID],[UserID]) Values(N'", StandInDb.Commands[0].Text);
             Assert.Contains("',N'1001',N'11',N'", StandInDb.Commands[0].Text);
             Assert.Equal("Delete From HR_JobRotation Where ID in(5)", Sent("Delete From").Text);
             RecordedCommand log = Sent("System_OperationLog");
@@ -599,7 +599,7 @@ namespace HumanResourceLib.Tests
             Assert.True(standards.IsExistsBusiness("2", "3"));
             Assert.False(standards.IsExistsBusiness("4", "0"));
 
-            Assert.Equal("Update HR_UserJoinStandards Set TopAge=N'50',business=N'2' Where 1=1 AND ID=3 \n", StandInDb.Commands[0].Text);
+            Assert.Equal("Update HR_UserJoinStandards Set [TopAge]=N'50',[business]=N'2' Where 1=1 AND ID=3 \n", StandInDb.Commands[0].Text);
             Assert.Equal("3", StandInDb.Commands[1]["ID"]);
             Assert.Equal(new[] { "business" }, StandInDb.Commands[2].Parameters.Select(p => p.Key));
         }
@@ -643,8 +643,8 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, procedure.Delete("4, 5").Code);
             Assert.Equal(-100, procedure.Delete("4;drop table HR_ProcedureInfo").Code);
 
-            Assert.StartsWith("Update HR_ProcedureInfo Set RegisterPerson=N'1001',RegisterTime=N'", StandInDb.Commands[0].Text);
-            Assert.EndsWith("',TypeId=N'2' Where 1=1 AND ID=4 \n", StandInDb.Commands[0].Text);
+            Assert.StartsWith("Update HR_ProcedureInfo Set [RegisterPerson]=N'1001',[RegisterTime]=N'", StandInDb.Commands[0].Text);
+            Assert.EndsWith("',[TypeId]=N'2' Where 1=1 AND ID=4 \n", StandInDb.Commands[0].Text);
             Assert.Equal("Delete From HR_ProcedureInfo Where ID in(4, 5)", StandInDb.Commands[1].Text);
             Assert.Equal(2, StandInDb.Commands.Count);
         }

@@ -45,8 +45,8 @@ namespace HumanResourceLib.Tests
 
             string insert = Stamped(StandInDb.Commands[0].Text);
             Assert.StartsWith("Update HR_Education Set IsFirstDegree=0 Where UserID=2001", insert);
-            Assert.EndsWith("Insert Into HR_Education(IsFirstDegree,RegisterDateTime,RegisterPerson,School,UserID) Values(N'1',N'now',N'1001',N'华南理工',N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", insert);
-            Assert.Equal("Update HR_Education Set IsFirstDegree=N'0',RegisterDateTime=N'now',RegisterPerson=N'1001',School=N'华南理工大学',UserID=N'2001' Where 1=1 AND ID=5 \n",
+            Assert.EndsWith("Insert Into HR_Education([IsFirstDegree],[RegisterDateTime],[RegisterPerson],[School],[UserID]) Values(N'1',N'now',N'1001',N'华南理工',N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", insert);
+            Assert.Equal("Update HR_Education Set [IsFirstDegree]=N'0',[RegisterDateTime]=N'now',[RegisterPerson]=N'1001',[School]=N'华南理工大学',[UserID]=N'2001' Where 1=1 AND ID=5 \n",
                 Stamped(StandInDb.Commands[1].Text));
         }
 
@@ -135,9 +135,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, welfare.Save("UserID=2001&FLKind=1&FLDate=2026-02-01&FLDescription=春节慰问").Code);
             Assert.Equal(100, welfare.Save("ID=4&FLDescription=中秋慰问").Code);
 
-            Assert.Equal("Declare @ID bigint \nInsert Into hr_FLInfo(FLDate,FLDescription,FLKind,RegisterDateTime,RegisterPerson,UserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into hr_FLInfo([FLDate],[FLDescription],[FLKind],[RegisterDateTime],[RegisterPerson],[UserID]) "
                 + "Values(N'2026-02-01',N'春节慰问',N'1',N'now',N'1001',N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", Stamped(StandInDb.Commands[0].Text));
-            Assert.Equal("Update hr_FLInfo Set FLDescription=N'中秋慰问',RegisterDateTime=N'now',RegisterPerson=N'1001' Where 1=1 AND ID=4 \n", Stamped(StandInDb.Commands[1].Text));
+            Assert.Equal("Update hr_FLInfo Set [FLDescription]=N'中秋慰问',[RegisterDateTime]=N'now',[RegisterPerson]=N'1001' Where 1=1 AND ID=4 \n", Stamped(StandInDb.Commands[1].Text));
         }
 
         [Fact]
@@ -188,7 +188,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, new FindUsers().SaveFile("photo.jpg", Convert.ToBase64String(photo), 4, "77").Code);
 
             Match insert = Regex.Match(Sent("System_File").Text,
-                @"^Insert Into System_File\(DateTime,FileID,FileName,FileSize,SavePath,URL\) Values\(N'[\d\- :]{19}',N'77',N'(photo\d{14}1\.jpg)',N'4',NULL,N'(upload/User/"
+                @"^Insert Into System_File\(\[DateTime],\[FileID],\[FileName],\[FileSize],\[SavePath],\[URL]\) Values\(N'[\d\- :]{19}',N'77',N'(photo\d{14}1\.jpg)',N'4',NULL,N'(upload/User/"
                 + DateTime.Now.ToString("yyyyMM") + @"/)\1'\) \n$");
             Assert.True(insert.Success, Sent("System_File").Text);
             Assert.Equal(photo, File.ReadAllBytes(Path.Combine(WebHost.AppPath, insert.Groups[2].Value + insert.Groups[1].Value)));
@@ -251,9 +251,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, migration.Update(new Hashtable { { "ID", "12" }, { "Sattus", "2" } }).Code);
             Assert.Equal(100, migration.WorkCheckMigration("12", "2024-12-31", "HR_History").Code);
 
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_MigrationDataDetail(CreateUserID,MigrationDate,MigrationType,UpdateTime,UpdateUserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_MigrationDataDetail([CreateUserID],[MigrationDate],[MigrationType],[UpdateTime],[UpdateUserID]) "
                 + "Values(N'1001',N'2024-12-31',N'1',N'now',N'1001') \nSelect @ID=SCOPE_IDENTITY() \n Select @ID AS ID ", Stamped(StandInDb.Commands[0].Text));
-            Assert.Equal("Update HR_MigrationDataDetail Set Sattus=N'2',UpdateTime=N'now',UpdateUserID=N'1001' Where 1=1 AND ID=12 \n", Stamped(StandInDb.Commands[1].Text));
+            Assert.Equal("Update HR_MigrationDataDetail Set [Sattus]=N'2',[UpdateTime]=N'now',[UpdateUserID]=N'1001' Where 1=1 AND ID=12 \n", Stamped(StandInDb.Commands[1].Text));
         }
 
         [Fact]
@@ -297,7 +297,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, train.Delete("5,abc, 6").Code);
             Assert.Equal("2025-09-01", train.GetMaxTrainDate("2001"));
 
-            Assert.Equal("Update HR_TrainExperience Set RegisterDatetime=N'now',RegisterPerson=N'1001',TrainName=N'消防培训' Where 1=1 AND ID=8 \n", Stamped(StandInDb.Commands[0].Text));
+            Assert.Equal("Update HR_TrainExperience Set [RegisterDatetime]=N'now',[RegisterPerson]=N'1001',[TrainName]=N'消防培训' Where 1=1 AND ID=8 \n", Stamped(StandInDb.Commands[0].Text));
             Assert.Equal("Delete From HR_TrainExperience Where ID in(5,6)", StandInDb.Commands[1].Text);
             Assert.EndsWith(" AND A.userId = @UserID", StandInDb.Commands[2].Text);
         }
@@ -310,9 +310,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, ability.Add(new Hashtable { { "UserID", "2001" }, { "AbilityType", "2" } }).Code);
             Assert.Equal(100, ability.Update(new Hashtable { { "Score", "90" } }, 6).Code);
 
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_UserAbility(AbilityType,CreateDate,CreateUserID,UpdateDate,UpdateUserID,UserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_UserAbility([AbilityType],[CreateDate],[CreateUserID],[UpdateDate],[UpdateUserID],[UserID]) "
                 + "Values(N'2',N'now',1001,N'now',1001,N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", Stamped(StandInDb.Commands[0].Text));
-            Assert.Equal("Update HR_UserAbility Set Score=N'90',UpdateDate=N'now',UpdateUserID=1001 Where 1=1 AND ID=6 \n", Stamped(StandInDb.Commands[1].Text));
+            Assert.Equal("Update HR_UserAbility Set [Score]=N'90',[UpdateDate]=N'now',[UpdateUserID]=1001 Where 1=1 AND ID=6 \n", Stamped(StandInDb.Commands[1].Text));
         }
 
         [Fact]
@@ -333,7 +333,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, care.Add(new Hashtable { { "RemindType", "1" }, { "BeforeDays", "3" } }).Code);
             Assert.Equal("李四", Row(care.Query(new Hashtable { { "RemindType", "1" } }))["UserName"]);
 
-            Assert.Equal("Insert Into System_RemindSet(BeforeDays,CreateTime,CreateUserID,RemindType,UpdateTime,UpdateUserID) Values(N'3','now',1001,N'1','now',1001) \n",
+            Assert.Equal("Insert Into System_RemindSet([BeforeDays],[CreateTime],[CreateUserID],[RemindType],[UpdateTime],[UpdateUserID]) Values(N'3','now',1001,N'1','now',1001) \n",
                 Stamped(StandInDb.Commands[0].Text));
             RecordedCommand query = StandInDb.Commands[1];
             Assert.Equal(CommandType.StoredProcedure, query.Type);
@@ -441,9 +441,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, new UserMasterApprentice().Add(new Hashtable { { "UserID", "2001" }, { "MasterUserID", "2002" }, { "Relation", "1" } }, out id).Code);
 
             Assert.Equal(31L, id);
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_UserMater(CreateTime,CreateUserID,MasterUserID,Relation,UpdateTime,UpdateUserID,UserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_UserMater([CreateTime],[CreateUserID],[MasterUserID],[Relation],[UpdateTime],[UpdateUserID],[UserID]) "
                 + "Values(N'now',1001,N'2002',N'1',N'now',1001,N'2001') \nSelect @ID=SCOPE_IDENTITY() \nSelect @ID \n"
-                + "Insert Into HR_UserMater(CreateTime,CreateUserID,MasterUserID,Relation,UpdateTime,UpdateUserID,UserID) "
+                + "Insert Into HR_UserMater([CreateTime],[CreateUserID],[MasterUserID],[Relation],[UpdateTime],[UpdateUserID],[UserID]) "
                 + "Values(N'now',1001,N'2001',N'2',N'now',1001,N'2002') \n", Stamped(StandInDb.Commands.Single().Text));
         }
 
@@ -477,7 +477,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, protocol.Add(new Hashtable { { "UserID", "2001" }, { "ProtocolType", "2" }, { "SignDate", "2026-01-05" } }).Code);
             Assert.Equal(100, protocol.Delete("7").Code);
 
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_Protocol(CreateDate,CreateUserID,ProtocolType,SignDate,UpdateDate,UpdateUserID,UserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_Protocol([CreateDate],[CreateUserID],[ProtocolType],[SignDate],[UpdateDate],[UpdateUserID],[UserID]) "
                 + "Values(N'now',1001,N'2',N'2026-01-05',N'now',1001,N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", Stamped(StandInDb.Commands[0].Text));
             Assert.Equal("Delete from HR_Protocol Where ID=@ID", StandInDb.Commands[1].Text);
             Assert.Equal("7", StandInDb.Commands[1]["ID"]);
@@ -494,7 +494,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, score.Add(new Hashtable { { "UserID", "2001" }, { "ChangeType", "0" }, { "ChangeScore", "15" } }, out id).Code);
 
             Assert.Equal("2001", StandInDb.Commands[0]["UserID"]);
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_UserScore(ChangeScore,ChangeType,CreateDate,CreateUserID,CurrentScore,UserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_UserScore([ChangeScore],[ChangeType],[CreateDate],[CreateUserID],[CurrentScore],[UserID]) "
                 + "Values(N'15',N'1',N'now',1001,65,N'2001') \nSelect @ID=SCOPE_IDENTITY() \nSelect @ID \n", Stamped(StandInDb.Commands[1].Text));
             Assert.Contains("Values(N'15',N'0',N'now',1001,35,N'2001')", Stamped(StandInDb.Commands[3].Text));
         }
@@ -525,7 +525,7 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, saved.Code);
             Assert.Equal("保存成功！", saved.Summary);
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_YearEvaluationFill(CreateDate,CreateUserID,PostTitle,Result,TaskID,UserID,UserName) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_YearEvaluationFill([CreateDate],[CreateUserID],[PostTitle],[Result],[TaskID],[UserID],[UserName]) "
                 + "Values(N'now',1001,N'440101199001011234',N'优秀',N'7',N'2001',N'李四') \nSelect @ID=SCOPE_IDENTITY() \n", Stamped(StandInDb.Commands.Last().Text));
         }
 
@@ -540,9 +540,9 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, assessment.Delete("3, 4,x").Code);
             Assert.Equal(1L, Row(assessment.findByUserID("2001"))["ID"]);
 
-            Assert.Equal("Declare @ID bigint \nInsert Into HR_Assessment(AssessmentKindID,RegisterDateTime,RegisterPerson,UpdateTime,UpdateUserID,UserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into HR_Assessment([AssessmentKindID],[RegisterDateTime],[RegisterPerson],[UpdateTime],[UpdateUserID],[UserID]) "
                 + "Values(N'3',N'now',N'1001',N'now',N'1001',N'2001') \nSelect @ID=SCOPE_IDENTITY() \n", Stamped(StandInDb.Commands[0].Text));
-            Assert.Equal("Update HR_Assessment Set AssessmentKindID=N'4',UpdateTime=N'now',UpdateUserID=N'1001' Where 1=1 AND ID=1 \n", Stamped(StandInDb.Commands[1].Text));
+            Assert.Equal("Update HR_Assessment Set [AssessmentKindID]=N'4',[UpdateTime]=N'now',[UpdateUserID]=N'1001' Where 1=1 AND ID=1 \n", Stamped(StandInDb.Commands[1].Text));
             Assert.Equal("Delete From HR_Assessment Where ID in(3,4)", StandInDb.Commands[2].Text);
         }
 
@@ -599,11 +599,11 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, settings.SaveLegalUnitAndDetail("ID=3&CompanyID=9&UpperLimit=30000ζID=0&InsuranceID=1&CompanyProportion=16ζID=12&InsuranceID=2&CompanyProportion=8").Code);
             Assert.Equal(100, settings.SaveLegalUnitAndDetail("CompanyID=9&UpperLimit=30000").Code);
 
-            Assert.Equal("Update HR_LegalUnit_UpperLowerLimit Set CompanyID=N'9',UpdateTime=GetDate(),UpdateUserId=1001,UpperLimit=N'30000' Where 1=1 AND ID=3 \n"
-                + "Insert Into HR_InsuranceDetail(CompanyProportion,CreateDate,CreateUserID,InsuranceID,UpdateDate,UpdateUserID) Values(N'16','now',1001,N'1','now',1001) \n"
-                + "Update HR_InsuranceDetail Set CompanyProportion=N'8',InsuranceID=N'2',UpdateDate=GetDate(),UpdateUserID=1001 Where 1=1 AND ID=12 \n",
+            Assert.Equal("Update HR_LegalUnit_UpperLowerLimit Set [CompanyID]=N'9',[UpdateTime]=GetDate(),[UpdateUserId]=1001,[UpperLimit]=N'30000' Where 1=1 AND ID=3 \n"
+                + "Insert Into HR_InsuranceDetail([CompanyProportion],[CreateDate],[CreateUserID],[InsuranceID],[UpdateDate],[UpdateUserID]) Values(N'16','now',1001,N'1','now',1001) \n"
+                + "Update HR_InsuranceDetail Set [CompanyProportion]=N'8',[InsuranceID]=N'2',[UpdateDate]=GetDate(),[UpdateUserID]=1001 Where 1=1 AND ID=12 \n",
                 Stamped(StandInDb.Commands[0].Text));
-            Assert.Equal("Insert Into HR_LegalUnit_UpperLowerLimit(CompanyID,CreateTime,CreateUserId,UpdateTime,UpdateUserId,UpperLimit) Values(N'9',GetDate(),1001,GetDate(),1001,N'30000') \n",
+            Assert.Equal("Insert Into HR_LegalUnit_UpperLowerLimit([CompanyID],[CreateTime],[CreateUserId],[UpdateTime],[UpdateUserId],[UpperLimit]) Values(N'9',GetDate(),1001,GetDate(),1001,N'30000') \n",
                 StandInDb.Commands[1].Text);
         }
     }

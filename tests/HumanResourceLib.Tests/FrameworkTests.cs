@@ -38,7 +38,7 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, new TargetKind().SaveDetail(ht).Code);
 
-            Assert.Equal("Insert Into HR_AssessTarget_KindDetail(CreateUserID,Express,ExpressChinese,QuarterExpress,UpdateTime,UpdateUserID) "
+            Assert.Equal("Insert Into HR_AssessTarget_KindDetail([CreateUserID],[Express],[ExpressChinese],[QuarterExpress],[UpdateTime],[UpdateUserID]) "
                 + "Values(1001,N'(销售额+回款)*0.1',N'（销售额＋回款）×０.１',N'销售额/3',GetDate(),1001) \n", StandInDb.Commands.Single().Text);
         }
 

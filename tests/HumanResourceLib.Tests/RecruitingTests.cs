@@ -77,7 +77,7 @@ namespace HumanResourceLib.Tests
                 Assert.All(bodies.Take(6), b => Assert.EndsWith("\"accessToken\":\"T1\" }", b));
                 Assert.All(bodies.Skip(6), b => Assert.EndsWith("\"accessToken\":\"T2\" }", b));
                 RecordedCommand synced = StandInDb.Commands.First(c => c.Text.StartsWith("Update WEB_JobSeeker"));
-                Assert.Contains(",SyncResult=N'同步成功！' Where 1=1  And ID in (select f1 from f_splitstr(12,','))", synced.Text);
+                Assert.Contains(",[SyncResult]=N'同步成功！' Where 1=1  And ID in (select f1 from f_splitstr(12,','))", synced.Text);
                 Assert.Equal("12", StandInDb.Commands.First(c => c.Type == CommandType.StoredProcedure)["JobSeekerID"]);
             }
         }
@@ -100,7 +100,7 @@ namespace HumanResourceLib.Tests
                 Assert.Equal("人才库基本信息导入报错!", refused.Summary);
                 Assert.Equal(new[] { StartSession, PutData, StartSession, PutData }, site.Requests.Select(r => r.Path));
                 Assert.EndsWith("\"accessToken\":\"\" }", site.Requests[1].Body);
-                Assert.Contains("SyncResult=N'人才库基本信息导入报错！'", StandInDb.Commands.First(c => c.Text.StartsWith("Update WEB_JobSeeker")).Text);
+                Assert.Contains("[SyncResult]=N'人才库基本信息导入报错！'", StandInDb.Commands.First(c => c.Text.StartsWith("Update WEB_JobSeeker")).Text);
                 Assert.Contains(StandInDb.Commands, c => c.Text.Contains("System_EHR_OperationLog") && c.Text.Contains("N'令牌无效'"));
                 deadSite = site.BaseUrl;
             }
@@ -127,7 +127,7 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, saved.Code);
             Assert.Equal(3001, id);
-            Assert.Equal("Declare @ID bigint \nInsert Into WEB_JobSeeker(AttachmentID,CreateUserID,IDCard,IsPool,Mobile,Name,UpdateUserID) "
+            Assert.Equal("Declare @ID bigint \nInsert Into WEB_JobSeeker([AttachmentID],[CreateUserID],[IDCard],[IsPool],[Mobile],[Name],[UpdateUserID]) "
                 + "Values(900,1001,N'110101199001011234',1,N'13800000000',N'赵六',1001) \nSelect @ID=SCOPE_IDENTITY() \n  Select @ID As JobID", Sent("Insert Into").Text);
             Assert.Equal(-100, refused.Code);
             Assert.Equal("已经存在证件号码为\"110101198001010000\"的资料!", refused.Summary);
@@ -241,12 +241,12 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, new JobApplicationUser().Delete("9,10").Code);
 
             string added = StandInDb.Commands[0].Text;
-            Assert.Contains("Insert Into JOB_ApplicationUser(CreateDate,CreateUserID,Name,PostPublishID,Status,UpdateDate,UpdateUserID,UserID)", added);
+            Assert.Contains("Insert Into JOB_ApplicationUser([CreateDate],[CreateUserID],[Name],[PostPublishID],[Status],[UpdateDate],[UpdateUserID],[UserID])", added);
             Assert.Contains(",1001,N'赵六',N'5',N'0',", added);
             Assert.Contains(",1001,1001) \nSelect @ID=SCOPE_IDENTITY() \nUPDATE JOB_PostPublish SET ApplyNum=ISNULL(ApplyNum,0) + 1 Where ID=5Insert Into System_TimeMessage", added);
             Assert.EndsWith("'招聘管理'FROM dbo.JOB_PostPublish A WITH(NOLOCK) Where ID=5", added);
-            Assert.Contains("Set Name=N'赵七',UpdateDate='", StandInDb.Commands[1].Text);
-            Assert.EndsWith("UpdateUserID=1001 Where 1=1 AND ID=9 \n", StandInDb.Commands[1].Text);
+            Assert.Contains("Set [Name]=N'赵七',[UpdateDate]='", StandInDb.Commands[1].Text);
+            Assert.EndsWith("[UpdateUserID]=1001 Where 1=1 AND ID=9 \n", StandInDb.Commands[1].Text);
             RecordedCommand followed = StandInDb.Commands[2];
             Assert.Equal("9,10", followed["ApplicationID"]);
             Assert.Equal(DBNull.Value, followed["Remark"]);
@@ -281,7 +281,7 @@ namespace HumanResourceLib.Tests
             Assert.EndsWith(" INSERT INTO JOB_PostGradeLevelDetail(JobPostID,GradeLevelID,CreateUserID,CreateDate) SELECT @ID,F1,'1001',GETDATE() FROM f_splitstr('1,2',',')",
                 StandInDb.Commands[0].Text);
             string edit = StandInDb.Commands[1].Text;
-            Assert.Contains("GradeLevelID=N'2,4',JobPostName=N'会计',", edit);
+            Assert.Contains("[GradeLevelID]=N'2,4',[JobPostName]=N'会计',", edit);
             Assert.Contains(" SELECT '3',A.F1,'1001',GETDATE() FROM f_splitstr('2,4',',') A LEFT JOIN JOB_PostGradeLevelDetail B ON A.F1=B.GradeLevelID AND B.JobPostID=3", edit);
             Assert.EndsWith(" WHERE JobPostID='3' AND GradeLevelID NOT IN(SELECT F1 FROM f_splitstr('2,4',','))", edit);
             Assert.Equal(new object[] { "1", "3", UserID }, new[] { "Status", "ID", "UpdateUserID" }.Select(n => StandInDb.Commands[2][n]));
@@ -297,7 +297,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, new JobPostPublish().Publish("5", "1").Code);
 
             RecordedCommand saved = Sent("Insert Into JOB_PostPublish");
-            Assert.Contains("Insert Into JOB_PostPublish(CloseDate,CreateDate,CreateUserID,KindID,Number,RemindDepartmentID,UpdateDate,UpdateUserID)", saved.Text);
+            Assert.Contains("Insert Into JOB_PostPublish([CloseDate],[CreateDate],[CreateUserID],[KindID],[Number],[RemindDepartmentID],[UpdateDate],[UpdateUserID])", saved.Text);
             Assert.EndsWith("WHERE U.IsDifficulty IN(1,2) AND U.UserStatus='1'  AND U.DepartmentID IN (10,11)", saved.Text);
             Assert.Equal(new object[] { "会计", "2", "2026-05-01" }, new[] { "RemindJobPostName", "RemindNumber", "RemindCloseDate" }.Select(n => saved[n]));
             RecordedCommand published = Sent("Update JOB_PostPublish SET Status=@Status");

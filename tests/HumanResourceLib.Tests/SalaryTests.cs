@@ -420,7 +420,7 @@ namespace HumanResourceLib.Tests
             Assert.Contains("where mail.rowIndex between 6 and  10", StandInDb.Commands[0].Text);
             Assert.Equal(100, saved.Code);
             string sql = StandInDb.Commands[1].Text;
-            Assert.Contains("Insert Into HR_SalaryTotalOverallCost(CreateTime,CreateUserID,DepartmentID,IsAnnualBonus,IsMax,Money,UpdateTime,UpdateUserId)", sql);
+            Assert.Contains("Insert Into HR_SalaryTotalOverallCost([CreateTime],[CreateUserID],[DepartmentID],[IsAnnualBonus],[IsMax],[Money],[UpdateTime],[UpdateUserId])", sql);
             Assert.EndsWith(" update HR_SalaryTotalOverallCost set ismax=0 where id<>@ID AND departmentid IN (10,11) AND IsAnnualBonus='1'", sql);
         }
 
@@ -594,7 +594,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(15, rc.Code);
             Assert.Equal("操作成功!", rc.Summary);
             string sql = Sent("HR_Salary_CreateSalaryTemp").Text;
-            Assert.Contains("Insert Into HR_SalarySet(CreateUserID,SalaryID,SalaryName,SalaryType,UpdateUserID) Values(1001,N'S7',N'绩效',N'4',1001)", sql);
+            Assert.Contains("Insert Into HR_SalarySet([CreateUserID],[SalaryID],[SalaryName],[SalaryType],[UpdateUserID]) Values(1001,N'S7',N'绩效',N'4',1001)", sql);
             Assert.Contains("'[基本工资]*0.1'", sql);
             Assert.Contains("@SalaryID", sql.Substring(sql.IndexOf("Insert Into HR_SalaryLevel\n")));
             Assert.Contains("Select @SalaryLevelID=SCOPE_IDENTITY() \nInsert Into HR_SalaryLevelList(SalaryLevelID,TypeID,[SID])\nSelect @SalaryLevelID,'Post',F1 From dbo.f_splitstr(", sql);
@@ -620,7 +620,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, level.Save("ID=3&LevelMoney=5000ζPost=5&LevelMoney=4000ζζID=9&LevelMoney=1").Code);
             level.QueryLinkSalary("基本'工资");
 
-            Assert.Equal("Update HR_SalaryLevel Set LevelMoney=N'5000' Where 1=1 AND ID=3 \nInsert Into HR_SalaryLevel(LevelMoney,Post) Values(N'4000',N'5') \n", StandInDb.Commands[0].Text);
+            Assert.Equal("Update HR_SalaryLevel Set [LevelMoney]=N'5000' Where 1=1 AND ID=3 \nInsert Into HR_SalaryLevel([LevelMoney],[Post]) Values(N'4000',N'5') \n", StandInDb.Commands[0].Text);
             Assert.Contains("And A.Express Like '%[[]基本''工资]%'", StandInDb.Commands[1].Text);
         }
 
@@ -717,7 +717,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, log.SetLastOperateLog().Code);
 
             Assert.Equal("\nIF Not Exists(Select 1 From HR_SalaryOperateLog Where GUID='g''1')\nBegin \nDeclare @ID bigint \n"
-                + "Insert Into HR_SalaryOperateLog(GUID,Status,UserID) Values(N'g''1',1,1001) \nSelect @ID=SCOPE_IDENTITY() \n\nEnd\n", StandInDb.Commands[0].Text);
+                + "Insert Into HR_SalaryOperateLog([GUID],[Status],[UserID]) Values(N'g''1',1,1001) \nSelect @ID=SCOPE_IDENTITY() \n\nEnd\n", StandInDb.Commands[0].Text);
             Assert.EndsWith("Where CreateUserID=1001", StandInDb.Commands[1].Text);
             Assert.Contains("And A.Status IN(1,2) And A.GUID='g1' Order By ID Desc", StandInDb.Commands[2].Text);
             Assert.Equal(UserID, StandInDb.Commands[3]["UserID"]);
@@ -732,11 +732,11 @@ namespace HumanResourceLib.Tests
             Assert.Equal(100, subsidy.Save("ID=8&Money=260").Code);
             Assert.Equal(100, subsidy.Del("5,6").Code);
 
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_SalarySubsidyDetail(CreateDate,CreateUserID,Money,SubsidyID,UpdateDate,UpdateUserID,UserID) Values(N'", StandInDb.Commands[0].Text);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_SalarySubsidyDetail([CreateDate],[CreateUserID],[Money],[SubsidyID],[UpdateDate],[UpdateUserID],[UserID]) Values(N'", StandInDb.Commands[0].Text);
             Assert.Contains("',N'1001',N'200',N'3',N'", StandInDb.Commands[0].Text);
             Assert.EndsWith("',N'1001',N'1002') \nSelect @ID=SCOPE_IDENTITY() \n", StandInDb.Commands[0].Text);
-            Assert.StartsWith("Update HR_SalarySubsidyDetail Set Money=N'260',UpdateDate=N'", StandInDb.Commands[1].Text);
-            Assert.EndsWith("',UpdateUserID=N'1001' Where 1=1 AND ID=8 \n", StandInDb.Commands[1].Text);
+            Assert.StartsWith("Update HR_SalarySubsidyDetail Set [Money]=N'260',[UpdateDate]=N'", StandInDb.Commands[1].Text);
+            Assert.EndsWith("',[UpdateUserID]=N'1001' Where 1=1 AND ID=8 \n", StandInDb.Commands[1].Text);
             Assert.Equal("5,6", StandInDb.Commands[2]["ID"]);
             Assert.Contains("WHERE ID in(SELECT F1 FROM dbo.f_splitstr(@ID,','))", StandInDb.Commands[2].Text);
         }
@@ -776,7 +776,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal("该填报项已经被使用，不能删除！", used.Summary);
             Assert.Equal(new object[] { 4L, 1L }, new[] { "ID", "IsDel" }.Select(n => StandInDb.Commands[1][n]).ToArray());
             Assert.Equal(100, saved.Code);
-            Assert.Contains("Insert Into HR_SalaryMonthFillSet(CreateDate,CreateUserID,FillSetName) Values(N'", StandInDb.Commands[2].Text);
+            Assert.Contains("Insert Into HR_SalaryMonthFillSet([CreateDate],[CreateUserID],[FillSetName]) Values(N'", StandInDb.Commands[2].Text);
             Assert.Contains("',N'1001',N'夜班补贴')", StandInDb.Commands[2].Text);
             Assert.Equal("HR_SalaryMonthFill_CreateView", StandInDb.Commands[3].Text);
         }
@@ -834,7 +834,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal("保存成功！", saved.Summary);
             Assert.EndsWith(" AND A.PostTitle='440102' AND A.UserName='李四'", StandInDb.Commands[StandInDb.Commands.Count - 2].Text);
             string insert = StandInDb.Commands.Last().Text;
-            Assert.Contains("Insert Into HR_SalaryMonthAssessFill(CreateDate,CreateUserID,GUID,PostTitle,Score,UserID,UserName) Values(N'", insert);
+            Assert.Contains("Insert Into HR_SalaryMonthAssessFill([CreateDate],[CreateUserID],[GUID],[PostTitle],[Score],[UserID],[UserName]) Values(N'", insert);
             Assert.Contains("',1001,N'G1',N'440102',N'95',N'1002',N'李四')", insert);
         }
 
@@ -852,7 +852,7 @@ namespace HumanResourceLib.Tests
             RecordedCommand query = StandInDb.Commands[0];
             Assert.Contains("AND DR.UserID='1001' Where 1=1 \n AND A.TaskID=@TaskID  AND A.GUID=@GUID  Order by A.ID,B.OrderID ", query.Text);
             Assert.Equal(new object[] { "T1", "G1" }, new[] { "TaskID", "GUID" }.Select(n => query[n]).ToArray());
-            Assert.Contains("Insert Into HR_SalaryMonthFillTemp(CreateDate,CreateUserID,GUID,Money) Values(N'", StandInDb.Commands[1].Text);
+            Assert.Contains("Insert Into HR_SalaryMonthFillTemp([CreateDate],[CreateUserID],[GUID],[Money]) Values(N'", StandInDb.Commands[1].Text);
             Assert.Contains("',1001,N'G1',N'300')", StandInDb.Commands[1].Text);
             Assert.Equal(new object[] { UserID, "T1", "G1" }, new[] { "UserID", "TaskID", "GUID" }.Select(n => StandInDb.Commands[2][n]).ToArray());
             Assert.Equal("Delete from HR_SalaryMonthFIll Where 1=1 AND GUID=@GUID ", StandInDb.Commands[3].Text);
@@ -886,14 +886,14 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, child.Code);
             string insert = Sent("Insert Into HR_SalaryPartnershipIncomeSet").Text;
-            Assert.Contains("Insert Into HR_SalaryPartnershipIncomeSet(AncestorID,CreateDate,CreateUserID,FileID,IncomeSetName,ParentID) Values(N'|0||5|',N'", insert);
+            Assert.Contains("Insert Into HR_SalaryPartnershipIncomeSet([AncestorID],[CreateDate],[CreateUserID],[FileID],[IncomeSetName],[ParentID]) Values(N'|0||5|',N'", insert);
             Assert.Contains("',N'1001',501,N'项目分红',N'5')", insert);
             Assert.Equal(new object[] { "501", UserID }, new[] { "FileID", "CreateUserID" }.Select(n => Sent("Update System_File")[n]).ToArray());
             Assert.Equal("HR_SalaryPartnershipIncome_CreateView", StandInDb.Commands.Last().Text);
             StandInDb.Reset();
             Assert.Equal("上级项目不存在！", set.Save("IncomeSetName=分红&ParentID=9").Summary);
             Assert.Equal(100, set.Save("IncomeSetName=分红&FileID=7").Code);
-            Assert.Contains("(AncestorID,CreateDate,CreateUserID,FileID,IncomeSetName,ParentID) Values(N'|0|',", Sent("Insert Into").Text);
+            Assert.Contains("([AncestorID],[CreateDate],[CreateUserID],[FileID],[IncomeSetName],[ParentID]) Values(N'|0|',", Sent("Insert Into").Text);
         }
 
         [Fact]
@@ -914,7 +914,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal("保存成功！", saved.Summary);
             Assert.EndsWith(" AND A.IncomeSetName='分红' Order By A.OrderID,A.ID \n", StandInDb.Commands[StandInDb.Commands.Count - 2].Text);
             string insert = StandInDb.Commands.Last().Text;
-            Assert.Contains("Insert Into HR_SalaryPartnershipIncome(CreateDate,CreateUserID,GUID,IncomeSetID,Money,PostTitle,UserID,UserName) Values(N'", insert);
+            Assert.Contains("Insert Into HR_SalaryPartnershipIncome([CreateDate],[CreateUserID],[GUID],[IncomeSetID],[Money],[PostTitle],[UserID],[UserName]) Values(N'", insert);
             Assert.Contains("',1001,N'G1',N'6',N'800',N'440102',N'1002',N'李四')", insert);
         }
 
@@ -928,11 +928,11 @@ namespace HumanResourceLib.Tests
             set.Query(new Hashtable { { "Name", "财务" } });
 
             RecordedCommand added = StandInDb.Commands[0], changed = StandInDb.Commands[1];
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_SalaryUserSet(CreateUserID,Name,PayUserID,UpdateUserID) Values(1001,N'财务查看',N'1002,1003',1001)", added.Text);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_SalaryUserSet([CreateUserID],[Name],[PayUserID],[UpdateUserID]) Values(1001,N'财务查看',N'1002,1003',1001)", added.Text);
             Assert.Contains("\nDelete From HR_SalaryUserSetDetail Where SUID=@ID \n", added.Text);
             Assert.Contains("SELECT @ID,F1,'1001',GETDATE() \nFROM dbo.f_splitstr(@PayUserID,',') A", added.Text);
             Assert.Equal("1002,1003", added["PayUserID"]);
-            Assert.Contains("Update HR_SalaryUserSet Set PayUserID=NULL,UpdateDate=GetDate(),UpdateUserID=1001 Where 1=1 AND ID=4", changed.Text);
+            Assert.Contains("Update HR_SalaryUserSet Set [PayUserID]=NULL,[UpdateDate]=GetDate(),[UpdateUserID]=1001 Where 1=1 AND ID=4", changed.Text);
             Assert.DoesNotContain("INSERT INTO HR_SalaryUserSetDetail", changed.Text);
             Assert.Equal(new object[] { "财务", UserID }, new[] { "Name", "opUserID" }.Select(n => StandInDb.Commands[2][n]).ToArray());
         }

@@ -29,7 +29,7 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, rc.Code);
             RecordedCommand sql = StandInDb.Commands.Single();
-            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_WorkClass(ApplyDepartmentID,ClassName,CreateUserID,OnTime1,PostID,UpdateDate,UpdateUserID) Values(N'10',N'早班',1001,N'08:30',N'31,32',N'", sql.Text);
+            Assert.StartsWith("Declare @ID bigint \nInsert Into HR_WorkClass([ApplyDepartmentID],[ClassName],[CreateUserID],[OnTime1],[PostID],[UpdateDate],[UpdateUserID]) Values(N'10',N'早班',1001,N'08:30',N'31,32',N'", sql.Text);
             Assert.Contains("INSERT INTO HR_WorkClass_Post(ClassID,PostID,CreateUserID,CreateDate) \n Select @ID,F1,'1001',GETDATE() FROM dbo.f_splitstr(@PostIDs,',')", sql.Text);
             Assert.Contains("SELECT @ID,@OverMinutes1,@LaterMinutes1,@OrderID1,'1001',GETDATE()", sql.Text);
             Assert.Contains("Insert Into HR_WorkClassLog", sql.Text);
@@ -45,8 +45,8 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, rc.Code);
             RecordedCommand update = Sent("Update HR_WorkClass Set");
-            Assert.StartsWith("Update HR_WorkClass Set OffTime1=N'17:30',UpdateDate=N'", update.Text);
-            Assert.Contains("UpdateUserID=1001 Where 1=1 AND ID=7 \n DELETE FROM HR_WorkClass_OverRule WHERE ClassID='7' ", update.Text);
+            Assert.StartsWith("Update HR_WorkClass Set [OffTime1]=N'17:30',[UpdateDate]=N'", update.Text);
+            Assert.Contains("[UpdateUserID]=1001 Where 1=1 AND ID=7 \n DELETE FROM HR_WorkClass_OverRule WHERE ClassID='7' ", update.Text);
             Awaited("HR_WorkClassDetail_Reset", c => c.Text == "HR_WorkClassDetail_Reset");
             RecordedCommand reset = Sent("HR_WorkClassDetail_Reset");
             Assert.Equal(CommandType.StoredProcedure, reset.Type);
@@ -316,8 +316,8 @@ namespace HumanResourceLib.Tests
                 Assert.Equal(1, (int)total["paras"]["WorkCity"]);
             }
             RecordedCommand done = StandInDb.Commands.Last();
-            Assert.StartsWith("Update hr_WorkCheckAudit Set IsSync=1,SyncEndTime='", done.Text);
-            Assert.Contains("SyncResult=N'同步成功！' Where 1=1  And ID in (select f1 from f_splitstr(@AuditID,','))", done.Text);
+            Assert.StartsWith("Update hr_WorkCheckAudit Set [IsSync]=1,[SyncEndTime]='", done.Text);
+            Assert.Contains("[SyncResult]=N'同步成功！' Where 1=1  And ID in (select f1 from f_splitstr(@AuditID,','))", done.Text);
             Assert.Equal("88", done["AuditID"]);
             Assert.Contains(StandInDb.Commands, c => c.Text.StartsWith("Declare @ID bigint \nInsert Into System_EHR_OperationLog") && c.Text.Contains("N'同步成功！'"));
         }
@@ -337,13 +337,13 @@ namespace HumanResourceLib.Tests
 
                 Assert.Equal(2, pushed.Code);
                 Assert.Equal("考勤数据同步中...", pushed.Summary);
-                Awaited("IsSync=-100", c => c.Text.Contains("IsSync=-100"));
+                Awaited("[IsSync]=-100", c => c.Text.Contains("[IsSync]=-100"));
                 Assert.Single(server.Requests, r => r.Path == PutData);
                 deadUrl = server.BaseUrl;
             }
             string[] marks = StandInDb.Commands.Where(c => c.Text.StartsWith("Update hr_WorkCheckAudit")).Select(c => c.Text).ToArray();
-            Assert.StartsWith("Update hr_WorkCheckAudit Set IsSync=2,SyncResult=N'考勤数据同步中...',SyncTime='", marks[0]);
-            Assert.StartsWith("Update hr_WorkCheckAudit Set IsSync=-100,SyncResult=N'考勤信息同步失败！' Where", marks[1]);
+            Assert.StartsWith("Update hr_WorkCheckAudit Set [IsSync]=2,[SyncResult]=N'考勤数据同步中...',[SyncTime]='", marks[0]);
+            Assert.StartsWith("Update hr_WorkCheckAudit Set [IsSync]=-100,[SyncResult]=N'考勤信息同步失败！' Where", marks[1]);
             Assert.Contains(StandInDb.Commands, c => c.Text.Contains("N'员工不存在'"));
 
             StandInDb.Reset();

@@ -79,12 +79,12 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(12, added.Code);
             string add = StandInDb.Commands[0].Text, rename = StandInDb.Commands[1].Text;
-            Assert.Contains("Insert Into HR_SalaryWell(OrderID,WellName) Values(N'3',N'住房公积金') \nSelect @ID=SCOPE_IDENTITY() \nSelect @WellID=SCOPE_IDENTITY() \n", add);
+            Assert.Contains("Insert Into HR_SalaryWell([OrderID],[WellName]) Values(N'3',N'住房公积金') \nSelect @ID=SCOPE_IDENTITY() \nSelect @WellID=SCOPE_IDENTITY() \n", add);
             Assert.Contains("exec ('alter table HR_SalaryTotalWelfareHistory  \n\tadd ['+@WellName+'] Money default(0) with values ')", add);
             Assert.EndsWith(" SELECT @WellID --exec HR_Salary_CreateSalaryTemp", add);
             Assert.Equal(12, renamed.Code);
             Assert.Contains("Select @WellID=12 \nSelect @OldWellName='HR_SalaryTotalWelfare.['+WellName+']' From HR_SalaryWell Where ID=@WellID", rename);
-            Assert.Contains("Update HR_SalaryWell Set WellName=N'公积金' Where 1=1 AND ID=12", rename);
+            Assert.Contains("Update HR_SalaryWell Set [WellName]=N'公积金' Where 1=1 AND ID=12", rename);
             Assert.Equal(-100, failed.Code);
         }
 
@@ -189,7 +189,7 @@ namespace HumanResourceLib.Tests
             result.Delete("", "G'1");
 
             Assert.EndsWith(" Where 1=1 \r\n AND A.TaskID='T''1'  Order by A.ID,B.OrderID ", StandInDb.Commands[0].Text);
-            Assert.Contains("Insert Into HR_SalaryUserWellFillTemp(CreateDate,CreateUserID,GUID,WellID) Values(N'", StandInDb.Commands[1].Text);
+            Assert.Contains("Insert Into HR_SalaryUserWellFillTemp([CreateDate],[CreateUserID],[GUID],[WellID]) Values(N'", StandInDb.Commands[1].Text);
             Assert.Contains("',1001,N'G1',N'3')", StandInDb.Commands[1].Text);
             Assert.Equal(new object[] { UserID, "T1", "G1" }, new[] { "UserID", "TaskID", "GUID" }.Select(n => StandInDb.Commands[2][n]).ToArray());
             Assert.Equal("Delete from HR_SalaryUserWellFill Where 1=1 AND GUID='G''1' ", StandInDb.Commands[3].Text);
