@@ -17,7 +17,8 @@ namespace COSystemLib.Business
             {
                 KindItem item = new KindItem(dr);
                 KindItem parent = item.Layer == 1 ? root : root.getChildById(item.Parent);
-                parent.addChild(item);
+                if (parent != null)
+                    parent.addChild(item);
             }
         }
 

@@ -57,5 +57,18 @@ namespace HumanResourceLib.Tests
             Assert.Equal(new[] { "制度", "--人事制度", "----考勤制度", "表格", "---请选择---" }, list.Items.Cast<ListItem>().Select(i => i.Text));
             Assert.Equal("4", list.SelectedValue);
         }
+
+        [Fact]
+        public void KindTreeLeavesOutAKindWhoseParentIsGone()
+        {
+            StandInDb.Load("WEB_ResourceKind", "KindID,KindName,Parent,Layer",
+                new object[] { "1", "制度", "0", 1 },
+                new object[] { "5", "旧表格", "9", 2 });
+            DropDownList list = new DropDownList();
+
+            new Kind().KdSelect(list, "1");
+
+            Assert.Equal(new[] { "制度", "---请选择---" }, list.Items.Cast<ListItem>().Select(i => i.Text));
+        }
     }
 }
