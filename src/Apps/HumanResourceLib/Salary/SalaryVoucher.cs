@@ -74,6 +74,7 @@ namespace HumanResourceLib.Salary
         public COSystemLib.Base.ReturnCode Detele(string ID)
         {
             COSystemLib.Base.ReturnCode returnCode = new ReturnCode();
+            ID = PublicFuction.FormatIN(ID);
             DataTable dt = Query(" AND A.ID IN(" + ID + ")");
             if (dt.Rows.Count > 0)
             {
