@@ -89,6 +89,7 @@ namespace HumanResourceLib.Salary
         public COSystemLib.Base.ReturnCode DeteleForU8(string CAID)
         {
             COSystemLib.Base.ReturnCode returncode = new ReturnCode();
+            CAID = PublicFuction.FormatIN(CAID);
             DataTable dt = QueryForU8(" AND A.CAID IN(" + CAID + ")");
             if (dt.Rows.Count > 0)
             {
