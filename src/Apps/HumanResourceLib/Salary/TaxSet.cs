@@ -71,7 +71,7 @@ namespace HumanResourceLib.Salary
             Parameters.addParameter("@scale", scale);
             Parameters.addParameter("@kMoney", kMoney);
             Parameters.addParameter("@summary", summary);
-            Parameters.addConditions("AND", "ID=" + id);
+            Parameters.addConditions("AND", "ID=" + PublicFuction.CNullToInt64(id));
             return submit(COSystemLib.BusinessBase.OperatorType.Update, COSystemLib.BusinessBase.LoggerType.Log);
         }
 
@@ -82,7 +82,7 @@ namespace HumanResourceLib.Salary
         /// <returns></returns>
         public int delete(string Id)
         {
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + PublicFuction.CNullToInt64(Id));
             return submit(COSystemLib.BusinessBase.OperatorType.Delete);
         }
 
