@@ -730,6 +730,8 @@ namespace HumanResourceLib.Tests
             Assert.Contains("Select @BeginDate='2026-03-15',@EndDate='2026-03-16'", MiddleDatabaseErrors()[0]);
             Assert.Equal(100, go.Code);
             Assert.Equal("0", StandInDb.Commands.Last()["ParamValue"]);
+            new App().QueryStatus(" AND SN='SN01'");
+            Assert.EndsWith("FROM iclock WITH(NOLOCK) WHERE 1=1  AND SN='SN01'", MiddleDatabaseErrors().Last());
         }
     }
 }

@@ -1260,16 +1260,20 @@ End
         public static void GetWorkCheckInfo()
         {
             DataTable dtWcr = new DataTable();
-            string strSql = "SELECT Top 100 A.ID,A.UserCode,A.UserID,A.CheckTime,A.IP,A.SN FROM HR_WorkCheckRecord A WITH(NOLOCK) Where A.Flag=0 ";
-            if (!String.IsNullOrEmpty(strSql))
+            long lastID = 0;
+            do
             {
-                dtWcr = DataQuery(strSql);
-            }
-            if (dtWcr != null && dtWcr.Rows.Count > 0)
-            {
-                WorkCheckRecordProcess(dtWcr);
-                GetWorkCheckInfo();
-            }
+                string strSql = "SELECT Top 100 A.ID,A.UserCode,A.UserID,A.CheckTime,A.IP,A.SN FROM HR_WorkCheckRecord A WITH(NOLOCK) Where A.Flag=0 And A.ID>" + lastID + " Order By A.ID ";
+                if (!String.IsNullOrEmpty(strSql))
+                {
+                    dtWcr = DataQuery(strSql);
+                }
+                if (dtWcr != null && dtWcr.Rows.Count > 0)
+                {
+                    WorkCheckRecordProcess(dtWcr);
+                    lastID = PublicFuction.CNullToInt64(dtWcr.Rows[dtWcr.Rows.Count - 1]["ID"]);
+                }
+            } while (dtWcr != null && dtWcr.Rows.Count > 0);
         }
 
         /// <summary>
@@ -1486,6 +1490,10 @@ FROM HR_WorkCheckRecord A WITH(NOLOCK) Where A.Flag=0 And ID>={0}", ID);
                     WHEN DATEDIFF(SECOND,lastactivity,GETDATE())>200 THEN '否'
                     ELSE '是' END AS ZKStatusName  
                     FROM iclock WITH(NOLOCK) WHERE 1=1";
+            if (!String.IsNullOrEmpty(Condition))
+            {
+                sql += " " + Condition;
+            }
             if (!String.IsNullOrEmpty(sql))
             {
                 rc = ExecuteDataSet(sql, ref dt);
