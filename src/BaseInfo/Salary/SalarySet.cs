@@ -157,7 +157,7 @@ Update HR_SalaryOperateLog Set [Status]=0,SaveTime=GETDATE() Where [Status]=1 An
                     ht.Add("UpdateUserID", COSystemLib.Ado.SystemUsers.UserID);
                     sbSql.Append(COSystemLib.Base.PublicFunction.GetInsertSql(ht, "HR_SalarySet"));
                 }
-                sbSql.Append(@"Declare @SalaryName varchar(200)
+                sbSql.Append(@"Declare @SalaryName varchar(200),@SalaryColumn varchar(500)
 Select @SalaryName=SalaryName From HR_SalarySet WITH(NOLOCK) Where ID=@ID 
 if(@OldSalaryName Is Not Null) AND exists( 
 	select 1 from sysobjects a left join sysColumns b on a.id=b.id 
@@ -173,8 +173,9 @@ if Not exists(
 	where a.name='HR_SalaryReportDetail' and b.name=@SalaryName  
 ) 
  begin 
+	select @SalaryColumn=replace(@SalaryName,']',']]') 
 	exec ('alter table HR_SalaryReportDetail  
-	add ['+@SalaryName+'] Money default(0) ') 
+	add ['+@SalaryColumn+'] Money default(0) ') 
  end 
 end 
 if(@OldSalaryRemarkName Is Not Null) AND exists( 
@@ -192,8 +193,9 @@ if Not exists(
 	where a.name='HR_SalaryReportDetail' and b.name=@SalaryName+'备注'  
 ) 
  begin 
+	select @SalaryColumn=replace(@SalaryName+'备注',']',']]') 
 	exec ('alter table HR_SalaryReportDetail  
-	add ['+@SalaryName+'备注] varchar(max) ') 
+	add ['+@SalaryColumn+'] varchar(max) ') 
  end 
 end 
 ");
@@ -274,7 +276,7 @@ Delete HR_SalaryLevel Where SalaryID=@SalaryID
                             strValues.Append("GetDate(),");
                             break;
                         default:
-                            if (myEnumerator.Value.ToString().Substring(0, 1).Equals("@"))
+                            if (System.Text.RegularExpressions.Regex.IsMatch(myEnumerator.Value.ToString(), @"^@\w+$"))
                                 strValues.Append(COSystemLib.Base.PublicFuction.CStrToSqlStr(myEnumerator.Value.ToString()) + ",");
                             else
                                 strValues.Append("'" + COSystemLib.Base.PublicFuction.CStrToSqlStr(myEnumerator.Value.ToString()) + "',");
