@@ -350,7 +350,7 @@ Where 1=1  and  ( ','+A.PowerUsersID+',' like  '%," + PublicFuction.CNullToStr(S
         public string GetNameByKind(string kindID)
         {
             string templateName = string.Empty;
-            string sql = " SELECT KindName FROM WEB_ResourceKind WHERE KindID IN('" + kindID + "') ";
+            string sql = " SELECT KindName FROM WEB_ResourceKind WHERE KindID IN('" + PublicFuction.CNullToStr(kindID).Replace("'", "''") + "') ";
             DataTable dt = new DataTable();
             DataSource.Query(sql, null, dt);
             if (dt != null)
