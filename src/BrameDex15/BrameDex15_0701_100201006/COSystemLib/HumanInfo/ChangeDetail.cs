@@ -7,6 +7,7 @@ using COSystemLib.Base;
 using COSystemLib.BPMWorkFlow;
 using System.Web;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace HumanResourceLib.HumanInfo
 {
@@ -1620,10 +1621,10 @@ namespace HumanResourceLib.HumanInfo
             IDictionaryEnumerator hashEnum = ht.GetEnumerator();
             while (hashEnum.MoveNext())
             {
-                strSQLSet.Append("\n [" + hashEnum.Key.ToString() + "]=");
+                strSQLSet.Append("\n [" + hashEnum.Key.ToString().Replace("]", "]]") + "]=");
                 if (!hashEnum.Value.ToString().Trim().Equals(""))
                 {
-                    if (hashEnum.Value.ToString().IndexOf("()") > 0)
+                    if (hashEnum.Value.ToString().IndexOf("()") > 0 && Regex.IsMatch(hashEnum.Value.ToString().Trim(), @"^[A-Za-z_][A-Za-z0-9_\.]*\(\)$"))
                     {
                         strSQLSet.Append(hashEnum.Value.ToString() + ",");
                     }
