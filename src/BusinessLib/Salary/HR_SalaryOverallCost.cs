@@ -75,7 +75,7 @@ namespace HumanResourceLib.Salary
             string sql = @" 
                     Declare @DepID varchar(20)
                     Declare @IsAnnualBonus int
-                    select @DepID=DepartmentID,@IsAnnualBonus=IsAnnualBonus FROM HR_SalaryTotalOverallCost WITH(NOLOCK) where id=@ID
+                    select @DepID=DepartmentID,@IsAnnualBonus=ISNULL(IsAnnualBonus,0) FROM HR_SalaryTotalOverallCost WITH(NOLOCK) where id=@ID
                     update A set ismax=1 from HR_SalaryTotalOverallCost a 
                     where A.DepartmentID=@DepID AND StartDate=( select MAX(StartDate) from HR_SalaryTotalOverallCost where id<>@ID and DepartmentID=@DepID AND ISNULL(IsAnnualBonus,0)=@IsAnnualBonus)
                     DELETE FROM HR_SalaryTotalOverallCost WHERE ID =@ID ";
@@ -220,7 +220,7 @@ Delete From HR_SalaryOverallCost Where ID=@OverallCostID
                     ht.Remove("ID");
                     sb.Append(@"Select @OverallCostID=" + ID + @" 
 ");
-                    sb.Append(@"Select @OldOverallCostName='HR_SalaryTotalOverallCost.['+OverallCostName+']' From HR_SalaryOverallCost Where ID=@OverallCostID 
+                    sb.Append(@"Select @OldOverallCostName=OverallCostName From HR_SalaryOverallCost Where ID=@OverallCostID 
 ");
                     sb.Append(PublicFunction.GetUpdateSql(ht, "HR_SalaryOverallCost", ID));
                 }
@@ -233,11 +233,12 @@ Delete From HR_SalaryOverallCost Where ID=@OverallCostID
 
                 sb.Append(@"Declare @OverallCostName varchar(200)
 Select @OverallCostName=OverallCostName From HR_SalaryOverallCost Where ID=@OverallCostID 
-if(@OldOverallCostName Is Not Null) AND exists( 
+if(@OldOverallCostName Is Not Null) AND @OldOverallCostName<>@OverallCostName AND exists( 
 	select 1 from sysobjects a left join sysColumns b on a.id=b.id 
 	where a.name='HR_SalaryTotalOverallCost' and b.name=@OldOverallCostName  
 ) 
 Begin 
+  Set @OldOverallCostName='HR_SalaryTotalOverallCost.['+REPLACE(@OldOverallCostName,']',']]')+']' 
   EXEC  sp_rename   @OldOverallCostName,   @OverallCostName,   'COLUMN '  End 
 Else 
 Begin 
@@ -247,7 +248,7 @@ if Not exists(
 ) 
  begin 
 	exec ('alter table HR_SalaryTotalOverallCost  
-	add ['+@OverallCostName+'] Money default(0)  ') 
+	add ['+REPLACE(@OverallCostName,']',']]')+'] Money default(0)  ') 
 end 
 end 
 ");
@@ -397,11 +398,11 @@ end
 
                     if (ht["IsAnnualBonus"] != null && PublicFuction.CNullToStr(ht["IsAnnualBonus"]) == "1")
                     {
-                        sb.Append(" update HR_SalaryTotalOverallCost set ismax=0 where id<>@ID AND departmentid IN (" + PublicFuction.CNullToStr(ht["DepartmentID"]) + ") AND IsAnnualBonus='1'");
+                        sb.Append(" update HR_SalaryTotalOverallCost set ismax=0 where id<>@ID AND departmentid IN (" + PublicFuction.FormatIN(PublicFuction.CNullToStr(ht["DepartmentID"])) + ") AND IsAnnualBonus='1'");
                     }
                     else
                     {
-                        sb.Append(" update HR_SalaryTotalOverallCost set ismax=0 where id<>@ID AND departmentid IN (" + PublicFuction.CNullToStr(ht["DepartmentID"]) + ") AND ISNULL(IsAnnualBonus,0)<>'1'");
+                        sb.Append(" update HR_SalaryTotalOverallCost set ismax=0 where id<>@ID AND departmentid IN (" + PublicFuction.FormatIN(PublicFuction.CNullToStr(ht["DepartmentID"])) + ") AND ISNULL(IsAnnualBonus,0)<>'1'");
                     }
                 }
 
