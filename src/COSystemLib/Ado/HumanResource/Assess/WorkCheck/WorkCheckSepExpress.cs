@@ -229,7 +229,7 @@ Select @ID,'" + PublicFuction.CStrToSqlStr(denum.Key.ToString()) + @"',F1 From d
                         {
                             sRow = " WHEN 1=1 ";
                         }
-                        sqlD = sqlD + sRow + " THEN ''" + ls[i].Result + "''";
+                        sqlD = sqlD + ToSqlText(sRow) + " THEN ''" + ToSqlText(ToSqlText(ls[i].Result)) + "''";
                         #endregion
                     }
                     #endregion
