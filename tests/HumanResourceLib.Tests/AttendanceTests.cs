@@ -189,6 +189,8 @@ namespace HumanResourceLib.Tests
             Assert.Contains("b.name='调休]假') \nBegin alter table HR_SalaryTotalTemp add [调休]]假] Money default(0) END", sql);
             Assert.Equal(2, StandInDb.Commands.Count(c => c.Text.Contains("exec HR_Salary_CreateSalaryTemp")));
             Assert.Equal("4,9", missing);
+            new WorkCheckType().update("年假", "#00ff00", "带薪", "1", "", "1", "5");
+            Assert.Equal("1", Sent("UPDATE HR_WorkCheckType")["TypeID"]);
         }
 
         [Fact]

@@ -153,7 +153,7 @@ namespace HumanResourceLib.Assess.WorkCheck
         public int update(string workCheckName, string color, string summary, string TypeID, string Mark, string units, string id)
         {
             Parameters.addParameter("@workCheckName", workCheckName);
-            Parameters.addParameter("@TypeID", "2");
+            Parameters.addParameter("@TypeID", (TypeID != null && TypeID.Equals("2")) ? "2" : "1");
             Parameters.addParameter("@Mark", Mark);
             Parameters.addParameter("@color", color);
             if (units != null && !units.Equals(""))
