@@ -562,6 +562,10 @@ namespace HumanResourceLib.Tests
             Assert.Equal("1,2", set.GetContractType());
             Assert.Equal(new[] { "7月薪", "8年薪", "0---请选择---" }, select.Items.Cast<ListItem>().Select(i => i.Value + i.Text));
             Assert.Equal("8", select.Value);
+
+            // clearing the flag of the default account looks for another default than this one
+            set.update("月薪", "|S3", "0", "3", "1", "7");
+            Assert.Equal("select * from hr_salaryAccountSet where accountFlag=1 and ID<>7 ", StandInDb.Commands.Last(c => c.Text.Contains("where accountFlag=1")).Text);
         }
 
         [Fact]
