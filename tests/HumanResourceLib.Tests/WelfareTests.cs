@@ -80,10 +80,11 @@ namespace HumanResourceLib.Tests
             Assert.Equal(12, added.Code);
             string add = StandInDb.Commands[0].Text, rename = StandInDb.Commands[1].Text;
             Assert.Contains("Insert Into HR_SalaryWell([OrderID],[WellName]) Values(N'3',N'住房公积金') \nSelect @ID=SCOPE_IDENTITY() \nSelect @WellID=SCOPE_IDENTITY() \n", add);
-            Assert.Contains("exec ('alter table HR_SalaryTotalWelfareHistory  \n\tadd ['+@WellName+'] Money default(0) with values ')", add);
+            Assert.Contains("exec ('alter table HR_SalaryTotalWelfareHistory  \n\tadd '+QUOTENAME(@WellName)+' Money default(0) with values ')", add);
             Assert.EndsWith(" SELECT @WellID --exec HR_Salary_CreateSalaryTemp", add);
             Assert.Equal(12, renamed.Code);
             Assert.Contains("Select @WellID=12 \nSelect @OldWellName='HR_SalaryTotalWelfare.['+WellName+']' From HR_SalaryWell Where ID=@WellID", rename);
+            Assert.Contains("where a.name='HR_SalaryTotalWelfare' and 'HR_SalaryTotalWelfare.['+b.name+']'=@OldWellName", rename);
             Assert.Contains("Update HR_SalaryWell Set [WellName]=N'公积金' Where 1=1 AND ID=12", rename);
             Assert.Equal(-100, failed.Code);
         }

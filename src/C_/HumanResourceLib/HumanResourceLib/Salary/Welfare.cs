@@ -67,8 +67,8 @@ namespace HumanResourceLib.Salary
             else
             {
                 selectStr = @"CASE WHEN LEN(A.UserName)=2 THEN LEFT(A.UserName,1) + '*' ELSE LEFT(A.UserName,2) +'*' END AS Name, LEFT(A.PostTitle,4) + '******' + RIGHT(A.PostTitle,4) AS Idcard,
-                A.UserID,A.UserName,A.Workdate,A.Post,A.Business,A.SalaryLevel,
-                A.GradeLevel,A.DepartmentID,A.BeginWorkDate,A.Children,A.CertificateName,A.IsDifficulty,A.PostTitle,D.DepartmentName,D.AncestorName,P.ParamValueName As PostName,f.ParamValueName As BusinessName,g.ParamValueName As SalaryLevelName,
+                A.UserID,CASE WHEN LEN(A.UserName)=2 THEN LEFT(A.UserName,1) + '*' ELSE LEFT(A.UserName,2) +'*' END AS UserName,A.Workdate,A.Post,A.Business,A.SalaryLevel,
+                A.GradeLevel,A.DepartmentID,A.BeginWorkDate,A.Children,A.CertificateName,A.IsDifficulty,LEFT(A.PostTitle,4) + '******' + RIGHT(A.PostTitle,4) AS PostTitle,D.DepartmentName,D.AncestorName,P.ParamValueName As PostName,f.ParamValueName As BusinessName,g.ParamValueName As SalaryLevelName,
                  CASE WHEN A.UserStatus='0' THEN '新建' WHEN A.UserStatus='1' THEN '在用' WHEN A.UserStatus='2' THEN '禁用' END AS StatusName,
                   case when a.isDifficulty in (1,2,3) then s.paramvalueName else '新进'  end as isDifficultyName,                
                  m.ParamValueName as userTypeName,n.ParamValueName AS WorkTypeName,d.OrderStr,P.OrderId,f.OrderID,g.OrderID ";
@@ -119,7 +119,7 @@ namespace HumanResourceLib.Salary
             {
                 selectStr = @" A.UserName  AS Name, LEFT(A.PostTitle,4) + '******' + RIGHT(A.PostTitle,4) AS Idcard,
                 A.UserID,A.UserName,A.Workdate,A.Post,A.Business,A.SalaryLevel,
-                A.GradeLevel,A.DepartmentID,A.BeginWorkDate,A.Children,A.CertificateName,A.IsDifficulty,A.PostTitle,A.SalaryWellRemark,
+                A.GradeLevel,A.DepartmentID,A.BeginWorkDate,A.Children,A.CertificateName,A.IsDifficulty,LEFT(A.PostTitle,4) + '******' + RIGHT(A.PostTitle,4) AS PostTitle,A.SalaryWellRemark,
                 D.DepartmentName,D.AncestorName,P.ParamValueName As PostName,f.ParamValueName As BusinessName,g.ParamValueName As SalaryLevelName,
                  CASE WHEN A.UserStatus='0' THEN '新建' WHEN A.UserStatus='1' THEN '在用' WHEN A.UserStatus='2' THEN '禁用' END AS StatusName,
                   case when a.isDifficulty in (1,2,3) then s.paramvalueName else '新进'  end as isDifficultyName,q.ParamValueName As SalryTypeName,            
@@ -522,7 +522,7 @@ Inner Join HR_SalaryUserWellRight DR WITH(NOLOCK) ON DR.UserID=@UserID And DR.We
 Select @WellName=WellName From HR_SalaryWell Where ID=@WellID
 if(@OldWellName Is Not Null) AND exists(
 	select 1 from sysobjects a left join sysColumns b on a.id=b.id 
-	where a.name='HR_SalaryTotalWelfare' and b.name=@OldWellName  
+	where a.name='HR_SalaryTotalWelfare' and 'HR_SalaryTotalWelfare.['+b.name+']'=@OldWellName  
 ) 
 Begin 
   EXEC  sp_rename   @OldWellName,   @WellName,   'COLUMN '  End 
@@ -534,13 +534,13 @@ if Not exists(
 ) 
  begin 
 	exec ('alter table HR_SalaryTotalWelfare  
-	add ['+@WellName+'] Money default(0) with values ') 
+	add '+QUOTENAME(@WellName)+' Money default(0) with values ') 
 end 
 end 
 ");
                 sb.Append(@" if(@OldHistoryWellName Is Not Null) AND exists(
 	select 1 from sysobjects a left join sysColumns b on a.id=b.id 
-	where a.name='HR_SalaryTotalWelfareHistory' and b.name=@OldHistoryWellName  
+	where a.name='HR_SalaryTotalWelfareHistory' and 'HR_SalaryTotalWelfareHistory.['+b.name+']'=@OldHistoryWellName  
 ) 
 Begin 
   EXEC  sp_rename   @OldHistoryWellName,   @WellName,   'COLUMN '  End 
@@ -552,7 +552,7 @@ if Not exists(
 ) 
  begin 
 	exec ('alter table HR_SalaryTotalWelfareHistory  
-	add ['+@WellName+'] Money default(0) with values ') 
+	add '+QUOTENAME(@WellName)+' Money default(0) with values ') 
 end 
 end 
 ");
