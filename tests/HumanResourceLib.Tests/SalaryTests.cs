@@ -73,6 +73,18 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void NewAccountPaysNoEscapeWhereTheItemHasNoEscapeRule()
+        {
+            LoadPayroll("S4", "S1+S3-S2");
+            StandInDb.Load("HR_EscapeMoney", "SalaryId,PostId,UsuMoney,MainMoney");
+            StandInDb.Load("HR_WorkCheck", "userId,WorkCheckName,r_time,r_day");
+
+            new NewAccount().StartAccount("2026", "3", Users(new object[] { "1001", "张三", "10", "人事部", "专员", "2", "5", "1", "36", "1" }));
+
+            Assert.Equal(new object[] { 6870m, 0m }, new[] { "S4", "S6" }.Select(c => NewAccount.salaryTable.Rows[0][c]).ToArray());
+        }
+
+        [Fact]
         public void NewAccountReportsAWrongFormulaOnThePage()
         {
             LoadPayroll("S1", "S1+");

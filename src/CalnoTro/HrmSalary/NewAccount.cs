@@ -167,7 +167,7 @@ namespace HumanResourceLib.Salary
                     string text3 = dataRow["BaseSalaryId"].ToString();
                     string text4 = dataRow["SalaryId"].ToString();
                     text = NewAccount.salaryTable.Rows[i][text3].ToString();
-                    if (COSystemLib.Base.PublicFuction.CStrToDec(text) < NewAccount.NOTAX)
+                    if (COSystemLib.Base.PublicFuction.CStrToDec(text) < NewAccount.NOTAX || dtEscape.Select("SalaryId='" + text4 + "' ").Length == 0)
                     {
                         text2 = "0";
                     }
