@@ -357,6 +357,7 @@ namespace HumanResourceLib.Salary
             pl.addParameter("@SalaryMonth", SqlDbType.VarChar, 0, SalaryMonth ?? "");
             pl.addParameter("@Remark", SqlDbType.NVarChar, 0, remark ?? "");
             if (strSql.Length > 0) rCode = DataSource.Execute(strSql.ToString(), pl);
+            if (rCode.Code < 0) return rCode;
             ht.Remove("Remark");
             ht.Remove("WorkDay");
             ht.Remove("RealDay");
