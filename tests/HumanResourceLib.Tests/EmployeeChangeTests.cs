@@ -283,6 +283,26 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void PunishmentUpdateSavesItsState()
+        {
+            new PunishmentsSet().update("迟到", "3", "迟到三次", "2001", "扣款", "2026-01-05", "", "2", "1001", "2026-01-07", "7", "50");
+
+            Assert.Equal("2", Sent("UPDATE HR_Punishments")["State"]);
+        }
+
+        [Fact]
+        public void EditedPunishmentListReplacesItsRowsInOneTransaction()
+        {
+            StandInDb.Load("HR_PunishmentsType", "PunishmentsTypeID", new object[] { 3 });
+
+            Assert.Equal(100, new PunishmentsSet().SaveValue(new Hashtable { { "ID", "31" }, { "YearMonth", "2026-01" }, { "UserID", "2001" }, { "3", "20.5" } }).Code);
+
+            RecordedCommand save = Sent("Delete from Hr_Punishments where CAID=31");
+            Assert.StartsWith("SET XACT_ABORT ON; BEGIN TRAN; \n", save.Text);
+            Assert.Contains("Delete from Hr_Punishments where CAID=31 \nINSERT INTO Hr_Punishments(", save.Text);
+        }
+
+        [Fact]
         public void PunishmentTypesAreSavedAndFoundByTheirTypeID()
         {
             StandInDb.Load("HR_PunishmentsType", "PunishmentsTypeID,PunishmentsName", new object[] { "3", "迟到" }, new object[] { "4", "表彰" });

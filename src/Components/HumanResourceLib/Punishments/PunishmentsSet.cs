@@ -146,10 +146,11 @@ namespace Hr.Punishments
             Parameters.addParameter("@Deal", Deal);
             Parameters.addParameter("@PunishmentsDate", PunishmentsDate);
             Parameters.addParameter("@AvisoDate", AvisoDate == "" ? null : AvisoDate);
+            Parameters.addParameter("@State", State);
             Parameters.addParameter("@ActionUserID", ActionUserID);
             Parameters.addParameter("@ActionDate", ActionDate);
             Parameters.addParameter("@PunishmentsMoney", PunishmentsMoney);
-            Parameters.addConditions("AND", "ID=" + id);
+            Parameters.addConditions("AND", "ID=" + PublicFuction.CNullToInt64(id));
             return submit(OperatorType.Update, LoggerType.Submit);
         }
 
@@ -158,7 +159,7 @@ namespace Hr.Punishments
         #region
         public int delete(string Id)
         {
-            Parameters.addConditions("AND", "ID IN(" + Id + ") ");
+            Parameters.addConditions("AND", "ID IN(" + string.Join(",", Array.ConvertAll<string, string>(Id.Split(','), s => PublicFuction.CNullToInt64(s.Trim()).ToString())) + ") ");
 
             String selectedR1 = "Select A.* From WF_Business A WITH(NOLOCK) \n Where A.BusinessCode=10350010 And A.Status=1 \n";
             DataTable Sets = new System.Data.DataTable();
@@ -276,6 +277,7 @@ namespace Hr.Punishments
             ReturnCode Code = new ReturnCode();
             System.Text.StringBuilder SqlStr = new System.Text.StringBuilder();
             Int64 CAID = 0;
+            string PreSql = string.Empty;
             try
             {
                 if (ht["ID"] != null && COSystemLib.Base.PublicFuction.CNullToStr(ht["ID"]) != "0")
@@ -287,7 +289,7 @@ namespace Hr.Punishments
                     SaveHt.Add("UpdateUserId", SystemUsers.UserID.ToString());
                     SqlStr.Append(COSystemLib.Base.PublicFunction.GetUpdateSql(SaveHt, "Hr_PunishmentsList", CAID));
                     SqlStr.Append(" Delete from Hr_Punishments where CAID=" + CAID);
-                    Code = DataSource.Execute(SqlStr.ToString(), null);
+                    PreSql = SqlStr.ToString();
                 }
                 else
                 {
@@ -322,8 +324,8 @@ namespace Hr.Punishments
                             }
                         }
                     }
-                    if (SqlStr.Length > 0)
-                        Code = DataSource.Execute(SqlStr.ToString(), null);
+                    if (SqlStr.Length > 0 || PreSql.Length > 0)
+                        Code = DataSource.Execute(PreSql.Length > 0 ? "SET XACT_ABORT ON; BEGIN TRAN; \n" + PreSql + " \n" + SqlStr.ToString() + " \nCOMMIT TRAN;" : SqlStr.ToString(), null);
                 }
             }
             catch (Exception ex)
