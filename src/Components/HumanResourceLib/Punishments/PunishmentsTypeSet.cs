@@ -77,7 +77,7 @@ namespace Hr.Punishments
             Parameters.addParameter("@PunishmentsDepict", PunishmentsDepict);
             Parameters.addParameter("@OrderID", OrderID);
             Parameters.addParameter("@IsEnabled", IsEnabled);
-            Parameters.addConditions("AND", "PunishmentsTypeID=" + PunishmentsTypeID);
+            Parameters.addConditions("AND", "PunishmentsTypeID=" + long.Parse(PunishmentsTypeID).ToString());
             return submit(OperatorType.Update);
         }
 
@@ -85,7 +85,7 @@ namespace Hr.Punishments
 
         public int delete(string PunishmentsTypeID)
         {
-            Parameters.addConditions("AND", "PunishmentsTypeID=" + PunishmentsTypeID);
+            Parameters.addConditions("AND", "PunishmentsTypeID=" + long.Parse(PunishmentsTypeID).ToString());
             return submit(OperatorType.Delete);
         }
 
