@@ -161,7 +161,7 @@ B.ParamValueName AS EvaluationName,C.UserName As RegisterPersonName,D.UserName,
         {
             ReturnCode result = new ReturnCode();
             StringBuilder sql = new StringBuilder();
-            sql.Append("Delete From HR_UserEvaluation Where ID in(" + ID + ")");
+            sql.Append("Delete From HR_UserEvaluation Where ID in(" + IdList(ID) + ")");
             result = DataSource.Execute(sql.ToString());
             return result;
         }
@@ -213,6 +213,18 @@ B.ParamValueName AS EvaluationName,C.UserName As RegisterPersonName,D.UserName,
         private static string SqlText(object value)
         {
             return value == null ? "" : value.ToString().Replace("'", "''");
+        }
+
+        private static string IdList(string ids)
+        {
+            StringBuilder list = new StringBuilder();
+            foreach (string part in (ids ?? "").Split(','))
+            {
+                long value;
+                if (long.TryParse(part.Trim().Trim('\''), out value))
+                    list.Append(list.Length > 0 ? "," : "").Append(value);
+            }
+            return list.Length > 0 ? list.ToString() : "NULL";
         }
     }
 }
