@@ -106,9 +106,16 @@ namespace HumanResourceLib.HumanInfo
         {
             ReturnCode result = new ReturnCode();
             StringBuilder sql = new StringBuilder();
-            sql.Append("Delete From HR_WorkExperience Where ID in(" + ID + ")");
+            sql.Append("Delete From HR_WorkExperience Where ID in(" + ToIdList(ID) + ")");
             result = DataSource.Execute(sql.ToString());
             return result;
+        }
+        private static string ToIdList(string ids)
+        {
+            string[] parts = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < parts.Length; i++)
+                parts[i] = Convert.ToInt64(parts[i].Trim()).ToString();
+            return String.Join(",", parts);
         }
         public int add(String userID, String workDate, String dept, String workDept,
             String job, String remark, String fireReason, String registerPerson, string existWorkExperience)
@@ -161,7 +168,7 @@ namespace HumanResourceLib.HumanInfo
             if (fireReason != null)
                 Parameters.addParameter("@fireReason", fireReason);
 
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return submit(OperatorType.update, LoggerType.Log);
         }
     }
