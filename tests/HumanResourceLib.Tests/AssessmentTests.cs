@@ -97,6 +97,14 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void AssessSetListSetDeletesEveryItemWhenNoneIsKept()
+        {
+            Assert.Equal(1, new AssessSetListSet().delete("3", ""));
+
+            Assert.Equal("DELETE FROM Hr_AssessSetList WHERE 1=1 AND AssessID=3", Sent("DELETE FROM Hr_AssessSetList").Text);
+        }
+
+        [Fact]
         public void AssessPlanIsAddedByProcedureAndOnlyAnUnstartedOneMayChange()
         {
             HR_Assess assess = new HR_Assess();

@@ -96,7 +96,8 @@ namespace Hr.Assess
         public int delete(string AssessID, string ListID
         )
         {
-            this.Parameters.addConditions("AND", "AssessID=" + ToIdList(AssessID) + " And ListID NOT IN (" + ToIdList(ListID) + ")");
+            string KeepIds = ToIdList(ListID);
+            this.Parameters.addConditions("AND", "AssessID=" + ToIdList(AssessID) + (KeepIds.Length > 0 ? " And ListID NOT IN (" + KeepIds + ")" : ""));
             int result = this.submit(OperatorType.Delete, LoggerType.AddLog);
             return result;
         }
