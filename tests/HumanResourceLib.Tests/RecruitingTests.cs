@@ -243,10 +243,10 @@ namespace HumanResourceLib.Tests
             string added = StandInDb.Commands[0].Text;
             Assert.Contains("Insert Into JOB_ApplicationUser([CreateDate],[CreateUserID],[Name],[PostPublishID],[Status],[UpdateDate],[UpdateUserID],[UserID])", added);
             Assert.Contains(",1001,N'赵六',N'5',N'0',", added);
-            Assert.Contains(",1001,1001) \nSelect @ID=SCOPE_IDENTITY() \nUPDATE JOB_PostPublish SET ApplyNum=ISNULL(ApplyNum,0) + 1 Where ID=5Insert Into System_TimeMessage", added);
-            Assert.EndsWith("'招聘管理'FROM dbo.JOB_PostPublish A WITH(NOLOCK) Where ID=5", added);
+            Assert.Contains(",1001,1001) \nSelect @ID=SCOPE_IDENTITY() \nUPDATE JOB_PostPublish SET ApplyNum=ISNULL(ApplyNum,0) + 1 Where ID='5' Insert Into System_TimeMessage", added);
+            Assert.EndsWith("'招聘管理'FROM dbo.JOB_PostPublish A WITH(NOLOCK) Where ID='5'", added);
             Assert.Contains("Set [Name]=N'赵七',[UpdateDate]='", StandInDb.Commands[1].Text);
-            Assert.EndsWith("[UpdateUserID]=1001 Where 1=1 AND ID=9 \n", StandInDb.Commands[1].Text);
+            Assert.EndsWith("[UpdateUserID]=1001 Where 1=1 AND ID='9' \n", StandInDb.Commands[1].Text);
             RecordedCommand followed = StandInDb.Commands[2];
             Assert.Equal("9,10", followed["ApplicationID"]);
             Assert.Equal(DBNull.Value, followed["Remark"]);
@@ -282,7 +282,7 @@ namespace HumanResourceLib.Tests
                 StandInDb.Commands[0].Text);
             string edit = StandInDb.Commands[1].Text;
             Assert.Contains("[GradeLevelID]=N'2,4',[JobPostName]=N'会计',", edit);
-            Assert.Contains(" SELECT '3',A.F1,'1001',GETDATE() FROM f_splitstr('2,4',',') A LEFT JOIN JOB_PostGradeLevelDetail B ON A.F1=B.GradeLevelID AND B.JobPostID=3", edit);
+            Assert.Contains(" SELECT '3',A.F1,'1001',GETDATE() FROM f_splitstr('2,4',',') A LEFT JOIN JOB_PostGradeLevelDetail B ON A.F1=B.GradeLevelID AND B.JobPostID='3'", edit);
             Assert.EndsWith(" WHERE JobPostID='3' AND GradeLevelID NOT IN(SELECT F1 FROM f_splitstr('2,4',','))", edit);
             Assert.Equal(new object[] { "1", "3", UserID }, new[] { "Status", "ID", "UpdateUserID" }.Select(n => StandInDb.Commands[2][n]));
         }

@@ -157,7 +157,7 @@ namespace HumanResourceLib.Recruitting
                 ht.Add("UpdateUserID", SystemUsers.UserID);
                 ht.Add("UpdateDate", DateTime.Now);
 
-                sql.Append(PublicFunction.GetUpdateSql(ht, "JOB_ApplicationUser", "AND ID=" + ID));
+                sql.Append(PublicFunction.GetUpdateSql(ht, "JOB_ApplicationUser", "AND ID='" + ID.Replace("'", "''") + "'"));
             }
             else
             {
@@ -169,11 +169,11 @@ namespace HumanResourceLib.Recruitting
                 ht.Add("UpdateDate", DateTime.Now);
 
                 sql.Append(PublicFunction.GetInsertSql(ht, "JOB_ApplicationUser"));
-                sql.Append("UPDATE JOB_PostPublish SET ApplyNum=ISNULL(ApplyNum,0) + 1 Where ID=" + ht["PostPublishID"].ToString() );
+                sql.Append("UPDATE JOB_PostPublish SET ApplyNum=ISNULL(ApplyNum,0) + 1 Where ID='" + ht["PostPublishID"].ToString().Replace("'", "''") + "' ");
 
                 sql.Append("Insert Into System_TimeMessage(ToUserID,SendUserID,[Content],Location,SendDateTime,WakeDateTime,BusinessDateTime,Remark)");
                 sql.Append("SELECT A.CreateUserID,'" + SystemUsers.UserID + "','您有一封新投递简历，请及时查看','javascript:void(0);',GetDate(),GetDate(),GetDate(),'招聘管理'");
-                sql.Append("FROM dbo.JOB_PostPublish A WITH(NOLOCK) Where ID="+ht["PostPublishID"].ToString());
+                sql.Append("FROM dbo.JOB_PostPublish A WITH(NOLOCK) Where ID='" + ht["PostPublishID"].ToString().Replace("'", "''") + "'");
             }
 
             rc = DataSource.Execute(sql.ToString(), null);
@@ -487,7 +487,7 @@ Delete WEB_JobSeeker Where ID IN(Select F.F1 From f_splitstr(@CID,',') F )";
         public int delete(string id)
         {
 
-            Parameters.addConditions("AND", "id=" + id);
+            Parameters.addConditions("AND", "id='" + (id ?? "").Replace("'", "''") + "'");
             return submit(OperatorType.delete, LoggerType.usr);
         }
 
@@ -532,7 +532,7 @@ Delete WEB_JobSeeker Where ID IN(Select F.F1 From f_splitstr(@CID,',') F )";
             if (summary != null)
                 Parameters.addParameter("@summary", summary);
 
-            Parameters.addConditions("AND", "id=" + id);
+            Parameters.addConditions("AND", "id='" + (id ?? "").Replace("'", "''") + "'");
             return submit(OperatorType.update);
 
         }
@@ -583,19 +583,19 @@ Delete WEB_JobSeeker Where ID IN(Select F.F1 From f_splitstr(@CID,',') F )";
                 ht.Add("UpdateUserID", SystemUsers.UserID);
                 ht.Add("UpdateDate", DateTime.Now);
 
-                sql.Append(PublicFunction.GetUpdateSql(ht, "JOB_Post", "AND ID=" + ID));
+                sql.Append(PublicFunction.GetUpdateSql(ht, "JOB_Post", "AND ID='" + ID.Replace("'", "''") + "'"));
 
                 //职位职级明细表
                 //增加明细
                 //先插入修改时增加的项目
                 sql.Append(" INSERT INTO JOB_PostGradeLevelDetail(JobPostID,GradeLevelID,CreateUserID,CreateDate)");
-                sql.Append(" SELECT '" + ID + "',A.F1,'" + SystemUsers.UserID + "',GETDATE() FROM f_splitstr('" + ht["GradeLevelID"].ToString().Replace("'", "''") + "',',') A");
-                sql.Append(" LEFT JOIN JOB_PostGradeLevelDetail B ON A.F1=B.GradeLevelID AND B.JobPostID=" + ID + "");
+                sql.Append(" SELECT '" + ID.Replace("'", "''") + "',A.F1,'" + SystemUsers.UserID + "',GETDATE() FROM f_splitstr('" + ht["GradeLevelID"].ToString().Replace("'", "''") + "',',') A");
+                sql.Append(" LEFT JOIN JOB_PostGradeLevelDetail B ON A.F1=B.GradeLevelID AND B.JobPostID='" + ID.Replace("'", "''") + "'");
                 sql.Append(" WHERE B.ID IS NULL");
 
                 //将没有的项目删掉
                 sql.Append(" DELETE FROM JOB_PostGradeLevelDetail");
-                sql.Append(" WHERE JobPostID='" + ID + "' AND GradeLevelID NOT IN(SELECT F1 FROM f_splitstr('" + ht["GradeLevelID"].ToString().Replace("'", "''") + "',','))");
+                sql.Append(" WHERE JobPostID='" + ID.Replace("'", "''") + "' AND GradeLevelID NOT IN(SELECT F1 FROM f_splitstr('" + ht["GradeLevelID"].ToString().Replace("'", "''") + "',','))");
             }
             else
             {
