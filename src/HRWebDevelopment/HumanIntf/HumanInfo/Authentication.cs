@@ -108,7 +108,7 @@ namespace HumanResourceLib.HumanInfo
             if (AuthenticationPeriod != null) Parameters.addParameter("@AuthenticationPeriod", AuthenticationPeriod);
             if (AuthenticationResults != null) Parameters.addParameter("@AuthenticationResults", AuthenticationResults);
             if (EvaluationResults != null) Parameters.addParameter("@EvaluationResults", EvaluationResults);
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
 
             return submit(OperatorType.modify, LoggerType.add);
         }
