@@ -3,6 +3,7 @@
 // query or procedure with the rows of the loaded name that appears first in the command text (one result
 // set per table loaded under that name), keeping the rows whose columns equal the command's parameters
 // of the same name (@UserID -> column UserID).
+// Rows loaded with LoadOnce answer only the next command naming them.
 // It parses no SQL beyond finding names. A non-query answers 1 (one statement run).
 using System;
 using System.Collections.Generic;
@@ -49,6 +50,16 @@ namespace StandIn
             DataTable table = Build(name, columns, rows);
             lock (Sync)
                 Tables.Add(table);
+            return table;
+        }
+
+        /// <summary>Loads rows that answer only the next command naming them; the rows loaded before answer the commands after it.</summary>
+        public static DataTable LoadOnce(string name, string columns, params object[][] rows)
+        {
+            DataTable table = Build(name, columns, rows);
+            table.ExtendedProperties["Once"] = true;
+            lock (Sync)
+                Tables.Insert(0, table);
             return table;
         }
 
@@ -102,6 +113,11 @@ namespace StandIn
                     .Where(x => x.at >= 0).OrderBy(x => x.at).Select(x => x.t).FirstOrDefault();
                 if (first == null)
                     return new[] { new DataTable() };
+                if (first.ExtendedProperties.ContainsKey("Once"))
+                {
+                    Tables.Remove(first);
+                    return new[] { first.Clone() };
+                }
                 return Tables.Where(t => t.TableName.Equals(first.TableName, StringComparison.OrdinalIgnoreCase))
                     .Select(table =>
                     {

@@ -331,6 +331,7 @@ namespace HumanResourceLib.Tests
         {
             StandInDb.Load("System_Users", "UserID", new object[] { 2001L });
             StandInDb.Load("HR_BPM_SalaryBaseSet", "ID,TaskStatus", new object[] { 77L, 1 });
+            StandInDb.LoadOnce("HR_BPM_SalaryBaseSet", "ID,TaskStatus");
             SalaryBaseSetE baseSet = new SalaryBaseSetE
             {
                 BPMType = "HRS", BPMBusinessCode = "BT16", TaskCode = "TASK-16", InstanceID = "816", ActionCode = 2, UserID = "2001", UserName = "李四",
@@ -340,6 +341,7 @@ namespace HumanResourceLib.Tests
             ResponseData answer = new BPMSalary().SyncSalaryBaseSet(baseSet, 1001);
 
             Assert.Equal(new[] { "1000", "" }, new[] { answer.NWRespCode, answer.NWErrMsg });
+            Assert.Equal("Select * From HR_BPM_SalaryBaseSet(nolock) Where IsDel=0  And TaskStatus = 2 And InstanceID='816'", Sent("And InstanceID=").Text);
             Assert.Equal("Delete From HR_BPM_SalaryBaseSet Where TaskCode='TASK-16';Delete From HR_BPM_SalaryBaseSetDetail Where TaskCode='TASK-16'", StandInDb.Commands.Last(c => c.Text.StartsWith("Delete")).Text);
             Assert.StartsWith("Insert Into HR_BPM_SalaryBaseSet (TaskStatus,BPMBusinessCode,BPMType,Remark,TaskCode,InstanceID,UserID,UserName,CreateUserID,UpdateUserID,UpdateTime) values('-1','BT16','HRS','','TASK-16','816','2001','李四',1001,1001,'",
                 Sent("Insert Into HR_BPM_SalaryBaseSet ").Text);

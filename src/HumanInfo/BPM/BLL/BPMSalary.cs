@@ -438,7 +438,7 @@ namespace HumanResourceLib.HumanInfo.BPM.BLL
             }
             if (!string.IsNullOrEmpty(SBSE.InstanceID) && SBSE.ActionCode > 0)
             {
-                var dtSalaryAction = new BPMSalaryInfo().GetBPMSalaryAction(" And TaskStatus = " + SBSE.ActionCode + " And InstanceID='" + SBSE.InstanceID.Replace("'", "''") + "'");
+                var dtSalaryAction = new BPMSalaryInfo().GetBPMSalaryBase(" And TaskStatus = " + SBSE.ActionCode + " And InstanceID='" + SBSE.InstanceID.Replace("'", "''") + "'");
                 if (dtSalaryAction != null && dtSalaryAction.Rows.Count > 0)
                 {
                     succ = string.Format("同步员工薪酬基数设置信息操作失败，流程InstanceID重复！{0}", PublicFunction.Entity2Json<SalaryBaseSetE>(SBSE));
