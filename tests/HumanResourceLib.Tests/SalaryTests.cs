@@ -124,6 +124,10 @@ namespace HumanResourceLib.Tests
             // moved to post 7: basic 5000 recalculated, the gross 5870 is worked out before its tax (5870-2000)*10%-105 = 282
             perUser.StartLiquidate(Users(new object[] { "1001", "张三", "10", "人事部", "专员", "2", "7", "1", "36", "1" }), new[] { "S1" });
             Assert.Equal("S1=5000|S2=330|S3=1200|S4=5870|S5=282|S6=100", perUser.GetModifiedResult());
+
+            // another page starting its own liquidation leaves this one's rows alone
+            new PerUser("2026", "3").Reset();
+            Assert.Single(perUser.GetLiquidatedResult().Rows);
         }
 
         /// <summary>CompanyAccount reads parameter 10402010 once per application; start it afresh.</summary>

@@ -18,7 +18,7 @@ namespace HumanResourceLib.Salary
         private static DataTable dtEscape;
         private static DataTable dtCheckType;
 
-        private static DataTable SalaryTable;        
+        private DataTable SalaryTable;        
         private DataRow CurrRow;
                 
         private DataRow UserInfo;
