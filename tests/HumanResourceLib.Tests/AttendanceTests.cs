@@ -241,6 +241,7 @@ namespace HumanResourceLib.Tests
             bool cached = department.IsCanEdited("10");
             department.Edit(new Hashtable { { "CanEdited", "1" } }, 5, "改为可编辑", "10");
             bool refreshed = department.IsCanEdited("10");
+            bool below = department.IsCanEdited("11"); // cached by Add; its state may come from the department just edited
             StandInDb.Reset();
             bool unset = department.IsCanEdited("99", true);
             department.NoAduit("2026-03-15", "10,11", 20, 2);
@@ -249,6 +250,7 @@ namespace HumanResourceLib.Tests
             Assert.False(locked);
             Assert.False(cached);
             Assert.True(refreshed);
+            Assert.True(below);
             Assert.True(unset);
             string noAudit = StandInDb.Commands.Last().Text;
             Assert.Equal(2, Count(noAudit, "L.AuditMonth = '2026-03-15'"));

@@ -171,6 +171,8 @@ Select @DepartmentID,@Summary,{COSystemLib.Ado.SystemUsers.UserID},GETDATE()
                 pl.addParameter("@Summary", SqlDbType.NVarChar, 0, Summary ?? "");
             }
             ReturnCode rc=DataSource.Execute(Sql, pl);
+            lock (CanEditHashTable)
+                CanEditHashTable.Clear();
             IsCanEdited(DepartmentID, true);
             return rc;
         }
@@ -209,7 +211,8 @@ order by Layer desc ";
             if (CanEditHashTable.ContainsKey(DepartmentID) && !IsRefresh)
                 return bool.Parse(CanEditHashTable[DepartmentID].ToString());
             if (IsRefresh)
-                CanEditHashTable.Remove(DepartmentID);
+                lock (CanEditHashTable)
+                    CanEditHashTable.Remove(DepartmentID);
             string Sql = @"
                                         ;with cte as(  
                                         select A.DepartmentID,A.FatherDepartmentID,A.Layer from System_Department A WITH(NOLOCK) where A.DepartmentID=@DepartmentID 
@@ -224,7 +227,8 @@ order by Layer desc ";
             DataTable dt = new DataTable();
             DataSource.Query(Sql, pl, dt);
             bool IsTrue= dt.Rows.Count<=0 || COSystemLib.Base.PublicFuction.CNullToInt(dt.Rows[0]["CanEdited"]) == 1;
-            CanEditHashTable.Add(DepartmentID, IsTrue);
+            lock (CanEditHashTable)
+                CanEditHashTable[DepartmentID] = IsTrue;
             return IsTrue;
         }
         /// <summary>
