@@ -131,6 +131,18 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void AConfirmationWhoseOnlyChangeIsAConfirmationIsApproved()
+        {
+            Staff("1", Change("2", "2025-09-01"));
+            Codes();
+            BPMUserZhuanZhengE confirm = new BPMUserZhuanZhengE { BPMType = "HRS", TaskCode = "TASK-37", ActionCode = 2, UserID = 2001, UserName = "李四", BeginWorkDate = new DateTime(2025, 12, 1), DepartmentID = "10", PostID = "301", SalaryLevelID = "3" };
+
+            ResponseData answer = new BPMUserBusiness().SyncUserZhuanzheng(confirm, 1001);
+
+            Assert.Equal(new[] { "1000", "" }, new[] { answer.NWRespCode, answer.NWErrMsg });
+        }
+
+        [Fact]
         public void ATransferApprovalRunsTheTransferProcedure()
         {
             Staff("2", Change("2", "2025-09-01"));

@@ -823,7 +823,7 @@ namespace HumanResourceLib.HumanInfo.BPM.BLL
                             if (typeid == "1" || typeid == "5")//实习或者编外必须转正
                             {
                                 //HR_Users中是否存在转正日期
-                                string date = dt_User.Rows[0]["BeginWorkDate"].ToString();
+                                string date = dt_User.Rows.Count > 0 ? dt_User.Rows[0]["BeginWorkDate"].ToString() : "";
                                 //有转正日期、执行种类是转正 、转正日期早于入职日期 （只有一个判断条件为true,即可认为此项合法）                                
                                 if (typeid == "1" && dt_User.Rows.Count > 0)
                                     if (!string.IsNullOrEmpty(date) && PublicFuction.CNullToDate(date) < PublicFuction.CNullToDate(UserJoin.JoinDate.ToString("yyyy-MM-dd")))
@@ -837,7 +837,7 @@ namespace HumanResourceLib.HumanInfo.BPM.BLL
                         }
                         else
                         {
-                            string date = dt_User.Rows[0]["BeginWorkDate"].ToString();
+                            string date = dt_User.Rows.Count > 0 ? dt_User.Rows[0]["BeginWorkDate"].ToString() : "";
                             //没有转正日期或者（有转正日期 但转正日期的日期 早于入职日期的日期）                            
                             if (!string.IsNullOrEmpty(date) && PublicFuction.CNullToDate(date) < PublicFuction.CNullToDate(UserJoin.JoinDate.ToString("yyyy-MM-dd")))
                             {
@@ -966,7 +966,9 @@ namespace HumanResourceLib.HumanInfo.BPM.BLL
                 case 4:
                     //只有入职之后没有其他变动的新进员工才能删除
                     System.Data.DataTable dt_Change = new ChangeDetail().QueryLastDetail(" AND A.UserID='" + UserJoin.UserID.ToString() + "'");
-                    string isDifficulty = dt_User.Rows[0]["IsDifficulty"].ToString();
+                    if (dt_User == null || dt_User.Rows.Count == 0)
+                        dt_User = new COSystemLib.Ado.SystemUsers().findUser(UserJoin.UserID.ToString());
+                    string isDifficulty = dt_User != null && dt_User.Rows.Count > 0 ? dt_User.Rows[0]["IsDifficulty"].ToString() : "";
                     if (dt_Change.Rows.Count > 0)
                     {
                         DataRow row = dt_Change.Rows[0];
@@ -1353,7 +1355,7 @@ namespace HumanResourceLib.HumanInfo.BPM.BLL
                             }
                             if (typeid == "2")//最后一次变动时候转正
                             {
-                                DateTime forcedate2 = PublicFuction.CStrToDate(dt_Change.Rows[1]["ForceDate"].ToString());
+                                DateTime forcedate2 = dt_Change.Rows.Count > 1 ? PublicFuction.CStrToDate(dt_Change.Rows[1]["ForceDate"].ToString()) : DateTime.MinValue;
                                 //如果提交的转正时间小于转正之前最近一次变动的时间，转正失败
                                 if (forcedate2 > UserZhuangZ.BeginWorkDate)
                                 {
