@@ -79,7 +79,7 @@ namespace HumanResourceLib.Tests
             string signature = start.PostDataURL.Substring(start.PostDataURL.IndexOf("&signature=") + 11);
             Assert.Equal("http://127.0.0.1:8081/apiCenter/businessData?BSID=HRS&BTID=BT01&BOID=TASK-1&UserID=zhangsan&orgcode=ORG-10&signature=" + signature, start.PostDataURL);
             Assert.Equal("http://127.0.0.1:8081/Workflow/MTStart2.aspx?BSID=HRS&BTID=BT01&BOID=TASK-1&UserID=zhangsan&signature=" + signature, start.OpenTaskURL);
-            string[] signed = CryptographyHelper.DecryptData(signature, Key).Split('|');
+            string[] signed = CryptographyHelper.DecryptData(System.Web.HttpUtility.ParseQueryString(new Uri(start.PostDataURL).Query)["signature"], Key).Split('|');
             Assert.Equal(new[] { "HRS", "zhangsan" }, signed.Take(2));
             Assert.InRange(long.Parse(signed[2]), DateTime.Now.AddMinutes(-1).Ticks, DateTime.Now.Ticks);
 

@@ -122,8 +122,8 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             this.BTID = BTID;
             this.BOID = string.IsNullOrEmpty(TaskCode) ? "LA_NS_" + DateTime.Now.ToString("yyMMddHHmmssfff") : TaskCode;
             Signsture = CryptographyHelper.EncryptData(BSID + "|" + UserID + "|" + DateTime.Now.Ticks, SignstureKey);
-            PostDataURL = PostHost + "/apiCenter/businessData?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&orgcode=" + GetOrgCode(BusinessID) + "&signature=" + Signsture;
-            OpenTaskURL = GetHost + "/Workflow/MTStart2.aspx?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&signature=" + Signsture;
+            PostDataURL = PostHost + "/apiCenter/businessData?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&orgcode=" + GetOrgCode(BusinessID) + "&signature=" + Uri.EscapeDataString(Signsture ?? "");
+            OpenTaskURL = GetHost + "/Workflow/MTStart2.aspx?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&signature=" + Uri.EscapeDataString(Signsture ?? "");
         }
 
         /// <summary>
@@ -137,8 +137,8 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             this.BTID = BTID;
             this.BOID = string.IsNullOrEmpty(TaskCode) ? "LA_NS_" + DateTime.Now.ToString("yyMMddHHmmssfff") : TaskCode;
             Signsture = CryptographyHelper.EncryptData(BSID + "|" + UserID + "|" + DateTime.Now.Ticks, SignstureKey);
-            PostDataURL = PostHost + "/apiCenter/businessData?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&orgcode=" + GetOrgCode(DepartmentId) + "&signature=" + Signsture;
-            OpenTaskURL = GetHost + "/Workflow/MTStart2.aspx?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&signature=" + Signsture;
+            PostDataURL = PostHost + "/apiCenter/businessData?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&orgcode=" + GetOrgCode(DepartmentId) + "&signature=" + Uri.EscapeDataString(Signsture ?? "");
+            OpenTaskURL = GetHost + "/Workflow/MTStart2.aspx?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + this.BOID + "&UserID=" + UserID + "&signature=" + Uri.EscapeDataString(Signsture ?? "");
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             else if (actionType == "2")
             {
                 Signsture = CryptographyHelper.EncryptData(BSID + "|" + UserID + "|" + DateTime.Now.Ticks, SignstureKey);
-                PostStatuURL = PostHost + "/Workflow/processStatus?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + TaskCode + "&instanceid=" + instanceid + "&UserID=" + UserID + "&signature=" + Signsture;
+                PostStatuURL = PostHost + "/Workflow/processStatus?BSID=" + BSID + "&BTID=" + BTID + "&BOID=" + TaskCode + "&instanceid=" + instanceid + "&UserID=" + UserID + "&signature=" + Uri.EscapeDataString(Signsture ?? "");
             }
             else
             {
