@@ -109,6 +109,8 @@ namespace HumanResourceLib.Tests
                 Assert.Equal("表单不存在", new SendData().SendDataToCalvoTo(mtc, row));
                 server.Answer("/apiCenter/businessData", "busy");
                 Assert.Equal("busy", new SendData().SendDataToCalvoTo(mtc, row));
+                server.Answer("/apiCenter/businessData", "");
+                Assert.Equal("返回数据为空", new SendData().SendDataToCalvoTo(mtc, row));
 
                 RecordedRequest first = server.Requests[0];
                 Assert.StartsWith("?BSID=HRS&BTID=BT01&BOID=TASK-1&UserID=zhangsan&orgcode=ORG-10&signature=", first.Query);

@@ -62,7 +62,7 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             }
             catch (System.Exception)
             {
-                return response;
+                return string.IsNullOrEmpty(response) ? "返回数据为空" : response;
             }
            
         }
@@ -133,7 +133,7 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             }
             catch (System.Exception)
             {
-                return response;
+                return string.IsNullOrEmpty(response) ? "返回数据为空" : response;
             }
         }
 
@@ -220,7 +220,7 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             }
             catch (System.Exception)
             {
-                return response;
+                return string.IsNullOrEmpty(response) ? "返回数据为空" : response;
             }
 
         }
@@ -311,7 +311,7 @@ namespace HumanResourceLib.HumanInfo.BPM.CalvoTo
             }
             catch (System.Exception)
             {
-                return response;
+                return string.IsNullOrEmpty(response) ? "返回数据为空" : response;
             }
         }
     }
