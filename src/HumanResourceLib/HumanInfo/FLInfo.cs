@@ -109,10 +109,18 @@ namespace HumanResourceLib.HumanInfo
         {
             ReturnCode Result = new ReturnCode();
             System.Text.StringBuilder SqlText = new System.Text.StringBuilder();
-            SqlText.Append("Delete From hr_FLInfo Where ID in(" + ID + ")");
+            SqlText.Append("Delete From hr_FLInfo Where ID in(" + ToIdList(ID) + ")");
             Result = DataSource.Execute(SqlText.ToString(), (ParameterList)null);
 
             return Result;
+        }
+
+        private static string ToIdList(string ids)
+        {
+            string[] parts = ids.Split(',');
+            for (int i = 0; i < parts.Length; i++)
+                parts[i] = long.Parse(parts[i].Trim()).ToString();
+            return string.Join(",", parts);
         }
     }
 }
