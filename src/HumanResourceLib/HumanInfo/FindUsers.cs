@@ -134,7 +134,7 @@ namespace HumanResourceLib.HumanInfo
             }
             if (limitDepartmentIds != null && !limitDepartmentIds.Equals("0"))
             {
-                strSql += " and A.DepartmentID in (" + limitDepartmentIds + ")  \n";
+                strSql += " and A.DepartmentID in (" + COSystemLib.Base.PublicFuction.FormatIN(limitDepartmentIds) + ")  \n";
             }
             if (postId != null && !postId.Equals("0"))
             {
@@ -143,7 +143,7 @@ namespace HumanResourceLib.HumanInfo
             }
             if (rules != null && !rules.Equals(""))
             {
-                strSql += " and A.workcheckrules in (" + rules + ")  \n";
+                strSql += " and A.workcheckrules in (" + COSystemLib.Base.PublicFuction.FormatIN(rules) + ")  \n";
             }
             if (userName != null && !userName.Equals(""))
             {
@@ -317,11 +317,11 @@ namespace HumanResourceLib.HumanInfo
 Select A.UserID From System_Users A WITH(NOLOCK) Where A.DepartmentID In ({0})
                     Union 
 Select UserID From System_UserDepartment WITH(NOLOCK) Where DepartmentID In ({0}) 
-)  ", departmentId);
+)  ", COSystemLib.Base.PublicFuction.FormatIN(departmentId));
                 }
                 else
                 {
-                    strSql += string.Format(" and A.UserID IN(  \r\nSelect UserID From  System_Users A WITH(NOLOCK) Where A.DepartmentID IN(                \r\n    Select \r\n    d1.DepartmentID \r\n    From System_department d WITH(NOLOCK)\r\n    left join System_department d1 WITH(NOLOCK) on d1.AncestorID+d1.departmentid+'|' like d.AncestorID+d.DepartmentID+'|%'\r\n    where d.DepartmentID={0} \r\n    )\r\nUnion\r\nSelect UserID From System_UserDepartment WITH(NOLOCK) Where DepartmentID IN(                    \r\n    Select \r\n    d1.DepartmentID \r\n    From System_department d WITH(NOLOCK)\r\n    left join System_department d1 WITH(NOLOCK) on d1.AncestorID+d1.departmentid+'|' like d.AncestorID+d.DepartmentID+'|%'\r\n    where d.DepartmentID={0} \r\n)\r\n) ", departmentId);
+                    strSql += string.Format(" and A.UserID IN(  \r\nSelect UserID From  System_Users A WITH(NOLOCK) Where A.DepartmentID IN(                \r\n    Select \r\n    d1.DepartmentID \r\n    From System_department d WITH(NOLOCK)\r\n    left join System_department d1 WITH(NOLOCK) on d1.AncestorID+d1.departmentid+'|' like d.AncestorID+d.DepartmentID+'|%'\r\n    where d.DepartmentID={0} \r\n    )\r\nUnion\r\nSelect UserID From System_UserDepartment WITH(NOLOCK) Where DepartmentID IN(                    \r\n    Select \r\n    d1.DepartmentID \r\n    From System_department d WITH(NOLOCK)\r\n    left join System_department d1 WITH(NOLOCK) on d1.AncestorID+d1.departmentid+'|' like d.AncestorID+d.DepartmentID+'|%'\r\n    where d.DepartmentID={0} \r\n)\r\n) ", COSystemLib.Base.PublicFuction.FormatIN(departmentId));
                 }
             }
             if (beginDate != null && beginDate != "")
@@ -342,7 +342,7 @@ Select UserID From System_UserDepartment WITH(NOLOCK) Where DepartmentID In ({0}
             }
             if (!isDifficulty.Equals(""))
             {
-                strSql += " AND (a.isDifficulty in ( " + isDifficulty + " ) )\n";
+                strSql += " AND (a.isDifficulty in ( " + COSystemLib.Base.PublicFuction.FormatIN(isDifficulty) + " ) )\n";
             }
             else
             {
