@@ -107,7 +107,7 @@ namespace HumanResourceLib.HumanInfo
                 Parameters.addParameter("@remark", remark);
             Parameters.addParameter("@cancleCN", cancle);
             Parameters.addParameter("@OperationDate", (System.DateTime.Now).ToShortDateString() + " " + (System.DateTime.Now).ToShortTimeString());
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID='" + Id.Replace("'", "''") + "'");
             return ((BusinessBase)this).submit(OperatorType.Update);
         }
     }
