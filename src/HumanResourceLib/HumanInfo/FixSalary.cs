@@ -65,7 +65,7 @@ namespace HumanResourceLib.HumanInfo
             Parameters.addParameter("@fixSalaryDate", fixSalaryDate);
             if (remark != null)
                 Parameters.addParameter("@remark", remark);
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return ((BusinessBase)this).submit(OperatorType.Update);
         }
     }
