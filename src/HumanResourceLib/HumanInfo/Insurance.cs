@@ -254,7 +254,7 @@ left join system_paramValue c on a.InsuranceType = c.paramValue and c.paramTypeI
             }
             if (remark != null)
                 Parameters.addParameter("@remark", remark);
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return ((BusinessBase)this).submit(OperatorType.Update);
         }
     }
