@@ -98,7 +98,7 @@ namespace HumanResourceLib.HumanInfo
         /// <returns></returns>
         public ReturnCode Delete(string IDS)
         {
-            string strSQL = "Delete FROM System_RemindSet WHERE ID IN(@IDS)";
+            string strSQL = "Delete FROM System_RemindSet WHERE ','+REPLACE(@IDS,' ','')+',' LIKE '%,'+CAST(ID AS VARCHAR(20))+',%'";
 
             ParameterList pl = new ParameterList();
             pl.addParameter("@IDS", System.Data.SqlDbType.VarChar, 0, IDS);
