@@ -298,7 +298,7 @@ namespace HumanResourceLib.Tests
 
             RecordedCommand saved = Sent("Insert Into JOB_PostPublish");
             Assert.Contains("Insert Into JOB_PostPublish([CloseDate],[CreateDate],[CreateUserID],[KindID],[Number],[RemindDepartmentID],[UpdateDate],[UpdateUserID])", saved.Text);
-            Assert.EndsWith("WHERE U.IsDifficulty IN(1,2) AND U.UserStatus='1'  AND U.DepartmentID IN (10,11)", saved.Text);
+            Assert.EndsWith("WHERE U.IsDifficulty IN(1,2) AND U.UserStatus='1'  AND U.DepartmentID IN (N'10',N'11')", saved.Text);
             Assert.Equal(new object[] { "会计", "2", "2026-05-01" }, new[] { "RemindJobPostName", "RemindNumber", "RemindCloseDate" }.Select(n => saved[n]));
             RecordedCommand published = Sent("Update JOB_PostPublish SET Status=@Status");
             Assert.Equal("5", published["ID"]);

@@ -121,7 +121,7 @@ namespace HumanResourceLib.Recruitting
             {
                 ht.Add("UpdateUserID", SystemUsers.UserID);
                 ht.Add("UpdateDate", DateTime.Now);
-                sbSql.Append(PublicFunction.GetUpdateSql(ht, "JOB_PostPublish", "AND ID in (" + ID + ")"));
+                sbSql.Append(PublicFunction.GetUpdateSql(ht, "JOB_PostPublish", "AND ID in (" + ToSqlInList(ID) + ")"));
             }
             else
             {
@@ -142,12 +142,12 @@ namespace HumanResourceLib.Recruitting
                     //调协单位员工
                     if (ht["RemindDepartmentID"] != null && ht["RemindDepartmentID"].ToString() != "")
                     {
-                        WhereSql = WhereSql + " AND U.DepartmentID IN (" + ht["RemindDepartmentID"].ToString() + ")";
+                        WhereSql = WhereSql + " AND U.DepartmentID IN (" + ToSqlInList(ht["RemindDepartmentID"].ToString()) + ")";
                     }
                     //调协岗位员工
                     if (ht["RemindBusinessID"] != null && ht["RemindBusinessID"].ToString() != "")
                     {
-                        WhereSql = WhereSql + " AND U.Business IN (" + ht["RemindBusinessID"].ToString() + ")";
+                        WhereSql = WhereSql + " AND U.Business IN (" + ToSqlInList(ht["RemindBusinessID"].ToString()) + ")";
                     }
                     sbSql.Append(@" Insert Into System_TimeMessage(ToUserID,SendUserID,[Content], 
  Location,SendDateTime,WakeDateTime,BusinessDateTime,Remark) ");
@@ -165,6 +165,11 @@ namespace HumanResourceLib.Recruitting
 
             rtn = DataSource.Execute(sbSql.ToString(), ParamList);
             return rtn;
+        }
+
+        private static string ToSqlInList(string value)
+        {
+            return string.Join(",", value.Split(',').Select(s => "N'" + s.Trim().Replace("'", "''") + "'").ToArray());
         }
         #endregion
     }
