@@ -778,7 +778,7 @@ namespace HumanResourceLib.HumanInfo
         {
             ReturnCode rc = new ReturnCode();
             StringBuilder DeleteSql = new StringBuilder();
-            DeleteSql.Append("Delete From HR_Certificate Where ID in(" + ID + ")");
+            DeleteSql.Append("Delete From HR_Certificate Where ID in(" + string.Join(",", Array.ConvertAll(ID.Split(','), s => Convert.ToString(Convert.ToInt64(s)))) + ")");
             rc = DataSource.Execute(DeleteSql.ToString(), null);
             return rc;
 
@@ -865,7 +865,7 @@ namespace HumanResourceLib.HumanInfo
             if (certificateNo != null) Parameters.addParameter("@certificateNo", certificateNo);
             if (byDep != null) Parameters.addParameter("@byDep", byDep);
             if (remark != null) Parameters.addParameter("@remark", remark);
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return submit(OperatorType.UPDATE, BusinessBase.LoggerType.IUD);
         }
 
