@@ -235,7 +235,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal("2", insert["kind"]);
             Assert.Contains("HR_UserTraining", (string)Sent("System_OperationLog")["Summary"]);
             Assert.Equal("外训", rows.Rows[0]["KindName"]);
-            Assert.EndsWith("where UserID= 2001", StandInDb.Commands.Last().Text);
+            Assert.EndsWith("where UserID= '2001'", StandInDb.Commands.Last().Text);
         }
     }
 }

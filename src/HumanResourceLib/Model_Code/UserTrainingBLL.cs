@@ -80,14 +80,14 @@ namespace HumanResourceLib.Training
             this.Parameters.addParameter("@EndDate", EndDate);
             this.Parameters.addParameter("@kind", Kind);
 
-            this.Parameters.addConditions("AND", "ID=" + id);
+            this.Parameters.addConditions("AND", "ID='" + id.Replace("'", "''") + "'");
 
             return this.submit(OperatorType.Update, LoggerType.none);
         }
 
         public int delete(string id)
         {
-            this.Parameters.addConditions("AND", "ID=" + id);
+            this.Parameters.addConditions("AND", "ID='" + id.Replace("'", "''") + "'");
             return this.submit(OperatorType.Delete, LoggerType.delete);
         }
 
@@ -109,7 +109,7 @@ namespace HumanResourceLib.Training
 
         public DataTable findByUserID(string userid)
         {
-            string strSql = " select A.* ,G.ParamValueName AS KindName From HR_UserTraining A \n LEFT JOIN System_ParamValue G ON A.Kind = G.ParamValue AND G.ParamTypeID = '1040051199' \n where UserID= " + userid;
+            string strSql = " select A.* ,G.ParamValueName AS KindName From HR_UserTraining A \n LEFT JOIN System_ParamValue G ON A.Kind = G.ParamValue AND G.ParamTypeID = '1040051199' \n where UserID= '" + userid.Replace("'", "''") + "'";
             DataTable sourceDt = new DataTable();
             DataSource.Query(strSql, null, sourceDt);
             return sourceDt;
