@@ -411,7 +411,7 @@ namespace HumanResourceLib.Tests
             Assert.Equal(1, grant.Add(new Hashtable { { "PID", "5" }, { "UserID", "2001" }, { "CompFactor", "80" } }));
             DataTable rows = grant.Query(new Hashtable { { "PID", "5" } });
 
-            Assert.Equal("INSERT INTO HR_Per_Grant_Impl(CompFactor,PID,UserID) VALUES(@CompFactor,@PID,@UserID)", StandInDb.Commands[0].Text);
+            Assert.Equal("INSERT INTO HR_Per_Indicator_Grant(CompFactor,PID,UserID) VALUES(@CompFactor,@PID,@UserID)", StandInDb.Commands[0].Text);
             Assert.Equal("回款*0.1", Assert.Single(rows.Rows.Cast<DataRow>())["MonthFormula"]);
         }
 

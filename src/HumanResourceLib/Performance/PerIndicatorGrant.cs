@@ -18,7 +18,7 @@ namespace HumanResourceLib.Performance
         #region 构造函数
 
         public PerIndicatorGrant()
-            : base("HR_Per_Grant_Impl")
+            : base("HR_Per_Indicator_Grant")
         {
         }
 
