@@ -492,6 +492,14 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void CompanyAccountCheckOfTheUsersFailsWhenItsProcedureFails()
+        {
+            StandInDb.Fail("HR_Salary_CheckSalaryUser");
+
+            Assert.Contains("HR_Salary_CheckSalaryUser", Assert.Throws<Exception>(() => new CompanyAccount().QuerySalaryCheckUser(new Hashtable { { "@CAID", "9" } })).Message);
+        }
+
+        [Fact]
         public void SalaryWarningSavesRangesListsAndClearsPerDepartment()
         {
             ReturnCode rc = new SalaryWarning().Save("S1", "SID=0&DepartmentID=10&BusinessID=2&WarningType=0&Val=3000-8000"

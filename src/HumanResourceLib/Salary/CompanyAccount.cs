@@ -253,13 +253,14 @@ Where T.CheckID=@CheckID " + "\n" + (HumanInfo.FindUsers.OrderByType == 1 ?
                 }
                 pl.addParameter("@UserID", SqlDbType.VarChar, 2000, System.Web.HttpContext.Current.Session["UserID"].ToString());
 
-                COSystemLib.DataSource.RunProc("HR_Salary_QuerySalaryNoUser", pl, dt);
+                COSystemLib.Base.ReturnCode rc = COSystemLib.DataSource.RunProc("HR_Salary_QuerySalaryNoUser", pl, dt);
+                if (rc.Code < 0) throw new Exception(rc.Summary);
                 pl.clareParameters();
                 return dt;
             }
             catch
             {
-                return dt;
+                throw;
             }
         }
 
@@ -276,13 +277,14 @@ Where T.CheckID=@CheckID " + "\n" + (HumanInfo.FindUsers.OrderByType == 1 ?
                 }
                 pl.addParameter("@UserID", SqlDbType.VarChar, 2000, System.Web.HttpContext.Current.Session["UserID"].ToString());
 
-                COSystemLib.DataSource.RunProc("HR_Salary_CheckSalaryUser", pl, dt);
+                COSystemLib.Base.ReturnCode rc = COSystemLib.DataSource.RunProc("HR_Salary_CheckSalaryUser", pl, dt);
+                if (rc.Code < 0) throw new Exception(rc.Summary);
                 pl.clareParameters();
                 return dt;
             }
             catch
             {
-                return dt;
+                throw;
             }
 
         }
