@@ -864,6 +864,8 @@ namespace HumanResourceLib.Tests
             string insert = StandInDb.Commands.Last().Text;
             Assert.Contains("Insert Into HR_SalaryMonthAssessFill([CreateDate],[CreateUserID],[GUID],[PostTitle],[Score],[UserID],[UserName]) Values(N'", insert);
             Assert.Contains("',1001,N'G1',N'440102',N'95',N'1002',N'李四')", insert);
+            result.Delete("", "");
+            Assert.Equal("Delete from HR_SalaryMonthAssessFill Where 1=1 AND 1=0 ", StandInDb.Commands.Last().Text);
         }
 
         [Fact]

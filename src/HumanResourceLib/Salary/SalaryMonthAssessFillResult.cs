@@ -165,6 +165,10 @@ namespace HumanResourceLib.Salary
                 strSql = strSql + " AND GUID=@GUID ";
                 pl.addParameter("@GUID", SqlDbType.VarChar, 0, GUID ?? "");
             }
+            else
+            {
+                strSql = strSql + " AND 1=0 ";
+            }
             ReturnCode rc = DataSource.Execute(strSql, pl);
             return rc;
         }
