@@ -886,6 +886,10 @@ namespace HumanResourceLib.Tests
             Assert.Contains("',1001,N'G1',N'300')", StandInDb.Commands[1].Text);
             Assert.Equal(new object[] { UserID, "T1", "G1" }, new[] { "UserID", "TaskID", "GUID" }.Select(n => StandInDb.Commands[2][n]).ToArray());
             Assert.Equal("Delete from HR_SalaryMonthFIll Where 1=1 AND GUID=@GUID ", StandInDb.Commands[3].Text);
+            result.Delete("", "");
+            Assert.Equal("Delete from HR_SalaryMonthFIll Where 1=1 AND 1=0 ", StandInDb.Commands.Last().Text);
+            result.DeleteTemp("");
+            Assert.Equal("Delete from HR_SalaryMonthFillTemp Where 1=1 AND 1=0 ", StandInDb.Commands.Last().Text);
         }
 
         [Fact]

@@ -350,6 +350,8 @@ namespace HumanResourceLib.Salary
                 strSql = strSql + " AND GUID=@GUID ";
                 pl.addParameter("@GUID", SqlDbType.VarChar, 0, GUID ?? "");
             }
+            else
+                strSql = strSql + " AND 1=0 ";
             ReturnCode rc = DataSource.Execute(strSql, pl);
             return rc;
         }
@@ -363,6 +365,8 @@ namespace HumanResourceLib.Salary
                 strSql = strSql + " AND GUID=@GUID ";
                 pl.addParameter("@GUID", SqlDbType.VarChar, 0, GUID ?? "");
             }
+            else
+                strSql = strSql + " AND 1=0 ";
             ReturnCode rc = DataSource.Execute(strSql, pl);
             return rc;
         }
