@@ -34,7 +34,7 @@ namespace Hr.Training
             for(int i=0;i<LesIDS.Length ; i++)
             {
                 long lessonValue, teacherValue;
-                string lessonSql = long.TryParse(LesIDS[i], out lessonValue) ? lessonValue.ToString() : "NULL";
+                string lessonSql = "'" + LesIDS[i].Replace("'", "''") + "'";
                 string teacherSql = long.TryParse(TeacherIDS[i], out teacherValue) ? teacherValue.ToString() : "NULL";
                 SqlStr += "insert into #Hr_TrainingTeacherAssess values(" + appriseValue + "," + lessonSql + "," + teacherSql + ") \n";
             }

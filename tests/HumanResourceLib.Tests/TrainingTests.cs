@@ -98,9 +98,17 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal("安全生产", rows.Rows[0]["LessonName"]);
             string sql = StandInDb.Commands[0].Text;
-            Assert.Contains("insert into #Hr_TrainingTeacherAssess values(12,3,7) \ninsert into #Hr_TrainingTeacherAssess values(12,4,8) \n", sql);
+            Assert.Contains("insert into #Hr_TrainingTeacherAssess values(12,'3',7) \ninsert into #Hr_TrainingTeacherAssess values(12,'4',8) \n", sql);
             Assert.EndsWith(" drop table #Hr_TrainingTeacherAssess \n", sql);
             Assert.Equal("DELETE FROM HR_TrainingTeacherAssess WHERE 1=1 AND AppriseID=12", Sent("DELETE").Text);
+        }
+
+        [Fact]
+        public void TeacherAssessKeepsLessonCodesAsWritten()
+        {
+            new TrainingTeacherAssessSet().selectTempAssess("12", "007,A1", "7,8");
+
+            Assert.Contains("values(12,'007',7) \ninsert into #Hr_TrainingTeacherAssess values(12,'A1',8) \n", StandInDb.Commands[0].Text);
         }
 
         [Fact]
