@@ -376,6 +376,9 @@ namespace HumanResourceLib.Tests
             RecordedCommand auto = StandInDb.Commands[1];
             Assert.Equal("UPDATE HR_UsersAutoField SET Hobby=@Hobby,UpdateDateTime=@UpdateDateTime,UpdateUserID=@UpdateUserID WHERE 1=1 AND UserID=2001", auto.Text);
             Assert.Equal("1001", auto["UpdateUserID"]);
+
+            StandInDb.Fail("HR_UsersAutoField");
+            Assert.False(new UserInfoAuto().updateForAuto(fields, 2001, "F01"));
         }
 
         [Fact]

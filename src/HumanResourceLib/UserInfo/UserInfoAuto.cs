@@ -115,7 +115,8 @@ namespace HumanResourceLib.HumanInfo
                     workObj = (NSList<UserInfoAutoEntity>)tablelist[i];
                     if (workObj.Count > 0)
                     {
-                        updateSsy(workObj, UserID, workObj[0].TableSqlName);
+                        if (!updateSsy(workObj, UserID, workObj[0].TableSqlName))
+                            return false;
                     }
                 }
                 return true;
