@@ -335,21 +335,24 @@ Order By T.RowIndex
             {
                 string sSql = @"INSERT INTO HR_WorkClass (  
 ClassID,ClassName,ClassShortName,OnTime1,OffTime1,OnTime2	,OffTime2,OnTime3	,OffTime3,RestTime,WorkCheckID,PostID,UpdateDate,UpdateUserID,Remark)VALUES ( " +
-ClassID + "," +
-ClassName + "," +
-ClassShortName + "," +
-OnTime1 + "," +
-OffTime1 + "," +
-OnTime2 + "," +
-OffTime2 + "," +
-OnTime3 + "," +
-OffTime3 + "," +
-RestTime + "," +
-WorkCheckID + "," +
-PostID + "," +
+"@ClassID,@ClassName,@ClassShortName,@OnTime1,@OffTime1,@OnTime2,@OffTime2,@OnTime3,@OffTime3,@RestTime,@WorkCheckID,@PostID," +
 "getdate()," + System.Web.HttpContext.Current.Session["UserID"].ToString() + "," +
-Remark + ")";
-                Result = DataSource.Execute(sSql, null);
+"@Remark)";
+                ParameterList pl = new ParameterList();
+                pl.addParameter("@ClassID", SqlDbType.VarChar, 0, ClassID);
+                pl.addParameter("@ClassName", SqlDbType.VarChar, 0, ClassName);
+                pl.addParameter("@ClassShortName", SqlDbType.VarChar, 0, ClassShortName);
+                pl.addParameter("@OnTime1", SqlDbType.VarChar, 0, OnTime1);
+                pl.addParameter("@OffTime1", SqlDbType.VarChar, 0, OffTime1);
+                pl.addParameter("@OnTime2", SqlDbType.VarChar, 0, OnTime2);
+                pl.addParameter("@OffTime2", SqlDbType.VarChar, 0, OffTime2);
+                pl.addParameter("@OnTime3", SqlDbType.VarChar, 0, OnTime3);
+                pl.addParameter("@OffTime3", SqlDbType.VarChar, 0, OffTime3);
+                pl.addParameter("@RestTime", SqlDbType.VarChar, 0, RestTime);
+                pl.addParameter("@WorkCheckID", SqlDbType.VarChar, 0, WorkCheckID);
+                pl.addParameter("@PostID", SqlDbType.VarChar, 0, PostID);
+                pl.addParameter("@Remark", SqlDbType.VarChar, 0, Remark);
+                Result = DataSource.Execute(sSql, pl);
             }
             catch (Exception ex)
             {
@@ -421,12 +424,27 @@ Remark + ")";
             try
             {
                 string sSql = @" UPDATE HR_WorkClass SET  
-ClassID = " + ClassID + ",ClassName = " + ClassName + ",ClassShortName = " + ClassShortName + ",OnTime1 = " + OnTime1 + ",OffTime1 = " + OffTime1 +
-",OnTime2	 = " + OnTime2 + ",OffTime2 = " + OffTime2 + ",OnTime3	 = " + OnTime3 + ",OffTime3 = " + OffTime3 +
-",RestTime = " + RestTime + ",WorkCheckID = " + WorkCheckID + ",PostID = " + PostID + ",UpdateDate = getdate() " +
-",UpdateUserID = " + System.Web.HttpContext.Current.Session["UserID"].ToString() + ",Remark  = " + Remark + @"
- FROM HR_WorkClass  WHERE ID = " + ID;
-                Result = DataSource.Execute(sSql, null);
+ClassID = @ClassID,ClassName = @ClassName,ClassShortName = @ClassShortName,OnTime1 = @OnTime1,OffTime1 = @OffTime1" +
+",OnTime2	 = @OnTime2,OffTime2 = @OffTime2,OnTime3	 = @OnTime3,OffTime3 = @OffTime3" +
+",RestTime = @RestTime,WorkCheckID = @WorkCheckID,PostID = @PostID,UpdateDate = getdate() " +
+",UpdateUserID = " + System.Web.HttpContext.Current.Session["UserID"].ToString() + ",Remark  = @Remark" + @"
+ FROM HR_WorkClass  WHERE ID = @ID";
+                ParameterList pl = new ParameterList();
+                pl.addParameter("@ClassID", SqlDbType.VarChar, 0, ClassID);
+                pl.addParameter("@ClassName", SqlDbType.VarChar, 0, ClassName);
+                pl.addParameter("@ClassShortName", SqlDbType.VarChar, 0, ClassShortName);
+                pl.addParameter("@OnTime1", SqlDbType.VarChar, 0, OnTime1);
+                pl.addParameter("@OffTime1", SqlDbType.VarChar, 0, OffTime1);
+                pl.addParameter("@OnTime2", SqlDbType.VarChar, 0, OnTime2);
+                pl.addParameter("@OffTime2", SqlDbType.VarChar, 0, OffTime2);
+                pl.addParameter("@OnTime3", SqlDbType.VarChar, 0, OnTime3);
+                pl.addParameter("@OffTime3", SqlDbType.VarChar, 0, OffTime3);
+                pl.addParameter("@RestTime", SqlDbType.VarChar, 0, RestTime);
+                pl.addParameter("@WorkCheckID", SqlDbType.VarChar, 0, WorkCheckID);
+                pl.addParameter("@PostID", SqlDbType.VarChar, 0, PostID);
+                pl.addParameter("@Remark", SqlDbType.VarChar, 0, Remark);
+                pl.addParameter("@ID", SqlDbType.VarChar, 0, ID);
+                Result = DataSource.Execute(sSql, pl);
             }
             catch (Exception ex)
             {
