@@ -118,8 +118,9 @@ namespace HumanResourceLib.Tests
             Assert.Contains("DateDiff(m,A.checkDate,'2026-02-01')", Sent("from HR_WorkCheck A").Text);
             string users = Sent("from system_users a").Text;
             Assert.Contains("ForceDate<'2026-4-1'", users);
-            Assert.Contains("AND q.Syear = 2026", users);
-            Assert.Contains("AND A.userId = 1001", users);
+            Assert.Contains("AND q.Syear = @FindYear", users);
+            Assert.Contains("AND A.userId = @FindUserID", users);
+            Assert.Equal(new object[] { "2026", "1001" }, new[] { "FindYear", "FindUserID" }.Select(n => Sent("from system_users a")[n]));
 
             // moved to post 7: basic 5000 recalculated, the gross 5870 is worked out before its tax (5870-2000)*10%-105 = 282
             perUser.StartLiquidate(Users(new object[] { "1001", "张三", "10", "人事部", "专员", "2", "7", "1", "36", "1" }), new[] { "S1" });
@@ -213,7 +214,7 @@ namespace HumanResourceLib.Tests
         public void SalaryPayListJoinsThePayRecordsOfEachUserDepartmentAndKind()
         {
             StandInDb.Load("HR_Salary_QuerySalaryUser", "UserID,DepartmentID,IsAnnualBonus,SalaryTypeID,PayID",
-                new object[] { 1001L, 10L, 0, 1, "" }, new object[] { 1001L, 11L, 1, 1, "" });
+                new object[] { 1001L, 10L, 0, 1, 0L }, new object[] { 1001L, 11L, 1, 1, 0L });
             StandInDb.LoadNext("HR_Salary_QuerySalaryUser", "UserID,DepartmentID,IsAnnualBonus,SalaryTypeID,PayID",
                 new object[] { 1001L, 10L, 0, 1, 7L }, new object[] { 1001L, 10L, 0, 1, 9L }, new object[] { 1001L, 10L, 1, 1, 12L }, new object[] { 1001L, 11L, 1, 1, 13L });
 
@@ -256,10 +257,11 @@ namespace HumanResourceLib.Tests
             Assert.Contains("datediff(month,a.Children,'2025-12-01')<=0", pers);
             RecordedCommand find = StandInDb.Commands[1];
             Assert.Equal("张", find["FindUserName"]);
-            foreach (string part in new[] { "a.WorkDate < '2026-03-01'", "d.SYear = 2026 and d.SMonth = 3   And d.PayCounts = 2 ", "like '%|3|%'",
-                "and (isnull(d.PayType,1) = 1 and isnull(b.bankcode,'')<>'')", "and b.IsDifficulty in (1,2)", "and isnull(d.IsPay,1) in (1)",
-                "AND A.salaryMonth = '202603'", "And A.PayCounts IN( 2 )", "AND A.payMonth = '202602'", "left join HR_SalaryAccountSet d on b.salaryaccountset =d.id" })
+            foreach (string part in new[] { "a.WorkDate < '2026-03-01'", "d.SYear = @FindSalaryYear and d.SMonth = @FindSalaryMonth   And d.PayCounts = @FindPayCounts ", "like '%|'+@FindDepartmentID+'|%'",
+                "and (isnull(d.PayType,1) = @FindPayType and isnull(b.bankcode,'')<>'')", "and b.IsDifficulty in (SELECT F1 FROM dbo.f_splitstr(@FindIsDifficulty,','))", "and isnull(d.IsPay,1) in (SELECT F1 FROM dbo.f_splitstr(@FindIsPay,','))",
+                "AND A.salaryMonth = '202603'", "And A.PayCounts IN( SELECT F1 FROM dbo.f_splitstr(@FindPayCounts,',') )", "AND A.payMonth = '202602'", "left join HR_SalaryAccountSet d on b.salaryaccountset =d.id" })
                 Assert.Contains(part, find.Text);
+            Assert.Equal(new object[] { "2026", "3", "2", "3", "1,2", "1", "1" }, new[] { "FindSalaryYear", "FindSalaryMonth", "FindPayCounts", "FindDepartmentID", "FindIsDifficulty", "FindPayType", "FindIsPay" }.Select(n => find[n]));
             Assert.DoesNotContain("b.WorkType =", find.Text);
         }
 

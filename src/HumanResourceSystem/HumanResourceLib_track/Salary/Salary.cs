@@ -1208,8 +1208,10 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
         /// <returns></returns>
         public DataTable QueryPayUserFmt(DataSet ds)
         {
-            DataTable dtDS = ds.Tables[0];
+            DataTable dtDS = ds.Tables[0].Clone();
             dtDS.Columns["PayID"].DataType = Type.GetType("System.String");
+            foreach (DataRow drSrc in ds.Tables[0].Rows)
+                dtDS.ImportRow(drSrc);
             DataTable tempPay = ds.Tables[1];
             
             for (int i = 0, j = dtDS.Rows.Count; i < j; i++)
@@ -1436,6 +1438,7 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
             
             //查询
             DataTable dt = new DataTable();
+            ParameterList pl = new ParameterList();
             string enDate;
 
             //切换到下个月
@@ -1471,25 +1474,30 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
             " where 1=1 and a.isdifficulty in (1,2,3) \n";
             if (year != null)
             {
-                strSql = strSql + " AND q.Syear = " + year + "\n";
+                strSql = strSql + " AND q.Syear = @FindYear\n";
+                pl.addParameter("@FindYear", SqlDbType.VarChar, 50, year);
             }
             if (month != null)
             {
-                strSql = strSql + " AND q.Smonth = " + month + "\n";
+                strSql = strSql + " AND q.Smonth = @FindMonth\n";
+                pl.addParameter("@FindMonth", SqlDbType.VarChar, 50, month);
             }
             if (!payType.Equals("0") && !payType.Equals(""))
             {
-                strSql = strSql + " AND isNull(f.payType,1) = " + payType + "\n";
+                strSql = strSql + " AND isNull(f.payType,1) = @FindPayType\n";
+                pl.addParameter("@FindPayType", SqlDbType.VarChar, 50, payType);
 
             }
             if (!isPay.Equals(""))
             {
-                strSql = strSql + " AND isNull(f.isPay,1) in ( " + isPay + " )\n";
+                strSql = strSql + " AND isNull(f.isPay,1) in ( SELECT F1 FROM dbo.f_splitstr(@FindIsPay,',') )\n";
+                pl.addParameter("@FindIsPay", SqlDbType.VarChar, 2000, isPay);
 
             }
             if (!isDifficulty.Equals(""))
             {
-                strSql = strSql + " AND g.isDifficulty in ( " + isDifficulty + " )\n";
+                strSql = strSql + " AND g.isDifficulty in ( SELECT F1 FROM dbo.f_splitstr(@FindIsDifficulty,',') )\n";
+                pl.addParameter("@FindIsDifficulty", SqlDbType.VarChar, 2000, isDifficulty);
             }
             if (condition != null)
             {
@@ -1498,23 +1506,26 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
             strSql = strSql + " ) \n";
             if (!departmentId.Equals("0") && !departmentId.Equals(""))
             {
-                strSql = strSql + " And a.DepartmentID IN( Select DepartmentID From System_Department Where AncestorID +DepartmentID+'|' like '%|" + departmentId + "|%' ) \n";
+                strSql = strSql + " And a.DepartmentID IN( Select DepartmentID From System_Department Where AncestorID +DepartmentID+'|' like '%|'+@FindDepartmentID+'|%' ) \n";
+                pl.addParameter("@FindDepartmentID", SqlDbType.VarChar, 50, departmentId);
 
             }
             if (!userId.Equals("0"))
             {
-                strSql = strSql + " AND A.userId = " + userId + "\n";
+                strSql = strSql + " AND A.userId = @FindUserID\n";
+                pl.addParameter("@FindUserID", SqlDbType.VarChar, 50, userId);
             }
 
             if (!workType.Equals("0"))
             {
-                strSql = strSql + " And a.workType = '" + workType + "' \n";
+                strSql = strSql + " And a.workType = @FindWorkType \n";
+                pl.addParameter("@FindWorkType", SqlDbType.VarChar, 50, workType);
             }
             strSql = strSql + " order by  b.OrderStr,gg.orderId,h.OrderID,i.OrderID,a.OrderID,a.workDate \n" +
             " drop table #temp \n";
 
             DataTable dtItem = new DataTable();
-            DataSource.Query(strSql, null, dtItem);
+            DataSource.Query(strSql, pl, dtItem);
             return dtItem;
         }
 
@@ -1613,10 +1624,13 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
             "left join System_Users b on a.UserId = b.UserId\r\n" +
             "left join System_Department c on a.DepartmentId = c.DepartmentId\r\n"+
             "Left Join System_ParamValue posttab on b.post = posttab.paramValue and posttab.paramTypeId=30\r\n"+
-            "left join HR_SalaryPayRelation d on d.SYear = " + salaryYear + " and d.SMonth = " + salaryMonth + "  ";
+            "left join HR_SalaryPayRelation d on d.SYear = @FindSalaryYear and d.SMonth = @FindSalaryMonth  ";
+            pl.addParameter("@FindSalaryYear", SqlDbType.VarChar, 50, salaryYear);
+            pl.addParameter("@FindSalaryMonth", SqlDbType.VarChar, 50, salaryMonth);
             if (PayCounts != null && !PayCounts.Equals(""))
             {
-                strSql += " And d.PayCounts = " + PayCounts + " ";
+                strSql += " And d.PayCounts = @FindPayCounts ";
+                pl.addParameter("@FindPayCounts", SqlDbType.VarChar, 2000, PayCounts);
             }
             else
             {
@@ -1626,13 +1640,15 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
             "where 1 = 1 \r\n";
             if (departmentId != null && !departmentId.Equals("0") && !departmentId.Equals(""))
             {
-                strSql = strSql + " And a.DepartmentID IN( Select DepartmentID From System_Department Where AncestorID +DepartmentID+'|' like '%|" + departmentId + "|%' ) \n";
+                strSql = strSql + " And a.DepartmentID IN( Select DepartmentID From System_Department Where AncestorID +DepartmentID+'|' like '%|'+@FindDepartmentID+'|%' ) \n";
+                pl.addParameter("@FindDepartmentID", SqlDbType.VarChar, 50, departmentId);
                 
             }
            
             if (userId != null && !userId.Equals("0"))
             {
-                strSql = strSql + " AND b.userId = " + userId + "\n";
+                strSql = strSql + " AND b.userId = @FindUserID\n";
+                pl.addParameter("@FindUserID", SqlDbType.VarChar, 50, userId);
             }
 
             if (userName != null && !userName.Equals(""))
@@ -1644,32 +1660,37 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
 
             if (workType != null && !workType.Equals("0"))
             {
-                strSql = strSql + "and b.WorkType = " + workType + "\r\n";
+                strSql = strSql + "and b.WorkType = @FindWorkType\r\n";
+                pl.addParameter("@FindWorkType", SqlDbType.VarChar, 50, workType);
             }
 
             if (isDifficulty != null && isDifficulty.Length > 0)
             {
-                strSql = strSql + "and b.IsDifficulty in (" + isDifficulty + ")\r\n";
+                strSql = strSql + "and b.IsDifficulty in (SELECT F1 FROM dbo.f_splitstr(@FindIsDifficulty,','))\r\n";
+                pl.addParameter("@FindIsDifficulty", SqlDbType.VarChar, 2000, isDifficulty);
             }
 
             if (payType != null && !payType.Equals("0"))
             {
+                pl.addParameter("@FindPayType", SqlDbType.VarChar, 50, payType);
                 if (payType.Equals("1"))
                 {
-                    strSql = strSql + "and (isnull(d.PayType,1) = " + payType + " and isnull(b.bankcode,'')<>'')\r\n";
+                    strSql = strSql + "and (isnull(d.PayType,1) = @FindPayType and isnull(b.bankcode,'')<>'')\r\n";
                 }
                 else
                 {
-                    strSql = strSql + "and (isnull(d.PayType,1) = " + payType + " or isnull(b.bankcode,'')='' )\r\n";
+                    strSql = strSql + "and (isnull(d.PayType,1) = @FindPayType or isnull(b.bankcode,'')='' )\r\n";
                 }
             }
             if (isPay != null && isPay.Length > 0)
             {
-                strSql = strSql + "and isnull(d.IsPay,1) in ("+ isPay + ")\r\n";
+                strSql = strSql + "and isnull(d.IsPay,1) in (SELECT F1 FROM dbo.f_splitstr(@FindIsPay,','))\r\n";
+                pl.addParameter("@FindIsPay", SqlDbType.VarChar, 2000, isPay);
             }
             if (limitDepIds != null && !limitDepIds.Equals(""))
             {
-                strSql = strSql + "and a.departmentId in ("+ limitDepIds + ")\r\n";
+                strSql = strSql + "and a.departmentId in (SELECT F1 FROM dbo.f_splitstr(@FindLimitDepIds,','))\r\n";
+                pl.addParameter("@FindLimitDepIds", SqlDbType.VarChar, 8000, limitDepIds);
             }
             strSql = strSql+"order by c.OrderStr\r\n";
 
@@ -1681,7 +1702,7 @@ Where S.UserId=@UserID And S.PayMonth=@PayMonth And A.FlowStatus=-1
             }
             if (PayCounts != null && !PayCounts.Equals(""))
             {
-                strYear = strYear + " And A.PayCounts IN( " + PayCounts + " ) \n ";
+                strYear = strYear + " And A.PayCounts IN( SELECT F1 FROM dbo.f_splitstr(@FindPayCounts,',') ) \n ";
             }
             if (payYear != null && payMonth != null && !payMonth.Equals("0"))
             {
@@ -2076,13 +2097,15 @@ Left Join ( Select A.UserID,ROW_NUMBER() OVER(ORDER BY  a.OrderStr,A.SalaryMonth
 
             if (departmentId != null && !departmentId.Equals("0") && !departmentId.Equals(""))
             {
-                strSql = strSql + " And a.DepartmentID IN( Select DepartmentID From System_Department WITH(NOLOCK) Where AncestorID +DepartmentID+'|' like '%|" + departmentId + "|%' ) \n";
+                strSql = strSql + " And a.DepartmentID IN( Select DepartmentID From System_Department WITH(NOLOCK) Where AncestorID +DepartmentID+'|' like '%|'+@FindDepartmentID+'|%' ) \n";
+                pl.addParameter("@FindDepartmentID", SqlDbType.VarChar, 50, departmentId);
 
             }
 
             if (userId != null && !userId.Equals("0"))
             {
-                strSql = strSql + " AND b.userId = " + userId + "\n";
+                strSql = strSql + " AND b.userId = @FindUserID\n";
+                pl.addParameter("@FindUserID", SqlDbType.VarChar, 50, userId);
             }
 
             if (userName != null && !userName.Equals(""))
@@ -2094,32 +2117,37 @@ Left Join ( Select A.UserID,ROW_NUMBER() OVER(ORDER BY  a.OrderStr,A.SalaryMonth
 
             if (workType != null && !workType.Equals("0"))
             {
-                strSql = strSql + "and b.WorkType = " + workType + "\r\n";
+                strSql = strSql + "and b.WorkType = @FindWorkType\r\n";
+                pl.addParameter("@FindWorkType", SqlDbType.VarChar, 50, workType);
             }
 
             if (isDifficulty != null && isDifficulty.Length > 0)
             {
-                strSql = strSql + "and b.IsDifficulty in (" + isDifficulty + ")\r\n";
+                strSql = strSql + "and b.IsDifficulty in (SELECT F1 FROM dbo.f_splitstr(@FindIsDifficulty,','))\r\n";
+                pl.addParameter("@FindIsDifficulty", SqlDbType.VarChar, 2000, isDifficulty);
             }
 
             if (payType != null && !payType.Equals("0"))
             {
+                pl.addParameter("@FindPayType", SqlDbType.VarChar, 50, payType);
                 if (payType.Equals("1"))
                 {
-                    strSql = strSql + "and (isnull(d.PayType,1) = " + payType + " and isnull(b.bankcode,'')<>'')\r\n";
+                    strSql = strSql + "and (isnull(d.PayType,1) = @FindPayType and isnull(b.bankcode,'')<>'')\r\n";
                 }
                 else
                 {
-                    strSql = strSql + "and (isnull(d.PayType,1) = " + payType + " or isnull(b.bankcode,'')='' )\r\n";
+                    strSql = strSql + "and (isnull(d.PayType,1) = @FindPayType or isnull(b.bankcode,'')='' )\r\n";
                 }
             }
             if (isPay != null && isPay.Length > 0)
             {
-                strSql = strSql + "and isnull(d.IsPay,1) in (" + isPay + ")\r\n";
+                strSql = strSql + "and isnull(d.IsPay,1) in (SELECT F1 FROM dbo.f_splitstr(@FindIsPay,','))\r\n";
+                pl.addParameter("@FindIsPay", SqlDbType.VarChar, 2000, isPay);
             }
             if (limitDepIds != null && !limitDepIds.Equals(""))
             {
-                strSql = strSql + "and a.departmentId in (" + limitDepIds + ")\r\n";
+                strSql = strSql + "and a.departmentId in (SELECT F1 FROM dbo.f_splitstr(@FindLimitDepIds,','))\r\n";
+                pl.addParameter("@FindLimitDepIds", SqlDbType.VarChar, 8000, limitDepIds);
             }
 
             if (salaryYear != null && salaryMonth != null)
