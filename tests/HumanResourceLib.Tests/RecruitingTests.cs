@@ -186,6 +186,17 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void PoolKeepsSeveralSeekersWhenAnyOfThemIsInTheFlow()
+        {
+            StandInDb.Load("Web_JobSeeker", "Name,TaskID", new object[] { "赵七", null }, new object[] { "赵六", 88L });
+
+            ReturnCode kept = new Pool().Del("13,12");
+
+            Assert.Equal(-100, kept.Code);
+            Assert.DoesNotContain(StandInDb.Commands, c => c.Text.Contains(" delete Web_JobSeeker"));
+        }
+
+        [Fact]
         public void InvitationTellsEachInterviewerAheadOfTheInterview()
         {
             Params(new[] { "1040051530", "2", "{Name}请于{InterviewTime}到{Department}面试{Post}({RecruitChannel})" }, new[] { "1040051530", "3", "1" });

@@ -565,7 +565,7 @@ namespace HumanResourceLib.Recruitting
            DataSource.Query(select, pl, dt);
            if (dt.Rows.Count > 0)
            {
-               if (dt.Rows[0]["TaskID"].ToString() != "")
+               if (dt.Rows.Cast<DataRow>().Any(r => r["TaskID"].ToString() != ""))
                {
                    rc.Code = -100;
                    rc.Summary = "该人员已经发起录用流程，不能删除！";
