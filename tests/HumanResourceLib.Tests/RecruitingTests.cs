@@ -379,5 +379,16 @@ namespace HumanResourceLib.Tests
             Assert.Equal("42", insert["resourceId"]);
             Assert.Equal("900", insert["fileId"]);
         }
+
+        [Fact]
+        public void DeletingResourcesMatchesTheirReadLogAndRelationsByResourceID()
+        {
+            new Resource().del("5,6");
+
+            string sql = StandInDb.Commands.Single().Text;
+            Assert.Contains("And CID IN(5,6) \n", sql);
+            Assert.Contains("AND A.ResourceID=CID) \n", sql);
+            Assert.Contains("AND A.ResourceID=RelateID) \n", sql);
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace HumanResourceLib.Recruitting
                         + "\n" + "Delete Office_ReadLog Where DataTable='WEB_Resource' And CID=@ResourceID "
                         + "\n" + "Delete Office_RelateUser Where TableName='WEB_Resource' And RelateID=@ResourceID "
                         + "\n");
-            string pType = (Power["PowerType"] != null ? Power["PowerType"].ToString() : "0");
+            string pType = (Power["PowerType"] != null ? Power["PowerType"].ToString() : "0").Replace("'", "''");
             string PowerUser = (Power["PowerUser"] != null ? Power["PowerUser"].ToString() : "");
             string[] PUser = PowerUser.Split(',');
             for (int i = 0; i < PUser.Length; i++)
@@ -113,7 +113,7 @@ namespace HumanResourceLib.Recruitting
                      + "\n" + "Delete Office_RelateUser Where TableName='WEB_Resource' And RelateID=@ResourceID "
                      + "\n");
 
-            string pType = (Power["PowerType"] != null ? Power["PowerType"].ToString() : "0");
+            string pType = (Power["PowerType"] != null ? Power["PowerType"].ToString() : "0").Replace("'", "''");
             string PowerUser = (Power["PowerUser"] != null ? Power["PowerUser"].ToString() : "");
             string[] PUser = PowerUser.Split(',');
             for (int i = 0; i < PUser.Length; i++)
@@ -244,7 +244,7 @@ namespace HumanResourceLib.Recruitting
            ELSE @KindName + ',《' + A.Title + '》' END FROM WEB_Resource A  WITH(NOLOCK) 
  LEFT JOIN WEB_ResourceKind B  WITH(NOLOCK) ON A.KindId=B.KindId 
    WHERE CHARINDEX(',"+ SystemUsers.UserID.ToString() +@",',','+B.PowerUsersID+',') = 0 AND ISNULL(B.PowerUsersID,'')<>'' 
-  AND A.ResourceID IN(" + IDs + @") 
+  AND A.ResourceID IN(" + PublicFuction.FormatIN(IDs) + @") 
   SELECT @KindName AS KindName 
 ";
             DataTable dt = new DataTable();
@@ -1457,20 +1457,21 @@ And A.state In (2,3)
         }
         public int delete(string id)
         {
-            base.Parameters.addConditions("AND", "id=" + id);
+            base.Parameters.addConditions("AND", "id=" + long.Parse(id));
             return base.submit(OperatorType.Delete);
         }
         public int del(string  ID)
         {
+            ID = PublicFuction.FormatIN(ID);
             StringBuilder scriptSQL = new StringBuilder();
             scriptSQL.Append("Delete Office_ReadLog Where DataTable='WEB_Resource' And CID IN(" + ID + ") \n");
             scriptSQL.Append("AND EXISTS(SELECT * FROM WEB_Resource A LEFT JOIN WEB_ResourceKind B ON A.KindId=B.KindId \n");
             scriptSQL.Append("WHERE (CHARINDEX('," + SystemUsers.UserID.ToString() + ",',','+B.PowerUsersID+',') > 0 \n");
-            scriptSQL.Append("OR ISNULL(B.PowerUsersID,'')='')  AND A.id=CID) \n");
+            scriptSQL.Append("OR ISNULL(B.PowerUsersID,'')='')  AND A.ResourceID=CID) \n");
             scriptSQL.Append("Delete Office_RelateUser Where TableName='WEB_Resource' And RelateID IN(" + ID + ") \n");
             scriptSQL.Append("AND EXISTS(SELECT * FROM WEB_Resource A LEFT JOIN WEB_ResourceKind B ON A.KindId=B.KindId \n");
             scriptSQL.Append("WHERE (CHARINDEX('," + SystemUsers.UserID.ToString() + ",',','+B.PowerUsersID+',') > 0 \n");
-            scriptSQL.Append("OR ISNULL(B.PowerUsersID,'')='')  AND A.id=RelateID) \n");
+            scriptSQL.Append("OR ISNULL(B.PowerUsersID,'')='')  AND A.ResourceID=RelateID) \n");
             scriptSQL.Append("SELECT COUNT(*) AS DelRows FROM WEB_Resource Where ResourceID IN(" + ID + ") \n");
             scriptSQL.Append("AND EXISTS(SELECT 1 FROM WEB_ResourceKind A WHERE (CHARINDEX('," + SystemUsers.UserID.ToString());
             scriptSQL.Append(",',','+A.PowerUsersID+',') > 0 OR ISNULL(A.PowerUsersID,'')='') AND A.KindId = WEB_Resource.KindId) \n");
@@ -1518,7 +1519,7 @@ And A.state In (2,3)
             {
                 base.Parameters.addParameter("@fromBy", fromBy);
             }
-            base.Parameters.addConditions("AND", "id=" + id);
+            base.Parameters.addConditions("AND", "id=" + long.Parse(id));
             return base.submit(OperatorType.Update);
         }
 
