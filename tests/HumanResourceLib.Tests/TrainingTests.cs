@@ -128,10 +128,18 @@ namespace HumanResourceLib.Tests
             new TrainingUserAssessSet().selectTempAssess("12", "3,4", "2001,2002");
             Assert.Equal(1, new TrainingUserAssessSet().update("12", "2001", "3", "全勤", "90", "10", "80", "1001", "2026-03-02", "", "5"));
 
-            Assert.Contains("values(12,3,2001) \ninsert into #Hr_TrainingUserAssess values(12,3,2002) \n"
-                + "insert into #Hr_TrainingUserAssess values(12,4,2001) \ninsert into #Hr_TrainingUserAssess values(12,4,2002) \n", StandInDb.Commands[0].Text);
+            Assert.Contains("values(12,'3',2001) \ninsert into #Hr_TrainingUserAssess values(12,'3',2002) \n"
+                + "insert into #Hr_TrainingUserAssess values(12,'4',2001) \ninsert into #Hr_TrainingUserAssess values(12,'4',2002) \n", StandInDb.Commands[0].Text);
             Assert.EndsWith("WHERE 1=1 AND ID=5", Sent("UPDATE Hr_TrainingUserAssess").Text);
             Assert.DoesNotContain(StandInDb.Commands, c => c.Text.Contains("System_OperationLog"));
+        }
+
+        [Fact]
+        public void UserAssessKeepsLessonCodesAsWritten()
+        {
+            new TrainingUserAssessSet().selectTempAssess("12", "007,A1", "2001");
+
+            Assert.Contains("values(12,'007',2001) \ninsert into #Hr_TrainingUserAssess values(12,'A1',2001) \n", StandInDb.Commands[0].Text);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Hr.Training
             {               
                 for (int j = 0; j < aryUserID.Length; j++)
                 {
-                    strSql += "insert into #Hr_TrainingUserAssess values(" + AppriseID + "," + aryLessonID[i] + "," + aryUserID[j] + ") \n";
+                    strSql += "insert into #Hr_TrainingUserAssess values(" + long.Parse(AppriseID) + ",'" + aryLessonID[i].Replace("'", "''") + "'," + long.Parse(aryUserID[j]) + ") \n";
 
                 }
             }
@@ -95,13 +95,13 @@ namespace Hr.Training
             this.Parameters.addParameter("@AssessUserID", AssessUserID);
             this.Parameters.addParameter("@AssessDate", AssessDate);
             this.Parameters.addParameter("@Remark", Remark);
-            this.Parameters.addConditions("AND", "ID=" + id);
+            this.Parameters.addConditions("AND", "ID=" + long.Parse(id));
             return this.submit(OperatorType.Update, LoggerType.none);
         }
 
         public int delete(string ID)
         {
-            this.Parameters.addConditions("AND", "AppriseID=" + ID);
+            this.Parameters.addConditions("AND", "AppriseID=" + long.Parse(ID));
 
             return this.submit(OperatorType.Delete, LoggerType.none);
         }
