@@ -62,7 +62,7 @@ CycClassName,CycClassID,UpdateDate,UpdateUserID,Remark,DepartmentID)VALUES (
             try
             {
                 string strSql = @"DELETE FROM HR_CycWorkClass WHERE ID IN (  
-" + ID + ")";
+" + PublicFuction.FormatIN(ID) + ")";
                 re = DataSource.Execute(strSql, null);
             }
             catch (Exception e)
@@ -77,7 +77,7 @@ CycClassName,CycClassID,UpdateDate,UpdateUserID,Remark,DepartmentID)VALUES (
             ReturnCode re = new ReturnCode();
             try
             {
-                string strSql = "UPDATE HR_CycWorkClass SET IsDel=@IsDel,UpdateDate=GETDATE(),UpdateUserID='" + SystemUsers.UserID.ToString() + "' WHERE ID IN(" + ID + ") ";
+                string strSql = "UPDATE HR_CycWorkClass SET IsDel=@IsDel,UpdateDate=GETDATE(),UpdateUserID='" + SystemUsers.UserID.ToString() + "' WHERE ID IN(" + PublicFuction.FormatIN(ID) + ") ";
                 ParameterList ps = new ParameterList();
                 ps.addParameter("@IsDel", SqlDbType.VarChar, 0, IsDel ?? "");
                 re = DataSource.Execute(strSql, ps);
@@ -123,8 +123,9 @@ Select A.* From @Temp T Inner Join HR_WorkClass A On T.ClassID=A.ID Order By T.I
                 string strSql = @"UPDATE HR_CycWorkClass SET  
 CycClassName = @CycClassName,CycClassID = @CycClassID,UpdateDate = getdate() ,UpdateUserID = " +
 System.Web.HttpContext.Current.Session["UserID"].ToString() + ",Remark  = @Remark,DepartmentID='" + DepartmentID + @"'
- FROM HR_CycWorkClass WITH(NOLOCK)  WHERE ID = " + ID;
+ FROM HR_CycWorkClass WITH(NOLOCK)  WHERE ID = @ID";
                 ParameterList ps = new ParameterList();
+                ps.addParameter("@ID", SqlDbType.BigInt, 0, Int64.Parse(ID));
                 ps.addParameter("@CycClassName", SqlDbType.NVarChar, 0, CycClassName ?? "");
                 ps.addParameter("@CycClassID", SqlDbType.NVarChar, 0, Ids);
                 ps.addParameter("@Remark", SqlDbType.NVarChar, 0, Remark ?? "");
