@@ -307,12 +307,15 @@ namespace HumanResourceLib.Tests
             limit.Save(new Hashtable { { "Kind", "2" }, { "UpperLimit", 1.5m } });
             limit.Save(new Hashtable { { "ID", "6" }, { "UpperLimit", 1.2m } });
             Assert.Equal(100, limit.Delete("6").Code);
+            Assert.Equal(100, limit.Delete("7,8").Code);
 
             Assert.Equal("Insert Into HR_UserAssess_UpperLimitSet([CreateDate],[CreateUserID],[Kind],[UpdateDate],[UpperLimit]) Values(GetDate(),1001,N'2',GetDate(),1.5) \n",
                 StandInDb.Commands[0].Text);
             Assert.Equal("Update HR_UserAssess_UpperLimitSet Set [UpdateDate]=GetDate(),[UpdateUserID]=1001,[UpperLimit]=1.2 Where 1=1 AND ID=6 \n",
                 StandInDb.Commands[1].Text);
-            Assert.Equal("6", StandInDb.Commands[2]["ID"]);
+            Assert.Equal("6", StandInDb.Commands[2]["ID0"]);
+            Assert.Equal("DELETE FROM HR_UserAssess_UpperLimitSet WHERE ID IN(@ID0,@ID1)", StandInDb.Commands[3].Text);
+            Assert.Equal(new object[] { "7", "8" }, StandInDb.Commands[3].Parameters.Select(p => p.Value));
         }
 
         [Fact]

@@ -79,9 +79,15 @@ namespace HumanResourceLib.Assess
         /// </summary>
         public ReturnCode Delete(string CID)
         {
-            string strSql = "DELETE FROM HR_UserAssess_UpperLimitSet WHERE ID IN(@ID)";
+            string[] ids = CID.Split(',');
+            List<string> names = new List<string>();
             ParameterList pl = new ParameterList();
-            pl.addParameter("@ID", CID);
+            for (int i = 0; i < ids.Length; i++)
+            {
+                names.Add("@ID" + i);
+                pl.addParameter("@ID" + i, ids[i].Trim());
+            }
+            string strSql = "DELETE FROM HR_UserAssess_UpperLimitSet WHERE ID IN(" + string.Join(",", names.ToArray()) + ")";
             ReturnCode rc = DataSource.Execute(strSql, pl);
             return rc;
         }
