@@ -237,6 +237,7 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(new object[] { "2026-01-01", "" }, new[] { rows.Rows[0]["SignDateTime"], rows.Rows[0]["EndDateTime"] });
             Assert.Contains("Select @UserID=1001 \n", Sent("System_WakeSetup").Text);
+            Assert.DoesNotMatch(@"Order By ID Desc\s*UNION", Sent("System_WakeSetup").Text);
             string list = Sent("Select ID From HR_Contract").Text;
             Assert.Contains("FROM (\nSelect ID From HR_Contract WITH(NOLOCK) Where Status=1\n) T \n Inner Join HR_Contract A WITH(NOLOCK) On T.ID=A.ID", list);
             Assert.Contains("on DR.UserID=1001 And DR.DepartmentID = d.DepartmentID", list);

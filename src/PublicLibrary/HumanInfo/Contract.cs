@@ -172,7 +172,7 @@ namespace HumanResourceLib.HumanInfo
                          " WHERE A.UserID = @UID And A.SignDate>=@Resign And A.SignDate>=@WorkDate And A.Status IN (1,2) \n";
 
             if (ID != null && !ID.Equals(""))            
-                Sql += " And A.ID Not In (" + ID + ") \n";
+                Sql += " And A.ID Not In (" + string.Join(",", Array.ConvertAll(ID.Split(','), s => Convert.ToInt64(s.Trim()).ToString())) + ") \n";
              
             Sql += " Order by A.SignDate Desc,A.ID Desc ";
 
@@ -472,9 +472,9 @@ namespace HumanResourceLib.HumanInfo
                                 "Select @UserID=" + System.Web.HttpContext.Current.Session["UserID"].ToString() + 
                                 " \n" +
                                 "  Select top 1 @BeForeDays=BeForeDays ,@TimeType=TimeType FROM System_WakeSetup Where ID IN( \n"+
-                                "\tSelect top 1 ID From System_WakeSetup WITH(NOLOCK) Where WakeType='2'  And Roles IN(Select  cast (RoleID as varchar(50)) From System_RoleUser Where  UserID=@UserID)   Order By ID Desc  \n" +
+                                "\tSelect ID From (Select top 1 ID From System_WakeSetup WITH(NOLOCK) Where WakeType='2'  And Roles IN(Select  cast (RoleID as varchar(50)) From System_RoleUser Where  UserID=@UserID)   Order By ID Desc) W1  \n" +
                                 "\tUNION \n" +
-                                "\tSelect top 1 ID From System_WakeSetup WITH(NOLOCK) Where WakeType='2'  Order By ID Desc \n) \n";
+                                "\tSelect ID From (Select top 1 ID From System_WakeSetup WITH(NOLOCK) Where WakeType='2'  Order By ID Desc) W2 \n) \n";
                                 
             string sqlQuery1 = "SELECT A.*,d.DepartmentName as DepartmentName,"+
                                 "d.AncestorName,p.paramValueName AS PostName,Py.paramValueName AS SexName,\n" +
@@ -822,7 +822,7 @@ namespace HumanResourceLib.HumanInfo
             if (probationDate != null && !probationDate.Trim().Equals(""))
                 Parameters.addParameter("@probationDate", probationDate);
 
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToInt64(Id));
             return submit(OperatorType.Modify, LoggerType.日志);
         }
         #endregion
@@ -840,7 +840,7 @@ namespace HumanResourceLib.HumanInfo
             Parameters.addParameter("@BalkDate", BalkDate);
             if (remark != null)
                 Parameters.addParameter("@remark", remark);
-            Parameters.addConditions("AND", "ID=" + ID);
+            Parameters.addConditions("AND", "ID=" + Convert.ToInt64(ID));
             return submit(OperatorType.Modify);
         }
 
