@@ -611,6 +611,14 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void JobRotationDeleteOfSeveralIDsLooksThemAllUp()
+        {
+            Assert.Equal(100, new JobRotation().Delete("5,6").Code);
+
+            Assert.EndsWith(" AND A.ID in(5,6)", Sent("FROM HR_JobRotation A").Text);
+        }
+
+        [Fact]
         public void JoinStandardsAreUpdatedByIDAndCheckedForDuplicates()
         {
             StandInDb.Load("HR_UserJoinStandards", "business,TopAge", new object[] { "2", 45 });

@@ -83,7 +83,7 @@ namespace HumanResourceLib.HumanInfo
                 return ErrRet;
             }
             DataTable InnerTable = new DataTable();
-            InnerTable = this.Query(" AND A.ID="+ ID);            
+            InnerTable = this.Query(" AND A.ID in(" + ID + ")");            
             ReturnCode TempRet = new ReturnCode();
             StringBuilder strSql = new StringBuilder();
             strSql.Append("Delete From HR_JobRotation Where ID in(" + ID  + ")");
