@@ -197,9 +197,18 @@ namespace HumanResourceLib.Tests
             RecordedCommand update = Sent("UPDATE Hr_TrainingApprise");
             Assert.Equal("2001", update["AttendUserID"]);
             Assert.Null(update["AttendDepartmentID"]);
+            Assert.Equal("2026-03-02", update["UpdateDate"]);
             Assert.EndsWith("WHERE 1=1 AND AppriseID='12'", update.Text);
             Assert.Contains("And (B.DepartmentID in (10,11) OR A.ChargeDepartmentID IN(10,11) )", Sent("Order by A.UpdateDate").Text);
             Assert.Equal(41, new TrainingAppriseSet().getMaxBusinessId());
+        }
+
+        [Fact]
+        public void AppriseIsFoundUnderItsAlias()
+        {
+            new TrainingAppriseSet().findApprise("12");
+
+            Assert.Contains(" from Hr_TrainingApprise A WITH(NOLOCK) \n Left join Hr_TrainingLayout B", StandInDb.Commands[0].Text);
         }
 
         [Fact]

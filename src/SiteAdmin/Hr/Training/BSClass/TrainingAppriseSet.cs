@@ -59,8 +59,8 @@ namespace Hr.Training
 		{
 			string strSQL =" "+
 				"Select A.*,B.LayoutName,C.UserName as ChargeUserName,D.DepartmentName As ChargeDepartmentName"+
-				" from "+this.TableName+" WITH(NOLOCK) \n"+
-				" A Left join Hr_TrainingLayout B WITH(NOLOCK) on A.LayoutID=B.LayoutID \n"+
+				" from "+this.TableName+" A WITH(NOLOCK) \n"+
+				" Left join Hr_TrainingLayout B WITH(NOLOCK) on A.LayoutID=B.LayoutID \n"+
 				" Left Join System_Users C WITH(NOLOCK) on A.ChargeUserID=C.UserID \n"+
 				" Left Join System_Department D WITH(NOLOCK) ON A.ChargeDepartmentID=D.DepartmentID "+ 
 			    " Where A.AppriseID="+ SqlValue.Quote(AppriseID);
@@ -146,6 +146,7 @@ namespace Hr.Training
 				Parameters.addParameter("@EndDate",EndDate);			
 			Parameters.addParameter("@Locale",Locale);			
 			Parameters.addParameter("@UpdateUserID",UpdateUserID);			
+			Parameters.addParameter("@UpdateDate",UpdateDate);
 			Parameters.addParameter("@Remark",Remark);
 			Parameters.addConditions("AND","AppriseID="+SqlValue.Quote(id));
 
