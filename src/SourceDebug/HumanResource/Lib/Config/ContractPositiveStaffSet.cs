@@ -46,7 +46,8 @@ namespace HumanResourceLib.Config
         public string Del(string ID)
         {
             System.Text.StringBuilder SqlStr = new System.Text.StringBuilder();
-            SqlStr.Append("Begin Transaction \n--删除选项表\nDelete Hr_ContractPositiveStaffSet \n  Where ID IN(" + ID + ")  \n Select 1 \nCommit Transaction");
+            string IdList = string.Join(",", ID.Split(',').Select(s => Convert.ToInt64(s.Trim()).ToString()).ToArray());
+            SqlStr.Append("Begin Transaction \n--删除选项表\nDelete Hr_ContractPositiveStaffSet \n  Where ID IN(" + IdList + ")  \n Select 1 \nCommit Transaction");
 
             DataTable TempDt = new DataTable();
             ReturnCode rc = DataSource.Query(SqlStr.ToString(), null, TempDt);
@@ -171,7 +172,7 @@ namespace HumanResourceLib.Config
             if (TimeType != null) Parameters.addParameter("@TimeType", TimeType);
             if (BeforeDays != null) Parameters.addParameter("@BeforeDays", BeforeDays);
             else Parameters.addParameter("@BeforeDays", "0");
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return submit(OperatorType.Update, LoggerType.Activity);
         }
 
