@@ -127,7 +127,7 @@ namespace HumanResourceLib.Config
             }
             if (Remark != null) Parameters.addParameter("@Remark", Remark);
 
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return submit(OperatorType.Update, LoggerType.Activity);
         }
     }
