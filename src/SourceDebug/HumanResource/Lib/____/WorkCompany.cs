@@ -62,14 +62,14 @@ namespace HumanResourceLib.Company
             Parameters.addParameter("@IsUser", IsUser);
             if (updateDate != null) Parameters.addParameter("@updateDate", updateDate);
             if (updateUserID != null) Parameters.addParameter("@updateUserID", updateUserID);
-            Parameters.addConditions("AND", "ID=" + id);
+            Parameters.addConditions("AND", "ID=" + PublicFuction.CNullToInt64(id));
 
             return submit(OperatorType.Update, LoggerType.Activity);
         }
 
         public int delete(string id)
         {
-            Parameters.addConditions("AND", "ID=" + id);
+            Parameters.addConditions("AND", "ID=" + PublicFuction.CNullToInt64(id));
             return submit(OperatorType.Delete);
         }
 
