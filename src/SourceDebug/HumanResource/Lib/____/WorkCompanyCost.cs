@@ -33,7 +33,7 @@ namespace HumanResourceLib.Company
 
         public int delete(string workCompanyID)
         {
-            Parameters.addConditions("AND", "workCompanyID=" + workCompanyID);
+            Parameters.addConditions("AND", "workCompanyID='" + workCompanyID.Replace("'", "''") + "'");
             return submit(OperatorType.Delete, LoggerType.Activity);
         }
 
