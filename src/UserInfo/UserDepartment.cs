@@ -116,8 +116,8 @@ namespace HumanResourceLib.HumanInfo
             strSql.Append("select @UserID1=UserID, @DepartmentID1=DepartmentID,@BusinessID1=BusinessID,@BeginDate1=BeginDate,@EngageNo1=EngageNo,@PostID1=PostID,@GradeLevelID1=GradeLevelID from System_UserDepartment WITH(NOLOCK) Where ID=" + ID.ToString() + " \n");
             strSql.Append("if (@DepartmentID <> @DepartmentID1 or @BusinessID <> @BusinessID1 or @PostID <>@PostID1 OR @GradeLevelID<>@GradeLevelID1) \n");
             strSql.Append("begin \n");
-            strSql.Append("     insert into System_UserDepartmentList(UserID,DepartmentID,BusinessID,CreateDate,BeginDate,PostID,GradeLevelID) \n");
-            strSql.Append("     values (@UserID1,@DepartmentID1,@BusinessID1,getdate(),@BeginDate1,@PostID1,@GradeLevelID1) \n");
+            strSql.Append("     insert into System_UserDepartmentList(UserID,DepartmentID,BusinessID,CreateDate,BeginDate,EngageNo,PostID,GradeLevelID) \n");
+            strSql.Append("     values (@UserID1,@DepartmentID1,@BusinessID1,getdate(),@BeginDate1,@EngageNo1,@PostID1,@GradeLevelID1) \n");
             strSql.Append("end \n");
             strSql.Append("else \n");
             strSql.Append("begin \n");

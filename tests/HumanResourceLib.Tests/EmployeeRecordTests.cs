@@ -399,6 +399,9 @@ namespace HumanResourceLib.Tests
             Assert.EndsWith("Select @scoID=SCOPE_IDENTITY() \ninsert into System_UserDepartmentList(UserID,DepartmentID,BusinessID,CreateDate,BeginDate,EngageNo,PostID,GradeLevelID) \n"
                 + "    select UserID,DepartmentID,BusinessID,getdate(),BeginDate,EngageNo,PostID,GradeLevelID from System_UserDepartment WITH(NOLOCK) where id = @scoID \nSelect @scoID \n", add);
             Assert.Contains(" Delete System_UserDepartment \n Where ID=88 ", StandInDb.Commands[1].Text);
+
+            Assert.Equal(100, side.Update(new Hashtable { { "DepartmentID", "12" } }, 88).Code);
+            Assert.Contains("values (@UserID1,@DepartmentID1,@BusinessID1,getdate(),@BeginDate1,@EngageNo1,@PostID1,@GradeLevelID1) \n", StandInDb.Commands[2].Text);
         }
 
         [Fact]
