@@ -509,6 +509,19 @@ namespace HumanResourceLib.Tests
         }
 
         [Fact]
+        public void TicketChangesUpdateTheTripOfTheirOriginalOrder()
+        {
+            StandInDb.Load("HR_BPM_GoOutDetail", "TaskID,UserCode", new object[] { "T100", "E001" });
+
+            ReturnCode changed = new GoOutDetail().UpdateBPMUserGoOut(Refund.Replace("\"RebackOrderNo\":\"O100\"", "\"originalOrderNo\":\"O100\""), "TCOrderInfo");
+
+            Assert.Equal(100, changed.Code);
+            RecordedCommand write = Sent("STATUS='3'");
+            Assert.Contains("AND OrderNum=@OriginalOrderNo AND Trip=@Trip", write.Text);
+            Assert.Equal("O100", write["OriginalOrderNo"]);
+        }
+
+        [Fact]
         public void TripInsuranceAreasAndLogsAreWritten()
         {
             GoOutDetail trip = new GoOutDetail();

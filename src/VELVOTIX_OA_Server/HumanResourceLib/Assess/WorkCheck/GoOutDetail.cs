@@ -116,7 +116,7 @@ namespace HumanResourceLib.Assess.WorkCheck
                         }
 
                         strSql += @"UPDATE HR_BPM_GoOutDetail SET ProcessTime=GETDATE(),STATUS='3',EffectiveState='1' WHERE TaskID=@TaskID AND UserCode=@UserCode" + i +
-                            " AND OrderNum=@RebackOrderNo AND Trip=@Trip \n";
+                            " AND OrderNum=@OriginalOrderNo AND Trip=@Trip \n";
 
 
                         strSql += @" INSERT INTO HR_BPM_GoOutDetail(TaskID,UserID,UserCode,BeginDate,EndDate,AreaID,OrderNum,CostID,
@@ -127,7 +127,7 @@ namespace HumanResourceLib.Assess.WorkCheck
                                        + ",@FlightDate,@AirLineCompany,A.Price,A.Tax,A.ServiceCharge,A.TotalMoney+@SellAmountValue,@IssueDate,@TicketNo" + i
                                        + ",GETDATE(),'1',0,0,@DepartureTime,@Discount"
                                        + @",@SellAmount,B.UserID,GETDATE() FROM  HR_BPM_GoOutDetail A WITH(NOLOCK) 
- LEFT JOIN System_Users B WITH(NOLOCK) ON B.CertificateName=@OutsidePassengerId  LEFT JOIN System_Users U WITH(NOLOCK) ON A.UserID=U.UserID  left join System_ParamValue C With(NOLOCK) ON U.FinanceCompany=C.ParamValue and C.ParamTypeID='1040051244' WHERE A.TaskID=@TaskID AND A.UserCode=@UserCode" + i + @" AND A.OrderNum=@RebackOrderNo AND A.Trip=@Trip 
+ LEFT JOIN System_Users B WITH(NOLOCK) ON B.CertificateName=@OutsidePassengerId  LEFT JOIN System_Users U WITH(NOLOCK) ON A.UserID=U.UserID  left join System_ParamValue C With(NOLOCK) ON U.FinanceCompany=C.ParamValue and C.ParamTypeID='1040051244' WHERE A.TaskID=@TaskID AND A.UserCode=@UserCode" + i + @" AND A.OrderNum=@OriginalOrderNo AND A.Trip=@Trip 
 ";
                         pl.addParameter("@UserCode" + i, SqlDbType.VarChar, 0, PassengerList[i].OutsidePsngrId ?? "");
                         pl.addParameter("@TicketNo" + i, SqlDbType.VarChar, 0, PassengerList[i].TicketNo ?? "");
@@ -177,6 +177,7 @@ namespace HumanResourceLib.Assess.WorkCheck
                     pl.addParameter("@TaskID", SqlDbType.VarChar, 0, inviteInfo.OaSerialnumber ?? "");
                     pl.addParameter("@OrderNo", SqlDbType.VarChar, 0, inviteInfo.OrderNo ?? "");
                     pl.addParameter("@RebackOrderNo", SqlDbType.VarChar, 0, inviteInfo.RebackOrderNo ?? "");
+                    pl.addParameter("@OriginalOrderNo", SqlDbType.VarChar, 0, inviteInfo.originalOrderNo ?? "");
                     pl.addParameter("@OutsidePassengerId", SqlDbType.NVarChar, 0, inviteInfo.OutsidePassengerId ?? "");
                     pl.addParameter("@IssueDate", SqlDbType.VarChar, 0, inviteInfo.ProcessTime ?? "");
                     pl.addParameter("@FlightNum", SqlDbType.VarChar, 0, FlightInfo[0].FlightNo ?? "");
