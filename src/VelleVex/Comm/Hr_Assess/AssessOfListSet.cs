@@ -541,7 +541,7 @@ namespace Hr.Assess
             this.Parameters.addParameter("@ListID",ListID);
             this.Parameters.addParameter("@ListScore", ListScore);
             this.Parameters.addParameter("@Remark", Remark);
-            this.Parameters.addConditions("AND", "ID=" + id);
+            this.Parameters.addConditions("AND", "ID=" + long.Parse(id));
             return this.submit(BusinessBase.OperatorType.Update, BusinessBase.LoggerType.OnlyLogger);
         }
         /// <summary>
@@ -601,7 +601,7 @@ namespace Hr.Assess
                 this.Parameters.addParameter("@MaxScore", MaxScore);
             if ((Remark != null && !Remark.Equals("")))
                 this.Parameters.addParameter("@Remark", Remark);
-            this.Parameters.addConditions("AND", "ID=" + id);
+            this.Parameters.addConditions("AND", "ID=" + long.Parse(id));
             return this.submit(BusinessBase.OperatorType.Update, BusinessBase.LoggerType.OnlyLogger);
         }
         /// <summary>
@@ -611,7 +611,7 @@ namespace Hr.Assess
         public int delete(string ID)
         {
 
-            this.Parameters.addConditions("AND", "AssessOfID=" + ID);
+            this.Parameters.addConditions("AND", "AssessOfID=" + long.Parse(ID));
             return this.submit(BusinessBase.OperatorType.Delete);
         }
         /// <summary>
@@ -621,7 +621,7 @@ namespace Hr.Assess
         public int delete(string ID, string noMsg)
         {
 
-            this.Parameters.addConditions("AND", "AssessOfID=" + ID);
+            this.Parameters.addConditions("AND", "AssessOfID=" + long.Parse(ID));
             return this.submit(BusinessBase.OperatorType.Delete, BusinessBase.LoggerType.OnlyLogger);
         }
         /// <summary>
