@@ -57,6 +57,7 @@ namespace Hr.Assess
         /// <returns>操作结果</returns>
         public ReturnCode Del(string ID)
         {
+            ID = ToIdList(ID);
             string sSql = @"IF Not Exists(Select 1 From Hr_AssessSetList A Where A.AssessListID IN(" + ID + @") )
 Begin
 Delete Hr_AssessOfSet Where AssessListID IN(" + ID + @") 
@@ -70,6 +71,14 @@ End
             ReturnCode rc = COSystemLib.DataSource.Query(sSql, null, dt);
             PublicFunction.Data2Code(dt, ref rc);
             return rc;
+        }
+
+        private static string ToIdList(string ID)
+        {
+            string[] parts = ID.Split(',');
+            for (int i = 0; i < parts.Length; i++)
+                parts[i] = long.Parse(parts[i]).ToString();
+            return string.Join(",", parts);
         }
 
         /// <summary>
@@ -105,7 +114,7 @@ End
 
             this.Parameters.addParameter("@AssessListName",AssessListName);
             this.Parameters.addParameter("@Remark",Remark);
-            this.Parameters.addConditions("AND", "AssessListID=" + ID);
+            this.Parameters.addConditions("AND", "AssessListID=" + long.Parse(ID));
             return this.submit(BusinessBase.OperatorType.Update, BusinessBase.LoggerType.OnlyLogger);
         }
         /// <summary>
@@ -115,7 +124,7 @@ End
         public int delete(string ID)
         {
 
-            this.Parameters.addConditions("AND", "AssessListID=" + ID);
+            this.Parameters.addConditions("AND", "AssessListID=" + long.Parse(ID));
             return this.submit(BusinessBase.OperatorType.Delete);
         }
     
