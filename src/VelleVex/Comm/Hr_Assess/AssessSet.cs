@@ -57,6 +57,7 @@ Where 1=1 " + Condition + " Order by A.AssessID Desc ";
         /// <returns>操作结果</returns>
         public ReturnCode Del(string ID)
         {
+            ID = SafeIdList(ID);
             string sSql = @"IF Not Exists(Select top 1 1 From Hr_AssessOf A Where A.AssessID IN(" + ID + @") )
 Begin
 Delete Hr_AssessSetList Where AssessID IN(" + ID + @")
@@ -121,7 +122,7 @@ End
             this.Parameters.addParameter("@PostID", PostID);
             this.Parameters.addParameter("@PostName", PostName);
             this.Parameters.addParameter("@Remark", Remark);
-            this.Parameters.addConditions("AND", "AssessID=" + ID);
+            this.Parameters.addConditions("AND", "AssessID=" + long.Parse(ID).ToString());
             return this.submit(BusinessBase.OperatorType.Update, BusinessBase.LoggerType.OnlyLogger);
         }
         /// <summary>
@@ -131,8 +132,16 @@ End
         public int delete(string ID)
         {
 
-            this.Parameters.addConditions("AND", "AssessID=" + ID);
+            this.Parameters.addConditions("AND", "AssessID=" + long.Parse(ID).ToString());
             return this.submit(BusinessBase.OperatorType.Delete);
+        }
+
+        private static string SafeIdList(string ID)
+        {
+            string[] parts = ID.Split(',');
+            for (int i = 0; i < parts.Length; i++)
+                parts[i] = long.Parse(parts[i]).ToString();
+            return string.Join(",", parts);
         }
 
 
