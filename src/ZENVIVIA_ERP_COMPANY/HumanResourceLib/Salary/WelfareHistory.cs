@@ -123,6 +123,7 @@ namespace HumanResourceLib.Salary
 		/// <returns></returns>
 		public DataTable GetMaxUserWellHistoryByUsers(string users)
 		{
+			users=string.Join(",",Array.ConvertAll(users.Split(','),delegate(string s){return PublicFuction.CNullToInt64(s.Trim()).ToString();}));
 			string slq = @"Select A.* From HR_SalaryTotalWelfareHistory A WITH(NOLOCK)  inner join (select max(ForceDate) ForceDate,UserID from HR_SalaryTotalWelfareHistory where UserID in ("+users+") Group by UserID ) B on B.ForceDate=A.ForceDate and B.UserID=A.UserID ";
 			DataTable Dt=new DataTable();
 			DataSource.Query(slq,null,Dt);
@@ -207,6 +208,7 @@ namespace HumanResourceLib.Salary
 		{
 			string CreateUserID = System.Web.HttpContext.Current.Session["UserID"].ToString();			
 			CID=PublicFuction.CNullToInt64(CID).ToString();
+			forceDate=EscapeSql(EscapeSql(forceDate));
 			StringBuilder sbForSql=new StringBuilder();
             sbForSql.Append(" Select @WellName=WellName From HR_SalaryWell with(nolock) Where ID=" + WellID + @" 
     exec('Update dbo.HR_SalaryTotalWelfareHistory Set ['+@WellName+']=" + Money + ",ForceDate=''" + forceDate + "''  Where ID=" + CID + @" ') 
@@ -226,13 +228,14 @@ namespace HumanResourceLib.Salary
 		{
 			string CreateUserID = System.Web.HttpContext.Current.Session["UserID"].ToString();			
 			StringBuilder sbForSql=new StringBuilder();			
-			sbForSql.Append(" if not exists (select 1 from HR_SalaryTotalWelfareHistory  with(nolock) where userid=" + UserID + " and ForceDate='"+forceDate+"')");
+			string forceDateLit=EscapeSql(forceDate);
+			sbForSql.Append(" if not exists (select 1 from HR_SalaryTotalWelfareHistory  with(nolock) where userid=" + UserID + " and ForceDate='"+forceDateLit+"')");
 			sbForSql.Append(" begin ");
 			sbForSql.Append(@" Insert into HR_SalaryTotalWelfareHistory(UserID,ForceDate,CreateTime,CreateUserID)");
-            sbForSql.Append(@" Select " + UserID + ",'" + forceDate + "',GetDate()," + CreateUserID);
+            sbForSql.Append(@" Select " + UserID + ",'" + forceDateLit + "',GetDate()," + CreateUserID);
 			sbForSql.Append(" End  ");
               sbForSql.Append(" Select @WellName=WellName From HR_SalaryWell with(nolock) Where ID=" + WellID + @" 
-    exec('Update dbo.HR_SalaryTotalWelfareHistory Set ['+@WellName+']=" + Money + "  Where userid=" + UserID + " and ForceDate=''" + forceDate + "''' ) \n");			
+    exec('Update dbo.HR_SalaryTotalWelfareHistory Set ['+@WellName+']=" + Money + "  Where userid=" + UserID + " and ForceDate=''" + EscapeSql(forceDateLit) + "''' ) \n");			
 			return sbForSql.ToString();
 		}
 
