@@ -952,6 +952,8 @@ namespace HumanResourceLib.Tests
             string insert = StandInDb.Commands.Last().Text;
             Assert.Contains("Insert Into HR_SalaryPartnershipIncome([CreateDate],[CreateUserID],[GUID],[IncomeSetID],[Money],[PostTitle],[UserID],[UserName]) Values(N'", insert);
             Assert.Contains("',1001,N'G1',N'6',N'800',N'440102',N'1002',N'李四')", insert);
+            result.Delete("", "");
+            Assert.Equal("Delete from HR_SalaryPartnershipIncome Where 1=1 AND 1=0 ", StandInDb.Commands.Last().Text);
         }
 
         [Fact]

@@ -245,6 +245,10 @@ namespace HumanResourceLib.Salary
                 strSql += " AND GUID=@GUID ";
                 pl.addParameter("@GUID", System.Data.SqlDbType.VarChar, 0, GUID ?? "");
             }
+            else
+            {
+                strSql += " AND 1=0 ";
+            }
 
             ReturnCode rc = DataSource.Execute(strSql, pl);
             return rc;
