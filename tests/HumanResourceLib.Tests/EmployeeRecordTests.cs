@@ -436,6 +436,9 @@ namespace HumanResourceLib.Tests
             Assert.EndsWith(" WHERE A.userId = @UserID Order by R.OrderStr,A.ID ", byUser.Text);
             Assert.Equal("2001", byUser["UserID"]);
             Assert.EndsWith(" Where 1=1 \n AND A.Relation='子女'", StandInDb.Commands[1].Text);
+
+            family.GetFamilyBirthdayByUserID("2001");
+            Assert.Contains(" Order By ID Desc) T1  \n\t\t\t\tUNION\n", StandInDb.Commands[2].Text);
         }
 
         [Fact]
