@@ -296,7 +296,7 @@ and not exists(select 1 from #Data bb where aa.UserID = bb.UserID and aa.WorkDat
         public StringBuilder SaveClass(Hashtable ht)
         {
             StringBuilder Sb = new StringBuilder();
-            string UserID = PublicFuction.CStrToSqlStr(ht["UserID"].ToString());
+            string UserID = PublicFuction.CNullToInt64(ht["UserID"].ToString()).ToString();
             string DepartmentID = PublicFuction.CStrToSqlStr(ht["DepartmentID"].ToString());
             string BusinessID =PublicFunction.IsNull(PublicFuction.CStrToSqlStr(ht["BusinessID"].ToString()));
             string PostID = PublicFuction.CStrToSqlStr(ht["PostID"].ToString());
@@ -310,14 +310,14 @@ and not exists(select 1 from #Data bb where aa.UserID = bb.UserID and aa.WorkDat
 Begin 
  Update HR_UserWorkClass 
 		Set ClassID=" + ClassID + @",CycIndex=" + CycIDX + @",
-          DepartmentID='" + DepartmentID + @"',BusinessID=" + BusinessID + @",PostID=" + PostID + @",
+          DepartmentID='" + DepartmentID + @"',BusinessID=" + BusinessID + @",PostID='" + PostID + @"',
           UpdateDate=GetDate(),UpdateUserID=" + CreateUserID + @"
 	Where UserID=" + UserID + @"  And WorkDate='" + Date + @"'  
 End 
 Else 
 Begin
 	Insert Into HR_UserWorkClass(UserID,DepartmentID,PostID,BusinessID,ClassID,CycIndex,WorkDate,UpdateUserID,UpdateDate) 
-	Select " + UserID + "," + DepartmentID + "," + PostID + "," + BusinessID + "," + ClassID + "," + CycIDX + ",'" + Date + "'," + CreateUserID + @",GetDate() 
+	Select " + UserID + ",'" + DepartmentID + "','" + PostID + "'," + BusinessID + "," + ClassID + "," + CycIDX + ",'" + Date + "'," + CreateUserID + @",GetDate() 
 End 
 ");
             }
@@ -331,7 +331,7 @@ End
         public StringBuilder SaveClasslog(Hashtable ht)
         {
             StringBuilder Sb = new StringBuilder();
-            string UserID = PublicFuction.CStrToSqlStr(ht["UserID"].ToString());
+            string UserID = PublicFuction.CNullToInt64(ht["UserID"].ToString()).ToString();
             string DepartmentID = PublicFuction.CStrToSqlStr(ht["DepartmentID"].ToString());
             string BusinessID = PublicFunction.IsNull(PublicFuction.CStrToSqlStr(ht["BusinessID"].ToString()));
             string PostID = PublicFuction.CStrToSqlStr(ht["PostID"].ToString());
@@ -342,30 +342,30 @@ End
             string Date = PublicFuction.CNullToDate(ht["Date"], "yyyy-MM-dd");
             string CreateUserID = SystemUsers.UserID.ToString();
             Sb.Append("	Insert Into #UserClass(UserID,DepartmentID,PostID,BusinessID,ClassID,CycIndex,WorkDate,ChangeID,AssistID)");
-            Sb.Append("	Select " + UserID + "," + DepartmentID + "," + PostID + "," + BusinessID + ",'" + PublicFuction.CNullToInt(ClassID) + "'," + CycIDX + ",'" + Date + "'," + ChangeID + "," + AssistID + " \n");
+            Sb.Append("	Select " + UserID + ",'" + DepartmentID + "','" + PostID + "'," + BusinessID + ",'" + PublicFuction.CNullToInt(ClassID) + "'," + CycIDX + ",'" + Date + "'," + ChangeID + "," + AssistID + " \n");
             return Sb;
         }
 
         public StringBuilder SaveRemark(Hashtable ht)
         {
             StringBuilder Sb = new StringBuilder();
-            string UserID = PublicFuction.CStrToSqlStr(ht["UserID"].ToString());
+            string UserID = PublicFuction.CNullToInt64(ht["UserID"].ToString()).ToString();
             string DepartmentID = PublicFuction.CStrToSqlStr(ht["DepartmentID"].ToString());
             string Remark = PublicFuction.CStrToSqlStr(ht["Remark"].ToString());
             decimal WorkDay = PublicFuction.CNullToDec(ht["WorkDay"].ToString());
             DateTime CheckMonth = PublicFuction.CNullToDate(ht["CheckMonth"]);
             Int64 CreateUserID = SystemUsers.UserID;
 
-            Sb.Append(@"IF Exists(select 1 From HR_WorkClassInfo WITH(NOLOCK) Where UserID=" + UserID + @" AND DepartmentID=" + DepartmentID + @" And CheckMonth='" + CheckMonth.ToString("yyyyMM") + @"' ) 
+            Sb.Append(@"IF Exists(select 1 From HR_WorkClassInfo WITH(NOLOCK) Where UserID=" + UserID + @" AND DepartmentID='" + DepartmentID + @"' And CheckMonth='" + CheckMonth.ToString("yyyyMM") + @"' ) 
 Begin 
  Update HR_WorkClassInfo 
 		Set Remark='" + Remark + @"',WorkDay=" + WorkDay.ToString() + @",CreateUserID=" + CreateUserID + @",CreateTime=GetDate()
-	Where UserID=" + UserID + @" AND DepartmentID=" + DepartmentID + @" And CheckMonth='" + CheckMonth.ToString("yyyyMM") + @"' 
+	Where UserID=" + UserID + @" AND DepartmentID='" + DepartmentID + @"' And CheckMonth='" + CheckMonth.ToString("yyyyMM") + @"' 
 End 
 Else 
 Begin
 	Insert Into HR_WorkClassInfo(UserID,CheckMonth,WorkDay,Remark,CreateUserID,DepartmentID) 
-	Select " + UserID + ",'" + CheckMonth.ToString("yyyyMM") + "'," + WorkDay.ToString() + ",'" + Remark + "'," + CreateUserID + "," + DepartmentID + " \n" +
+	Select " + UserID + ",'" + CheckMonth.ToString("yyyyMM") + "'," + WorkDay.ToString() + ",'" + Remark + "'," + CreateUserID + ",'" + DepartmentID + "' \n" +
 @"End 
 ");
             return Sb;
@@ -374,7 +374,7 @@ Begin
         public StringBuilder SaveRemarkLog(Hashtable ht)
         {
             StringBuilder Sb = new StringBuilder();
-            string UserID = PublicFuction.CStrToSqlStr(ht["UserID"].ToString());
+            string UserID = PublicFuction.CNullToInt64(ht["UserID"].ToString()).ToString();
             string DepartmentID = PublicFuction.CStrToSqlStr(ht["DepartmentID"].ToString());
             string Remark = PublicFuction.CStrToSqlStr(ht["Remark"].ToString());
             decimal WorkDay = PublicFuction.CNullToDec(ht["WorkDay"].ToString());
@@ -384,7 +384,7 @@ Begin
             Int64 CreateUserID = SystemUsers.UserID;
 
             Sb.Append(@"Insert Into #Info(UserID,CheckMonth,WorkDay,Remark,CreateUserID,DepartmentID,ChangeID,AssistID) 
-	Select " + UserID + ",'" + CheckMonth.ToString("yyyyMM") + "'," + WorkDay.ToString() + ",'" + Remark + "'," + CreateUserID + "," + DepartmentID + "," + ChangeID + "," + AssistID + " \n" 
+	Select " + UserID + ",'" + CheckMonth.ToString("yyyyMM") + "'," + WorkDay.ToString() + ",'" + Remark + "'," + CreateUserID + ",'" + DepartmentID + "'," + ChangeID + "," + AssistID + " \n" 
 );
             return Sb;
         }
@@ -393,8 +393,8 @@ Begin
         public DataTable Query(string UserID, DateTime BeginDate, DateTime EndDate)
         {
             UserID = SafeIdList(UserID);
-            string Sql = @"Select A.UserID,case when A.AssistID is not null then isnull(E.DepartmentID,u.DepartmentID) when A.ChangeID is not null then isnull(F.NewDep,u.DepartmentID) end as DepartmentID, 
- case when A.AssistID is not null then isnull(E.Post,u.Post) when A.ChangeID is not null then isnull(F.NewPost,u.Post) end as PostID, 
+            string Sql = @"Select A.UserID,case when A.AssistID is not null then isnull(E.DepartmentID,u.DepartmentID) when A.ChangeID is not null then isnull(F.NewDep,u.DepartmentID) else u.DepartmentID end as DepartmentID, 
+ case when A.AssistID is not null then isnull(E.Post,u.Post) when A.ChangeID is not null then isnull(F.NewPost,u.Post) else u.Post end as PostID, 
 A.BusinessID,A.AssistID,A.ChangeID, 
 A.WorkDate,A.ClassID,A.CycIndex,A.IsCheck,
 W.ClassShortName,W.ClassName,W.TypeID, 

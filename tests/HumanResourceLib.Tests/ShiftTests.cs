@@ -140,10 +140,10 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, rc.Code);
             string sql = StandInDb.Commands.Single().Text;
-            Assert.Contains("Set ClassID=5,CycIndex=2,\n          DepartmentID='10',BusinessID=NULL,PostID=31,", sql);
-            Assert.Contains("Select 2001,10,31,NULL,5,2,'2026-03-02',1001,GetDate()", sql);
+            Assert.Contains("Set ClassID=5,CycIndex=2,\n          DepartmentID='10',BusinessID=NULL,PostID='31',", sql);
+            Assert.Contains("Select 2001,'10','31',NULL,5,2,'2026-03-02',1001,GetDate()", sql);
             Assert.Contains("Delete HR_UserWorkClass Where UserID=2001 And WorkDate='2026-03-03'", sql);
-            Assert.Contains("Select 2001,'202603',21.5,'调休',1001,10", sql);
+            Assert.Contains("Select 2001,'202603',21.5,'调休',1001,'10'", sql);
             Assert.Contains("Set WorkClassID=9 \n\tWhere UserID=2002", sql);
         }
 
@@ -158,10 +158,10 @@ namespace HumanResourceLib.Tests
 
             Assert.Equal(100, rc.Code);
             string sql = StandInDb.Commands.Last().Text;
-            Assert.Contains("Select 2001,10,31,'4','5',1,'2026-03-02',0,6 \n", sql);
+            Assert.Contains("Select 2001,'10','31','4','5',1,'2026-03-02',0,6 \n", sql);
             Assert.Contains("select distinct 1001,BB.WorkDate,'[界面修改]'", sql);
             Assert.Contains("Insert Into HR_WorkCheckRecordResult(", sql);
-            Assert.Contains("Select 2001,'202603',20,'',1001,10,0,6 \n", sql);
+            Assert.Contains("Select 2001,'202603',20,'',1001,'10',0,6 \n", sql);
             Assert.Contains("Insert Into HR_WorkClassInfo(", sql);
         }
 
