@@ -149,7 +149,7 @@ namespace HumanResourceLib.Assess.WorkCheck
                     if (!string.IsNullOrEmpty(strsql))
                     {
                         sql.Append("Insert Into HR_YearExpress_LevelList(ExpressLevelID,TypeID,[SID])\n"
-                            + "Select @ID,'" + ide.Key + "',F1 From dbo.f_splitstr('" + strsql + "',',')  \n");
+                            + "Select @ID,'" + SqlText(ide.Key) + "',F1 From dbo.f_splitstr('" + strsql + "',',')  \n");
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace HumanResourceLib.Assess.WorkCheck
                         {
                             strThen = " WHEN 1=1 ";
                         }
-                        SqlStr += strThen + @" THEN ''" + List[i].Result + @"''";
+                        SqlStr += strThen + @" THEN '" + SqlText(List[i].Result) + @"'";
                     }
                     if (List[i].OrderID > 0)
                     {
@@ -244,7 +244,7 @@ namespace HumanResourceLib.Assess.WorkCheck
             if (SqlStr != "")
             {
                 SqlStr = "CASE " + SqlStr + " ELSE 0 END";
-                sql = sql + @" UPDATE System_ParamValue SET ParamText='" + SqlStr + "' Where ParamTypeID='10401505' And ParamValueID=1";
+                sql = sql + @" UPDATE System_ParamValue SET ParamText='" + SqlText(SqlStr) + "' Where ParamTypeID='10401505' And ParamValueID=1";
             }
             ret = DataSource.Execute(sql, null);
             return ret;
