@@ -29,12 +29,13 @@ namespace HumanResourceLib.Tests
         }
 
         /// <summary>The result sets of HR_JobSeeker_Query: the seeker, education, work, training, family, certificates.</summary>
-        private static void LoadSeeker()
+        private static void LoadSeeker(string hobby = null)
         {
             object[] seeker = new object[27];
             seeker[0] = 12L;
             seeker[1] = "赵六";
             seeker[6] = new DateTime(1990, 5, 1);
+            seeker[21] = hobby;
             seeker[23] = "13800000000";
             seeker[25] = "赵大";
             seeker[26] = "13900000000";
@@ -79,6 +80,23 @@ namespace HumanResourceLib.Tests
                 RecordedCommand synced = StandInDb.Commands.First(c => c.Text.StartsWith("Update WEB_JobSeeker"));
                 Assert.Contains(",[SyncResult]=N'同步成功！' Where 1=1  And ID in (select f1 from f_splitstr(12,','))", synced.Text);
                 Assert.Equal("12", StandInDb.Commands.First(c => c.Type == CommandType.StoredProcedure)["JobSeekerID"]);
+            }
+        }
+
+        [Fact]
+        public void SyncSendsTextWithQuotesAsValidJson()
+        {
+            using (HttpStandIn site = new HttpStandIn())
+            {
+                RecruitingSite(site.BaseUrl);
+                LoadSeeker("读书、\"围棋\"");
+                site.Answer(StartSession, "{\"MsgId\":\"0\",\"Msg\":\"ok\",\"Result\":\"T1\"}");
+                site.Answer(PutData, "{\"MsgId\":\"0\",\"Msg\":\"成功\"}");
+
+                new SyncJobseeker().PushJobInfo("12");
+
+                string body = site.Requests.First(r => r.Path == PutData).Body;
+                Assert.Equal("读书、\"围棋\"", (string)Newtonsoft.Json.Linq.JObject.Parse(body)["bizData"][0]["Hobby"]);
             }
         }
 

@@ -277,6 +277,12 @@ namespace HumanResourceLib.Recruitting
             return objOutPut;
         }
 
+        private static string JsonStr(object value)
+        {
+            string s = Newtonsoft.Json.JsonConvert.ToString(COSystemLib.Base.PublicFuction.CNullToStr(value));
+            return s.Substring(1, s.Length - 2);
+        }
+
         /// <summary>
         /// JobseekerResult
         /// </summary>
@@ -287,19 +293,19 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ID"]) + "\",\"Name\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Name"]) + "\",");
-                json.Append(" \"Nation\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Nation"]) + "\",\"CertType\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["CertType"]) + "\",");
-                json.Append(" \"CertNo\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["CertNo"]) + "\",\"Gender\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Gender"]) + "\",");
-                json.Append(" \"birthday\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["birthday"], "yyyy-MM-dd") + "\",\"party\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["party"]) + "\",");
-                json.Append(" \"Resident\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Resident"]) + "\",\"househtype\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["househtype"]) + "\",");
-                json.Append(" \"househProvince\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["househProvince"]) + "\",\"househcity\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["househcity"]) + "\",");
-                json.Append(" \"houseaddress\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["houseaddress"]) + "\",\"househmail\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["househmail"]) + "\",");
-                json.Append(" \"address\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["address"]) + "\",\"addmail\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["addmail"]) + "\",");
-                json.Append(" \"Marriage\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Marriage"]) + "\",\"reproductive\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["reproductive"]) + "\",");
-                json.Append(" \"BloodType\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["BloodType"]) + "\",\"eweight\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["eweight"]) + "\",");
-                json.Append(" \"eHeight\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["eHeight"]) + "\",\"Hobby\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Hobby"]) + "\",");
-                json.Append(" \"FirstDegree\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["FirstDegree"]) + "\", ");
-                json.Append(" \"Mobile\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Mobile"]) + "\",\"eMail_pers\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["eMail_pers"]) + "\"}");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["ID"]) + "\",\"Name\":\"" + JsonStr(row["Name"]) + "\",");
+                json.Append(" \"Nation\":\"" + JsonStr(row["Nation"]) + "\",\"CertType\":\"" + JsonStr(row["CertType"]) + "\",");
+                json.Append(" \"CertNo\":\"" + JsonStr(row["CertNo"]) + "\",\"Gender\":\"" + JsonStr(row["Gender"]) + "\",");
+                json.Append(" \"birthday\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["birthday"], "yyyy-MM-dd") + "\",\"party\":\"" + JsonStr(row["party"]) + "\",");
+                json.Append(" \"Resident\":\"" + JsonStr(row["Resident"]) + "\",\"househtype\":\"" + JsonStr(row["househtype"]) + "\",");
+                json.Append(" \"househProvince\":\"" + JsonStr(row["househProvince"]) + "\",\"househcity\":\"" + JsonStr(row["househcity"]) + "\",");
+                json.Append(" \"houseaddress\":\"" + JsonStr(row["houseaddress"]) + "\",\"househmail\":\"" + JsonStr(row["househmail"]) + "\",");
+                json.Append(" \"address\":\"" + JsonStr(row["address"]) + "\",\"addmail\":\"" + JsonStr(row["addmail"]) + "\",");
+                json.Append(" \"Marriage\":\"" + JsonStr(row["Marriage"]) + "\",\"reproductive\":\"" + JsonStr(row["reproductive"]) + "\",");
+                json.Append(" \"BloodType\":\"" + JsonStr(row["BloodType"]) + "\",\"eweight\":\"" + JsonStr(row["eweight"]) + "\",");
+                json.Append(" \"eHeight\":\"" + JsonStr(row["eHeight"]) + "\",\"Hobby\":\"" + JsonStr(row["Hobby"]) + "\",");
+                json.Append(" \"FirstDegree\":\"" + JsonStr(row["FirstDegree"]) + "\", ");
+                json.Append(" \"Mobile\":\"" + JsonStr(row["Mobile"]) + "\",\"eMail_pers\":\"" + JsonStr(row["eMail_pers"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
             json.Append("],\"accessToken\":\"" + token + "\" }");
@@ -316,12 +322,12 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["OAID"]) + "\",\"Edid\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Edid"]) + "\",");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["OAID"]) + "\",\"Edid\":\"" + JsonStr(row["Edid"]) + "\",");
                 json.Append(" \"eduBeginDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["eduBeginDate"], "yyyy-MM-dd") + "\",\"eduendDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["eduendDate"], "yyyy-MM-dd") + "\",");
-                json.Append(" \"DegreeName\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["DegreeName"]) + "\",\"DegreeType\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["DegreeType"]) + "\",");
-                json.Append(" \"EduType\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["EduType"]) + "\",\"Major\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Major"]) + "\",");
-                json.Append(" \"SchoolName\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["SchoolName"]) + "\",");
-                json.Append(" \"DegreeCert\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["DegreeCert"]) + "\",\"EduCert\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["EduCert"]) + "\"}");
+                json.Append(" \"DegreeName\":\"" + JsonStr(row["DegreeName"]) + "\",\"DegreeType\":\"" + JsonStr(row["DegreeType"]) + "\",");
+                json.Append(" \"EduType\":\"" + JsonStr(row["EduType"]) + "\",\"Major\":\"" + JsonStr(row["Major"]) + "\",");
+                json.Append(" \"SchoolName\":\"" + JsonStr(row["SchoolName"]) + "\",");
+                json.Append(" \"DegreeCert\":\"" + JsonStr(row["DegreeCert"]) + "\",\"EduCert\":\"" + JsonStr(row["EduCert"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
             json.Append("],\"accessToken\":\"" + token + "\" }");
@@ -338,11 +344,11 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["OAID"]) + "\",\"Wkid\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Wkid"]) + "\",");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["OAID"]) + "\",\"Wkid\":\"" + JsonStr(row["Wkid"]) + "\",");
                 json.Append(" \"wkBeginDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["wkBeginDate"], "yyyy-MM-dd") + "\",\"wkendDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["wkendDate"], "yyyy-MM-dd") + "\",");
-                json.Append(" \"company\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["company"]) + "\",\"job\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["job"]) + "\",");
-                json.Append(" \"workplace\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["workplace"]) + "\",\"Reference\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Reference"]) + "\",");
-                json.Append(" \"Tel\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Tel"]) + "\",\"Leavereason\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Leavereason"]) + "\",");
+                json.Append(" \"company\":\"" + JsonStr(row["company"]) + "\",\"job\":\"" + JsonStr(row["job"]) + "\",");
+                json.Append(" \"workplace\":\"" + JsonStr(row["workplace"]) + "\",\"Reference\":\"" + JsonStr(row["Reference"]) + "\",");
+                json.Append(" \"Tel\":\"" + JsonStr(row["Tel"]) + "\",\"Leavereason\":\"" + JsonStr(row["Leavereason"]) + "\",");
                 json.Append(" \"Oldpayroll\":\"" + COSystemLib.Base.PublicFuction.CNullToDec(row["Oldpayroll"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
@@ -360,8 +366,8 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["OAID"]) + "\",\"Trid\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Trid"]) + "\",");
-                json.Append(" \"Course\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Course"]) + "\"}");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["OAID"]) + "\",\"Trid\":\"" + JsonStr(row["Trid"]) + "\",");
+                json.Append(" \"Course\":\"" + JsonStr(row["Course"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
             json.Append("],\"accessToken\":\"" + token + "\" }");
@@ -378,10 +384,10 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["OAID"]) + "\",\"Fyid\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Fyid"]) + "\",");
-                json.Append(" \"Fname\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Fname"]) + "\",\"relation\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["relation"]) + "\",");
-                json.Append(" \"fyCompany\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["fyCompany"]) + "\",\"Fmobile\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Fmobile"]) + "\",");
-                json.Append(" \"fyJob\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["fyJob"]) + "\"}");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["OAID"]) + "\",\"Fyid\":\"" + JsonStr(row["Fyid"]) + "\",");
+                json.Append(" \"Fname\":\"" + JsonStr(row["Fname"]) + "\",\"relation\":\"" + JsonStr(row["relation"]) + "\",");
+                json.Append(" \"fyCompany\":\"" + JsonStr(row["fyCompany"]) + "\",\"Fmobile\":\"" + JsonStr(row["Fmobile"]) + "\",");
+                json.Append(" \"fyJob\":\"" + JsonStr(row["fyJob"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
             json.Append("],\"accessToken\":\"" + token + "\" }");
@@ -398,8 +404,8 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ID"]) + "\",\"Egid\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ID"]) + "\",");
-                json.Append(" \"EmergencyName\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["EmergencyName"]) + "\",\"Telephone\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Telephone"]) + "\"}");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["ID"]) + "\",\"Egid\":\"" + JsonStr(row["ID"]) + "\",");
+                json.Append(" \"EmergencyName\":\"" + JsonStr(row["EmergencyName"]) + "\",\"Telephone\":\"" + JsonStr(row["Telephone"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
             json.Append("],\"accessToken\":\"" + token + "\" }");
@@ -416,11 +422,11 @@ namespace HumanResourceLib.Recruitting
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow row = dt.Rows[i];
-                json.Append("{ \"OAID\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["OAID"]) + "\",\"Prid\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["Prid"]) + "\",");
-                json.Append(" \"ProTitle\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ProTitle"]) + "\",\"ProGrade\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ProGrade"]) + "\",");
-                json.Append(" \"ProCertDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["ProCertDate"], "yyyy-MM-dd") + "\",\"ProCertNo\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ProCertNo"]) + "\",");
-                json.Append(" \"ProEndDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["ProEndDate"], "yyyy-MM-dd") + "\",\"ProIs\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ProIs"]) + "\",");
-                json.Append(" \"ProAtta\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ProAtta"]) + "\",\"ProOrg\":\"" + COSystemLib.Base.PublicFuction.CNullToStr(row["ProOrg"]) + "\"}");
+                json.Append("{ \"OAID\":\"" + JsonStr(row["OAID"]) + "\",\"Prid\":\"" + JsonStr(row["Prid"]) + "\",");
+                json.Append(" \"ProTitle\":\"" + JsonStr(row["ProTitle"]) + "\",\"ProGrade\":\"" + JsonStr(row["ProGrade"]) + "\",");
+                json.Append(" \"ProCertDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["ProCertDate"], "yyyy-MM-dd") + "\",\"ProCertNo\":\"" + JsonStr(row["ProCertNo"]) + "\",");
+                json.Append(" \"ProEndDate\":\"" + COSystemLib.Base.PublicFuction.CNullToDate(row["ProEndDate"], "yyyy-MM-dd") + "\",\"ProIs\":\"" + JsonStr(row["ProIs"]) + "\",");
+                json.Append(" \"ProAtta\":\"" + JsonStr(row["ProAtta"]) + "\",\"ProOrg\":\"" + JsonStr(row["ProOrg"]) + "\"}");
                 if (i < dt.Rows.Count - 1) json.Append(",");
             }
             json.Append("],\"accessToken\":\"" + token + "\" }");
