@@ -176,7 +176,7 @@ namespace HumanResourceLib.HumanInfo.BPM.DAL
                                 {
                                     if (Remhours > 0)//小时除以24小时的倍数  请求时长减去大于一个日期周期的倍数时长
                                     {
-                                        sends = iHisHours3;
+                                        sends = Remhours;
                                     }
                                     else
                                     {
