@@ -181,7 +181,7 @@ Inner join F_GetUserDeparetmentRight('10400532'," + SystemUsers.UserID + ") DR o
         {
             ReturnCode result = new ReturnCode();
             StringBuilder sql = new StringBuilder();
-            sql.Append("Delete From HR_Education Where ID in(" + ID + ")");
+            sql.Append("Delete From HR_Education Where ID in(" + PublicFuction.FormatIN(ID) + ")");
             result = DataSource.Execute(sql.ToString());
             return result;
         }
@@ -263,7 +263,7 @@ Inner join F_GetUserDeparetmentRight('10400532'," + SystemUsers.UserID + ") DR o
             if (foreignLang != null)
                 Parameters.addParameter("@foreignLang", foreignLang);
 
-            Parameters.addConditions("AND", "ID=" + Id);
+            Parameters.addConditions("AND", "ID=" + Convert.ToString(Convert.ToInt64(Id)));
             return submit(OperatorType.update, LoggerType.Log);
         }
     }
