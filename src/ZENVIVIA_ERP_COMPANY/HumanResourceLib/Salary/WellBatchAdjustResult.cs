@@ -217,6 +217,10 @@ namespace HumanResourceLib.Salary
 			{
 				strSql+=" AND GUID='"+GUID+"' ";
 			}
+			else
+			{
+				strSql+=" AND 1=0 ";
+			}
 			ReturnCode Rc=DataSource.Execute(strSql,null);
 			return Rc;
 		}
@@ -227,6 +231,10 @@ namespace HumanResourceLib.Salary
 			if(GUID!="")
 			{
 				strSql+=" AND GUID='"+GUID+"' ";
+			}
+			else
+			{
+				strSql+=" AND 1=0 ";
 			}
 			ReturnCode Rc=DataSource.Execute(strSql,null);
 			return Rc;
