@@ -113,13 +113,12 @@ namespace StandIn
                     .Where(x => x.at >= 0).OrderBy(x => x.at).Select(x => x.t).FirstOrDefault();
                 if (first == null)
                     return new[] { new DataTable() };
-                if (first.ExtendedProperties.ContainsKey("Once"))
-                {
+                bool once = first.ExtendedProperties.ContainsKey("Once");
+                if (once)
                     Tables.Remove(first);
-                    return new[] { first.Clone() };
-                }
-                return Tables.Where(t => t.TableName.Equals(first.TableName, StringComparison.OrdinalIgnoreCase))
-                    .Select(table =>
+                IEnumerable<DataTable> sets = once ? new[] { first }
+                    : Tables.Where(t => t.TableName.Equals(first.TableName, StringComparison.OrdinalIgnoreCase));
+                return sets.Select(table =>
                     {
                         DataTable answer = table.Clone();
                         answer.TableName = string.Empty;
