@@ -39,7 +39,7 @@ namespace HumanResourceLib.Tests
             StandInDb.Load("HR_TaxSet", "BeginMoney,EndMoney,Scale,KMoney",
                 new object[] { 0m, 1500m, 3m, 0m }, new object[] { 1500m, 4500m, 10m, 105m }, new object[] { 4500m, 9000m, 20m, 555m });
             StandInDb.Load("HR_WorkCheckType", "WorkCheckID,WorkCheckName", new object[] { 1, "事假" });
-            StandInDb.Load("HR_EscapeMoney", "SalaryId,PostId,UsuMoney,MainMoney", new object[] { "S6", "李四", 100m, 300m });
+            StandInDb.Load("HR_EscapeMoney", "SalaryId,PostId,UsuMoney,MainMoney", new object[] { "S6", "6,7", 100m, 300m });
         }
 
         private static DataTable Users(params object[][] rows)
@@ -63,7 +63,7 @@ namespace HumanResourceLib.Tests
             // 36 months = 3 whole years -> 1200; gross 6000+1200-330 = 6870; escape min(6870-2000, 100) = 100; tax 4870*20%-555 = 419
             Assert.Equal(new object[] { 6000m, 330m, 800m, 1200m, 6870m, 419m, 100m, 2m },
                 new[] { "S1", "S2", "S2_1", "S3", "S4", "S5", "S6", "事假" }.Select(c => zhang[c]).ToArray());
-            // 李四: his own user group -> 9000; 40 months is no whole year -> 0; gross 8670; escape as named post 300; tax 6670*20%-555 = 779
+            // 李四: his own user group -> 9000; 40 months is no whole year -> 0; gross 8670; escape on main post 6 is 300; tax 6670*20%-555 = 779
             Assert.Equal(new object[] { 9000m, 0m, 8670m, 779m, 300m, 0m },
                 new[] { "S1", "S3", "S4", "S5", "S6", "事假" }.Select(c => li[c]).ToArray());
             Assert.Empty(account.message);
@@ -122,9 +122,9 @@ namespace HumanResourceLib.Tests
             Assert.Contains("AND A.userId = @FindUserID", users);
             Assert.Equal(new object[] { "2026", "1001" }, new[] { "FindYear", "FindUserID" }.Select(n => Sent("from system_users a")[n]));
 
-            // moved to post 7: basic 5000 recalculated, the gross 5870 is worked out before its tax (5870-2000)*10%-105 = 282
+            // moved to main post 7: basic 5000 recalculated, escape min(5000-2000, 300) = 300, the gross 5870 is worked out before its tax (5870-2000)*10%-105 = 282
             perUser.StartLiquidate(Users(new object[] { "1001", "张三", "10", "人事部", "专员", "2", "7", "1", "36", "1" }), new[] { "S1" });
-            Assert.Equal("S1=5000|S2=330|S3=1200|S4=5870|S5=282|S6=100", perUser.GetModifiedResult());
+            Assert.Equal("S1=5000|S2=330|S3=1200|S4=5870|S5=282|S6=300", perUser.GetModifiedResult());
 
             // another page starting its own liquidation leaves this one's rows alone
             new PerUser("2026", "3").Reset();
@@ -692,8 +692,8 @@ namespace HumanResourceLib.Tests
             Escape escape = new Escape();
             StandInDb.Load("HR_EscapeMoney", "ID,salaryId", new object[] { 2L, "S6" });
 
-            Assert.Equal(1, escape.add("S6", "", "李四", ""));
-            Assert.Equal(1, escape.update("150", "李四", null, "S'6"));
+            Assert.Equal(1, escape.add("S6", "", "6,7", ""));
+            Assert.Equal(1, escape.update("150", "6,7", null, "S'6"));
             Assert.Equal(1, escape.delete("abc"));
             Assert.Equal(1, escape.findBySid("S6"));
 

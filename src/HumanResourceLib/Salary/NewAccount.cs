@@ -17,6 +17,7 @@ namespace HumanResourceLib.Salary
         private System.Data.DataTable dtWorkCheck = new System.Data.DataTable();
         private System.Data.DataTable dtEscape = new System.Data.DataTable();
         private System.Data.DataTable dtCheckType = new System.Data.DataTable();
+        private System.Data.DataTable dtUser = new System.Data.DataTable();
         private System.Collections.ArrayList compareSalaryItems = new System.Collections.ArrayList();
         public System.Collections.ArrayList message = new System.Collections.ArrayList();
         public NewAccount()
@@ -40,6 +41,7 @@ namespace HumanResourceLib.Salary
             COSystemLib.DataSource.Query("Select A.userId,A.WorkCheckType,B.WorkCheckName,sum(A.trueTime) as r_time ,sum(A.trueDay) as r_day from HR_WorkCheck A  left join HR_WorkCheckType B on A.WorkCheckType = B.WorkCheckID \n where datepart(yy,A.beginDate)=@Year and datepart(mm,A.beginDate)=@Month  group by A.userId,A.WorkCheckType,B.WorkCheckName  ", pList, dtWorkCheck);
             pList.clareParameters();
             NewAccount.salaryTable = this.CreateTempTable();
+            this.dtUser = dt;
             this.AddUserInfo(dt);
             this.AddBasic(dt);
             this.AddCheck();
@@ -158,7 +160,7 @@ namespace HumanResourceLib.Salary
 
             for (int i = 0; i < NewAccount.salaryTable.Rows.Count; i++)
             {
-                string c = NewAccount.salaryTable.Rows[i]["UserName"].ToString();
+                string c = this.dtUser.Rows[i]["Post"].ToString();
                 decimal d = 0m;
                 decimal d2 = 0m;
                 for (int j = 0; j < array.Length; j++)

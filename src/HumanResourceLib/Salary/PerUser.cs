@@ -334,7 +334,7 @@ namespace HumanResourceLib.Salary
             decimal totalResult;
             decimal totalMoney;
             DataRow[] SalarySet = dtSet.Select(" SalaryType in (7) ");
-            string UserName = UserInfo["UserName"].ToString();
+            string Post = UserInfo["Post"].ToString();
 
             totalResult = 0;
             totalMoney = 0;
@@ -359,7 +359,7 @@ namespace HumanResourceLib.Salary
                         string PostNames = "," + PublicFuction.CNullToStr(rows[0]["PostId"]) + ",";
 
                         decimal RealMoney = 0;
-                        if (PostNames.IndexOf("," + UserName + ",") != -1)
+                        if (PostNames.IndexOf("," + Post + ",") != -1)
                         {
                             RealMoney = PublicFuction.CStrToDec(rows[0]["MainMoney"].ToString());
                         }
