@@ -535,7 +535,7 @@ namespace HumanResourceLib.Tests
             RecordedCommand premium = Sent("SET Premium");
             Assert.Equal("UPDATE HR_BPM_GoOutDetail SET Premium=@Premium WHERE TicketNo=@TicketNo0 AND UserCode=@UserCode0 \n"
                 + "UPDATE HR_BPM_GoOutDetail SET Premium=@Premium WHERE TicketNo=@TicketNo1 AND UserCode=@UserCode1 \n", premium.Text);
-            Assert.Equal(new object[] { "781-1", "E001", "781-2", "E002", "30" }, Values(premium));
+            Assert.Equal(new object[] { "781-1", "E001", "781-2", "E002", "15" }, Values(premium));
             Assert.Equal("请传入旅客的外部系统编号!", nameless.Summary);
             RecordedCommand area = Sent("SET AreaID=@AreaID");
             Assert.Contains("'修改员工['+U.UserName+']出差申请单的对账区域，由:'''+B.ParamValueName+'''改为'''+C.ParamValueName +''''", area.Text);

@@ -243,7 +243,7 @@ namespace HumanResourceLib.Assess.WorkCheck
 
                 if (strSql != "")
                 {
-                    pl.addParameter("@Premium", SqlDbType.VarChar, 0, inviteInfo.PriceTotal ?? "");
+                    pl.addParameter("@Premium", SqlDbType.VarChar, 0, Math.Round(PublicFuction.CStrToDec(inviteInfo.PriceTotal) / PassengerList.Count, 2).ToString());
                     rc = DataSource.Execute(strSql, pl);
                 }
                 else
