@@ -251,6 +251,7 @@ namespace HumanResourceLib.Tests
             string sql = StandInDb.Commands[2].Text;
             Assert.Contains("Select JobID,ID,1,@MianTime,@InterviewStatus,Null    ,@Remark", sql);
             Assert.Contains("WHERE InvitationID=5 And Number=1 \n    Update HR_JobInterviews", sql);
+            Assert.Contains("Where InvitationID=5  And Number=1 \n    DELETE FROM HR_JobInterviewsDetail WHERE InterviewsID=@InterviewID \nEnd", sql);
             Assert.Contains("From HR_JobInvitations Where ID=5 \n    SELECT @InterviewID=SCOPE_IDENTITY()    Update HR_JobInvitations Set NextID=@InterviewID Where ID=5", sql);
             Assert.Contains("Select JobID,ID,Number+1,@MianTime,@InterviewStatus,Null    ,@Remark", sql);
             Assert.Contains("Update HR_JobInterviews Set NextID=@InterviewID Where ID=6", sql);
