@@ -177,6 +177,8 @@ namespace HumanResourceLib.Tests
             Assert.Contains("Select '2001','10','31',NULL,'7','0','2026-03-02','2','4'", sql);
             Assert.Contains("exec HR_MonthClosing_GetDate @Month=202603,", sql);
             Assert.Contains("WHERE DATEDIFF(Minute,A.offtime,B.ontime) < 480", sql);
+            StandInDb.Fail("HR_UserWorkClass");
+            Assert.Throws<Exception>(() => new UserWorkClass().CheckSave("UserID=2001&DepartmentID=10&BusinessID=&PostID=31&ClassID=7&CycIDX=0&Date=2026-03-02&R=2&C=4", "2026-03"));
         }
 
         [Fact]

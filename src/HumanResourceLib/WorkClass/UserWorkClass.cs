@@ -760,6 +760,8 @@ Exec(@Sql)
                 rc.Code = -100;
                 rc.Summary = e.Message;
             }
+            if (rc.Code < 0)
+                throw new Exception(rc.Summary);
             return dt;
         }
         public StringBuilder SaveCheckClass(Hashtable ht)
