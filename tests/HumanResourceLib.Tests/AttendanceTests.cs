@@ -291,7 +291,7 @@ namespace HumanResourceLib.Tests
         [Fact]
         public void SpecialCheckLevelsAreReplacedAndLogged()
         {
-            ReturnCode rc = new WorkCheckSepExpress().Save("Express=[迟到次数]>3&Users=2001,2002&DepartmentID=ζ");
+            ReturnCode rc = new WorkCheckSepExpress().Save("Express=[迟到次数]>3&Users=2001,2002&DepartmentID=&Remark=@车间主任 审核ζ");
             new WorkCheckSepExpress().SaveLog("Express=[迟到次数]>3");
 
             Assert.Equal(100, rc.Code);
@@ -299,9 +299,10 @@ namespace HumanResourceLib.Tests
             Assert.StartsWith("\nDelete From HR_WorkCheckExpress_LevelList \nDelete HR_WorkCheckExpress_Level \nDeclare @ID bigint \nInsert Into HR_WorkCheckExpress_Level\n(", sql);
             Assert.Contains("[Express]", sql);
             Assert.Contains("'[迟到次数]>3'", sql);
+            Assert.Contains("'@车间主任 审核'", sql);
             Assert.Contains("'1001'", sql);
             Assert.Equal(1, Count(sql, "Insert Into HR_WorkCheckExpress_LevelList(ExpressLevelID,TypeID,[SID])\nSelect @ID,'Users',F1"));
-            Assert.Equal("特殊考勤公式保存成功,保存结果为：Express=[迟到次数]>3&Users=2001,2002&DepartmentID=ζ", StandInDb.Commands[1]["Summary"]);
+            Assert.Equal("特殊考勤公式保存成功,保存结果为：Express=[迟到次数]>3&Users=2001,2002&DepartmentID=&Remark=@车间主任 审核ζ", StandInDb.Commands[1]["Summary"]);
             Assert.Equal("Declare @ID bigint \nInsert Into HR_WorkCheckExpress_LevelLog([CreateUserID],[Summary]) Values(N'1001',N'Express=[迟到次数]>3') \nSelect @ID=SCOPE_IDENTITY() \n", StandInDb.Commands[2].Text);
         }
 
@@ -453,7 +454,7 @@ namespace HumanResourceLib.Tests
 
             string summary = express.GetLogSummary(new Hashtable { { "Express", "5" }, { "DepartmentID", "10,11" }, { "Users", "2001" }, { "Remark", "<b>老员工</b>\n另计" } }, "1");
             StandInDb.Reset();
-            express.Save("Express=5&LastSumExpress=2&IsYearClear=1&PostID=31ζ", " AND IsYearClear=1");
+            express.Save("Express=5&LastSumExpress=2&IsYearClear=1&PostID=31&Remark=@老员工 另计ζ", " AND IsYearClear=1");
             express.SaveLog("Express=5", "1");
 
             Assert.Equal("第1个计算公式: 5,部门:生产部,质检部,员工:李四,岗位:,职位:,职级:,用工类型:,员工类型:,备注:&lt;b&gt;老员工&lt;/b&gt;<br/>另计;", summary);
@@ -461,6 +462,7 @@ namespace HumanResourceLib.Tests
             Assert.StartsWith("\nDelete From HR_YearExpress_LevelList where ExpressLevelID in (select ID from HR_YearExpress_Level where 1=1  AND IsYearClear=1) \nDelete from HR_YearExpress_Level where 1=1  AND IsYearClear=1\n", sql);
             Assert.Equal(1, Count(sql, "Insert Into HR_YearExpress_LevelList"));
             Assert.Contains("Select @ID,'PostID',F1", sql);
+            Assert.Contains("'@老员工 另计'", sql);
             Assert.Contains("特殊年休假公式保存成功", (string)StandInDb.Commands[1]["Summary"]);
             Assert.Contains("HR_YearExpress_LevelLog([CreateUserID],[IsYearClear],[Summary]) Values(N'1001',N'1',N'Express=5')", StandInDb.Commands[2].Text);
         }

@@ -112,7 +112,7 @@ Declare @ID bigint
                             break;
                         default:
                             {
-                                if (denum.Value.ToString().Substring(0, 1).Equals("@")) sbValue.Append(PublicFuction.CStrToSqlStr(denum.Value.ToString()) + ",");
+                                if (System.Text.RegularExpressions.Regex.IsMatch(denum.Value.ToString(), @"^@\w+$")) sbValue.Append(PublicFuction.CStrToSqlStr(denum.Value.ToString()) + ",");
                                 else sbValue.Append("'" + PublicFuction.CStrToSqlStr(denum.Value.ToString()) + "',");
                                 break;
                             }

@@ -109,7 +109,7 @@ namespace HumanResourceLib.Assess.WorkCheck
                             break;
                         default:
                             //判断要写入的时间是否为函数，是，直接写入，不是，转换为SqlStr后写入
-                            if (ide.Value.ToString().Substring(0, 1).Equals("@"))
+                            if (System.Text.RegularExpressions.Regex.IsMatch(ide.Value.ToString(), @"^@\w+$"))
                                 val.Append(PublicFuction.CStrToSqlStr(ide.Value.ToString()) + ",");
                             else
                                 val.Append("'" + PublicFuction.CStrToSqlStr(ide.Value.ToString()) + "',");
